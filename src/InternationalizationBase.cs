@@ -1,0 +1,31 @@
+using UnityEngine;
+
+/// <summary>
+/// Source of localised text and fonts, looked up by property name, language and tags.
+/// </summary>
+public abstract class InternationalizationBase : MonoBehaviour
+{
+	public Material font;
+	public struct Parameters
+	{
+		public bool match;
+		public string value;
+		public bool newPage;
+		public InternationalizationBase internationalizationComponent;
+	}
+	public abstract string getValue(string propertyName, Language language, string[] tags);
+	public abstract bool match(string propertyName, Language language, string[] tags);
+	/// <summary>
+	/// The value is produced only when match holds, otherwise it stays null.
+	/// </summary>
+	public virtual Parameters genericParameters(string propertyName, Language language, string[] tags)
+	{
+		Parameters parameters = new Parameters();
+		parameters.match = match(propertyName, language, tags);
+		parameters.value = parameters.match ? getValue(propertyName, language, tags) : null;
+		parameters.newPage = false;
+		parameters.internationalizationComponent = this;
+		return parameters;
+	}
+	public abstract Material getFont(string propertyName, Language language, string[] tags);
+}

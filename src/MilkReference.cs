@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker component with empty handlers.
+/// </summary>
+public class MilkReference : MonoBehaviour {
+    void Start() {
+	}
+
+    void Update() {
+	}
+}

@@ -1,0 +1,30 @@
+using UnityEngine;
+using System.Linq;
+
+[RequireComponent(typeof(AudioSource))]
+public class Paperelle : Game {
+    public SlotPositioning[] slots;
+    protected System.Random r = new System.Random();
+    public Objective objective;
+
+    public void objectiveSetup() {
+        if(objective != null && objective.current) {
+            objective.done = true;
+        }
+    }
+
+    /// <summary>
+    /// Places the duck in a random free slot and marks it taken; with no free slot nothing is
+    /// placed.
+    /// </summary>
+    public override void init(SlotPositioningGames slotPositioning) {
+        var indexes = slots.Where(x => !x.withObject)
+            .OrderBy(x => r.Next(0, slots.Length))
+            .ToArray();
+        if(indexes.Length == 0)
+            return;
+        indexes[0].withObject = true;
+        indexes[0].paperelle = this;
+        slotPositioning.slotPositioningRoute = indexes[0];
+    }
+}

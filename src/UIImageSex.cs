@@ -1,0 +1,39 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// classe de botao que troca o sprite com base no personagem atual
+/// </summary>
+/// 
+[RequireComponent(typeof(Image))]
+public class UIImageSex : MonoBehaviour {
+    /// <summary>
+    /// sprite masculino
+    /// </summary>
+    /// 
+	public Sprite maleSprite;
+    /// <summary>
+    /// sprite feminino
+    /// </summary>
+    /// 
+	public Sprite femaleSprite;
+
+    /// <summary>
+    /// string de fun??o da bridge de baby of char
+    /// </summary>
+	public string babyDataString = "baby";
+
+    /// <summary>
+    /// setar o sprite enquanto inicializa a simula??o.
+    /// </summary>
+	void Start () {
+		Image im = GetComponent<Image> ();
+
+		SwapScene s = SwapScene.GetScene (transform);
+		// Reads the gender once at Start; a later change to the baby data does not swap the
+		// sprite.
+		BabyData b = s.data [babyDataString].data as BabyData;
+
+		im.sprite = b.male ? maleSprite : femaleSprite;
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class WaitForNextMessage : WaitForInput
+{
+	public SequenceDialogue sequence;
+
+	protected override void action()
+	{
+		sequence.receivedInput = true;
+	}
+}
