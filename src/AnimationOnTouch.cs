@@ -1,5 +1,5 @@
 using UnityEngine;
-using TouchGesture;
+using static TouchGesture;
 
 public class AnimationOnTouch : MonoBehaviour, ITouchGesture
 {

@@ -4,8 +4,6 @@ using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
-using JsonFx.Json;
-using BRASAREX;
 
 /// <summary>
 /// Base for saved sections: dataStream is called for both load and save, and each data* helper

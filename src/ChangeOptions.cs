@@ -121,7 +121,7 @@ public class ChangeOptions : MonoBehaviour
 		if (restorePurchases) {
 			scene.waiter.startWait(false);
 			
-			scene.inputStack.disableInputs(null, true);
+			scene.inputStack.disableInputs(withBackStack: true);
 			// Owned objects are cleared first and rebuilt by the shop restore; input stays locked
 			// until endRetrieve.
 			objectsData.objects = new System.Collections.Generic.List<ObjectViewerInfo>();
@@ -130,7 +130,7 @@ public class ChangeOptions : MonoBehaviour
 
 		if (dataSync != null) {
 			scene.waiter.startWait(false);
-			scene.inputStack.disableInputs(null, true);
+			scene.inputStack.disableInputs(withBackStack: true);
 			if (load) {
 				dataSync.loadNow();
 			}

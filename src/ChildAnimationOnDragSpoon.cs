@@ -1,5 +1,5 @@
 using UnityEngine;
-using DragGesture;
+using static DragGesture;
 
 /// <summary>
 /// Drag handler for the spoon: touching the plate loads food, then hovering the face makes the
@@ -59,7 +59,7 @@ public class ChildAnimationOnDragSpoon : MonoBehaviour, IDragGesture
 			inPlate = false;
 			foodMesh.enabled = false;
 			startFeed();
-			screenPosition = dragCamera.WorldToScreenPoint(position);
+			screenPosition = dragCamera.WorldToScreenPoint(this.position);
 			transform.localScale *= targetSize;
 			gameObject.layer = spoonLayer;
 			

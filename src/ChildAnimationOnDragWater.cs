@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using DragGesture;
+using static DragGesture;
 
 /// <summary>
 /// Drag handler for the water cup: hovering the baby area highlights the baby, and releasing there
@@ -64,7 +64,7 @@ public class ChildAnimationOnDragWater : MonoBehaviour, IDragGesture
 			inDrop = false;
 			baby = false;
 			startFeed();
-			screenPosition = dragCamera.WorldToScreenPoint(position);
+			screenPosition = dragCamera.WorldToScreenPoint(this.position);
 			transform.localScale *= targetSize;
 			gameObject.layer = spoonLayer;
 			

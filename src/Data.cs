@@ -4,7 +4,6 @@ using System;
 using System.IO;
 using System.Text;
 using System.Security.Cryptography;
-using JsonFx.Json;
 using System.Collections.Generic;
 
 /// <summary>

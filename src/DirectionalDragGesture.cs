@@ -26,7 +26,7 @@ public class DirectionalDragGesture : DragGesture {
 	public float coerenceMultiplier = 1.0f;
 	
 	/// <summary>
-	/// Se true, lo skip è già stato superato con un gesture DontSkip e non viene più applicato.
+	/// Se true, lo skip è già stato superato e non viene più applicato.
 	/// </summary>
 	protected bool skipped;
 
@@ -50,7 +50,7 @@ public class DirectionalDragGesture : DragGesture {
 	/// </summary>
 	protected override bool skip(Gesture gesture)
 	{
-		// Once a DontSkip gesture has passed the threshold, skipping stays off until the next
+		// Once the gesture has passed the threshold, skipping stays off until the next
 		// reset.
 		if(immediate || skipped)
 		{
@@ -69,15 +69,8 @@ public class DirectionalDragGesture : DragGesture {
 			// Reaching either the time or the distance threshold ends the waiting phase.
 			if((gesture.actionTime >= inputOptions.directionalDragMinimumTime) || (distance >= minimumDrag))
 			{
-				if(gesture.swipe != InputOptions.Swipe.DontSkip)
-				{
-					return true;
-				}
-				else
-				{
-					skipped = true;
-					return false; //DontSkip
-				}
+				skipped = true;
+				return false;
 			}
 			else
 			{

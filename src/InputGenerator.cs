@@ -357,7 +357,7 @@ public class InputGenerator: MonoBehaviour
 			int fingerId2_ = t2.fingerId;
 			
 			Vector2[] deltas = {t1.deltaPosition, t2.deltaPosition};
-			Vector2 instantSpeed = (t1.position - startingPosition1 + t2.position - startingPosition2) / (Time.time - touchTime) * 0.5f;
+			Vector2 pairInstantSpeed = (t1.position - startingPosition1 + t2.position - startingPosition2) / (Time.time - touchTime) * 0.5f;
 			
 			if (multiTouch && fingerId1_ == fingerId1 && fingerId2_ == fingerId2)
 			{
@@ -365,7 +365,7 @@ public class InputGenerator: MonoBehaviour
 				
 				if (float.IsNaN(speed[0]) || float.IsNaN(speed[1]))
 				{
-					speed = instantSpeed;
+					speed = pairInstantSpeed;
 				}
 				else
 				{
@@ -390,7 +390,7 @@ public class InputGenerator: MonoBehaviour
 				startingPosition2 = t2.position;
 				touchTime = Time.time;
 				
-				speed = instantSpeed;
+				speed = pairInstantSpeed;
 				
 				initialBehaviours = new InputTypes.RotoTranslateScaleInfo.Behaviour[3];
 				for (int i=0; i<3; ++i)

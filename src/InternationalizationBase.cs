@@ -13,12 +13,12 @@ public abstract class InternationalizationBase : MonoBehaviour
 		public bool newPage;
 		public InternationalizationBase internationalizationComponent;
 	}
-	public abstract string getValue(string propertyName, Language language, string[] tags);
-	public abstract bool match(string propertyName, Language language, string[] tags);
+	public abstract string getValue(string propertyName, Language language = null, string[] tags = null);
+	public abstract bool match(string propertyName, Language language = null, string[] tags = null);
 	/// <summary>
 	/// The value is produced only when match holds, otherwise it stays null.
 	/// </summary>
-	public virtual Parameters genericParameters(string propertyName, Language language, string[] tags)
+	public virtual Parameters genericParameters(string propertyName, Language language = null, string[] tags = null)
 	{
 		Parameters parameters = new Parameters();
 		parameters.match = match(propertyName, language, tags);

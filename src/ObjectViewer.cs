@@ -485,7 +485,7 @@ public class ObjectViewer : MonoBehaviour, IBackStack
 	/// Stepping right decreases the index, matching getPrevious. It loops forever if stop is never
 	/// reached, for example when it lies outside the list.
 	/// </summary>
-	public int count(int start, int stop, bool right)
+	public int count(int start, int stop, bool right = false)
 	{
 		int n = 0;
 		int p = start;

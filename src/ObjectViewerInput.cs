@@ -61,13 +61,13 @@ public class ObjectViewerInput : MonoBehaviour, DragGesture.IDragGesture, SwipeG
 
 		var dip = Vector2.Dot(direction, Vector2.right); // asse orizzontale
 		// A dot product below the threshold counts as a "right" swipe, which is then sent to the
-		// viewer as Swipe.left.
+		// viewer as Swipe.Left.
 		var right = dip < minimumSwipeDotProduct;
 
 		if (!right && swipeLeftOnly)
 			return;
 
-		viewer.swipe(right ? ObjectViewer.Swipe.left : ObjectViewer.Swipe.right, swipeTime);
+		viewer.swipe(right ? ObjectViewer.Swipe.Left : ObjectViewer.Swipe.Right, swipeTime);
 	}
 	#endregion
 	#region IDragGesture implementation

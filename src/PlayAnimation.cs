@@ -373,7 +373,7 @@ public class PlayAnimation : AreaActionBase, IBackStack, TriggerActionSprite.Act
 		if (endReceiver == null)
 			endReceiver = gameObject;
 		
-		inputStack.disableInputs(exceptions : null, playAnimation : true);
+		inputStack.disableInputs(withBackStack : true);
 			
 		endReceiver.SendMessage("startPlayAnimation", reversing, SendMessageOptions.DontRequireReceiver);
 		

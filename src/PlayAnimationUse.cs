@@ -292,7 +292,7 @@ public class PlayAnimationUse : AreaActionBase, IBackStack {
 		if (endReceiver == null)
 			endReceiver = gameObject;
 		
-		inputStack.disableInputs(exceptions : null, playAnimation : true);
+		inputStack.disableInputs(withBackStack : true);
 			
 		endReceiver.SendMessage("startPlayAnimationUse", reversing, SendMessageOptions.DontRequireReceiver);
 		

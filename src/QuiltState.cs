@@ -192,7 +192,7 @@ public class QuiltState : MonoBehaviour {
 				st.quiltUp = !exp;
 				characterBase.state = st;
 			}
-			characterBase.setupAnimationNow(interpolate: !firstSetup);
+			characterBase.setupAnimationNow(fade: !firstSetup);
 		}
 	}
 	

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Data.Serialization.Extended;
 
 public class RockingChair : Game {
     public PlayAnimation playAnimation;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Data.Serialization.Extended;
 using System;
 using System.Linq;
 
@@ -214,7 +213,7 @@ public class RockingChairAction : MonoBehaviour {
         child.localPosition = Vector3.zero;
         child.localRotation = Quaternion.identity;
         setup(show:true);
-        inputStack.disableInputs(inputs, disable: true);
+        inputStack.disableInputs(inputs, withBackStack: true);
         inputStack.rescan(false);
         foreach (BarDragInfo bar in bars) {
             bar.instantExpansion(false);

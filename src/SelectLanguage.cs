@@ -1,5 +1,4 @@
 using UnityEngine;
-using Data.Serialization.Extended;
 
 [RequireComponent(typeof(SelectableText))]
 public class SelectLanguage : MonoBehaviour {

@@ -347,7 +347,7 @@ public class SwapScene : MonoBehaviour {
 		} else {
 			InputStack input = inputStack;
 			if (input != null) {
-				input.disableInputs(null, true);
+				input.disableInputs(withBackStack: true);
 			}
 		}
 		foreach (KeyValuePair<float, List<SwapSceneAction>> level in actions) {
@@ -392,7 +392,7 @@ public class SwapScene : MonoBehaviour {
 		} else {
 			InputStack input = inputStack;
 			if (input != null) {
-				inputStack.disableInputs(null, true);
+				inputStack.disableInputs(withBackStack: true);
 			}
 			// The fade-out ends by starting the waiter and then telling the manager that unloading
 			// can go on.

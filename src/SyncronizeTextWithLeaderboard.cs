@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 
-using PlayGames;
+using static PlayGames;
 
 /// <summary>
 /// Shows one leaderboard row at index position and switches status objects for errors and
