@@ -5,8 +5,7 @@
 using System;
 using UnityEngine;
 
-public enum EaserEase
-{
+public enum EaserEase {
     Linear = 0,
     QuadIn,
     QuadOut,
@@ -19,26 +18,21 @@ public enum EaserEase
     SineInOut
 }
 
-public static class Easer
-{
+public static class Easer {
     /// <summary>Nothing to prepare; kept because the game calls it once per scene.</summary>
-    public static void Initialize()
-    {
+    public static void Initialize() {
     }
 
-    public static float Ease(EaserEase e, float from, float to, float t)
-    {
+    public static float Ease(EaserEase e, float from, float to, float t) {
         return from + (to - from) * Progress(e, t);
     }
 
-    public static Vector2 EaseVector2(EaserEase e, Vector2 from, Vector2 to, float t)
-    {
+    public static Vector2 EaseVector2(EaserEase e, Vector2 from, Vector2 to, float t) {
         float p = Progress(e, t);
         return new Vector2(from.x + (to.x - from.x) * p, from.y + (to.y - from.y) * p);
     }
 
-    public static Color EaseColor(EaserEase e, Color from, Color to, float t)
-    {
+    public static Color EaseColor(EaserEase e, Color from, Color to, float t) {
         float p = Progress(e, t);
         return new Color(from.r + (to.r - from.r) * p,
                          from.g + (to.g - from.g) * p,
@@ -47,13 +41,11 @@ public static class Easer
     }
 
     /// <summary>Fraction of the way from "from" to "to" at time t (0 gives 0, 1 gives 1).</summary>
-    private static float Progress(EaserEase e, float t)
-    {
+    private static float Progress(EaserEase e, float t) {
         if (t <= 0f || t >= 1f)
             return t;
 
-        switch (e)
-        {
+        switch (e) {
             case EaserEase.QuadIn:
                 return t * t;
             case EaserEase.QuadOut:
@@ -62,13 +54,11 @@ public static class Easer
                 return t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t);
             case EaserEase.CubicIn:
                 return t * t * t;
-            case EaserEase.CubicOut:
-            {
+            case EaserEase.CubicOut: {
                 float u = 1f - t;
                 return 1f - u * u * u;
             }
-            case EaserEase.CubicInOut:
-            {
+            case EaserEase.CubicInOut: {
                 if (t < 0.5f)
                     return 4f * t * t * t;
                 float u = 1f - t;

@@ -6,8 +6,7 @@ using System.Globalization;
 using System.Text;
 using System.Text.Json;
 
-public class JSONObject
-{
+public class JSONObject {
     public enum Type { NULL, STRING, NUMBER, OBJECT, ARRAY, BOOL, BAKED }
 
     // STRING and BAKED: the text; NUMBER: the number as JSON text (invariant culture).
@@ -18,20 +17,16 @@ public class JSONObject
 
     public Type type { get; private set; }
 
-    public JSONObject(Type t)
-    {
+    public JSONObject(Type t) {
         type = t;
-        if (t == Type.OBJECT)
-        {
+        if (t == Type.OBJECT) {
             values = new List<JSONObject>();
             names = new List<string>();
         }
-        else if (t == Type.ARRAY)
-        {
+        else if (t == Type.ARRAY) {
             values = new List<JSONObject>();
         }
-        else if (t == Type.NUMBER)
-        {
+        else if (t == Type.NUMBER) {
             text = "0";
         }
     }
@@ -39,60 +34,50 @@ public class JSONObject
     /// <summary>
     /// Parses JSON text. Null, empty or blank text gives a NULL node; malformed text throws FormatException.
     /// </summary>
-    public JSONObject(string s)
-    {
+    public JSONObject(string s) {
         type = Type.NULL;
         if (string.IsNullOrWhiteSpace(s))
             return;
 
         JsonDocument doc;
-        try
-        {
-            doc = JsonDocument.Parse(s, new JsonDocumentOptions
-            {
+        try {
+            doc = JsonDocument.Parse(s, new JsonDocumentOptions {
                 AllowTrailingCommas = true,
                 CommentHandling = JsonCommentHandling.Skip,
                 MaxDepth = 512
             });
         }
-        catch (JsonException e)
-        {
+        catch (JsonException e) {
             throw new FormatException("JSONObject: malformed JSON: " + e.Message, e);
         }
 
-        using (doc)
-        {
+        using (doc) {
             CopyFrom(FromElement(doc.RootElement));
         }
     }
 
-    public static JSONObject Create(Type t)
-    {
+    public static JSONObject Create(Type t) {
         return new JSONObject(t);
     }
 
     /// <summary>A new, empty ARRAY node on every read.</summary>
-    public static JSONObject arr
-    {
+    public static JSONObject arr {
         get { return new JSONObject(Type.ARRAY); }
     }
 
-    public static JSONObject StringObject(string v)
-    {
+    public static JSONObject StringObject(string v) {
         JSONObject o = new JSONObject(Type.STRING);
         o.text = v;
         return o;
     }
 
     /// <summary>The null test: true for any node, false for a null reference.</summary>
-    public static implicit operator bool(JSONObject o)
-    {
+    public static implicit operator bool(JSONObject o) {
         return !ReferenceEquals(o, null);
     }
 
     /// <summary>The text of a STRING (or BAKED) node; null for every other type.</summary>
-    public string str
-    {
+    public string str {
         get { return type == Type.STRING || type == Type.BAKED ? text : null; }
     }
 
@@ -100,10 +85,8 @@ public class JSONObject
     /// The number of a NUMBER node. A STRING holding a number (invariant culture, also "NaN"/"Infinity")
     /// reads as that number; everything else reads 0.
     /// </summary>
-    public float n
-    {
-        get
-        {
+    public float n {
+        get {
             if (type != Type.NUMBER && type != Type.STRING)
                 return 0f;
             float v;
@@ -111,16 +94,13 @@ public class JSONObject
         }
     }
 
-    public float f
-    {
+    public float f {
         get { return n; }
     }
 
     /// <summary>The value of a BOOL node; a STRING "true" (any case) reads true; everything else false.</summary>
-    public bool b
-    {
-        get
-        {
+    public bool b {
+        get {
             if (type == Type.BOOL)
                 return boolValue;
             return type == Type.STRING && string.Equals(text, "true", StringComparison.OrdinalIgnoreCase);
@@ -128,28 +108,23 @@ public class JSONObject
     }
 
     /// <summary>Values of an OBJECT (parallel to keys) or ARRAY; null for other types. Live list.</summary>
-    public List<JSONObject> list
-    {
+    public List<JSONObject> list {
         get { return values; }
     }
 
     /// <summary>Keys of an OBJECT in insertion order; null for other types. Live list.</summary>
-    public List<string> keys
-    {
+    public List<string> keys {
         get { return names; }
     }
 
     /// <summary>Number of fields (OBJECT) or elements (ARRAY); 0 otherwise.</summary>
-    public int Count
-    {
+    public int Count {
         get { return values == null ? 0 : values.Count; }
     }
 
     /// <summary>Element of an ARRAY (or value of an OBJECT by position); null when out of range.</summary>
-    public JSONObject this[int i]
-    {
-        get
-        {
+    public JSONObject this[int i] {
+        get {
             if (values == null || i < 0 || i >= values.Count)
                 return null;
             return values[i];
@@ -157,10 +132,8 @@ public class JSONObject
     }
 
     /// <summary>Field of an OBJECT; null when missing or when this is not an OBJECT. The setter adds or replaces.</summary>
-    public JSONObject this[string k]
-    {
-        get
-        {
+    public JSONObject this[string k] {
+        get {
             if (names == null)
                 return null;
             int i = names.IndexOf(k);
@@ -169,10 +142,8 @@ public class JSONObject
         set { SetField(k, value); }
     }
 
-    public void SetField(string n, JSONObject o)
-    {
-        if (type == Type.NULL)
-        {
+    public void SetField(string n, JSONObject o) {
+        if (type == Type.NULL) {
             type = Type.OBJECT;
             values = new List<JSONObject>();
             names = new List<string>();
@@ -181,13 +152,11 @@ public class JSONObject
             throw new InvalidOperationException("JSONObject.SetField on a " + type + " node");
 
         int i = names.IndexOf(n);
-        if (i < 0)
-        {
+        if (i < 0) {
             names.Add(n);
             values.Add(o);
         }
-        else
-        {
+        else {
             values[i] = o;
         }
     }
@@ -203,8 +172,7 @@ public class JSONObject
     public void Add(float v) { AddNode(FloatNode(v)); }
 
     /// <summary>Compact JSON; parsing it with new JSONObject(string) gives back an equal tree.</summary>
-    public override string ToString()
-    {
+    public override string ToString() {
         StringBuilder sb = new StringBuilder();
         Print(this, sb);
         return sb.ToString();
@@ -212,10 +180,8 @@ public class JSONObject
 
     // ---- helpers ----
 
-    private void AddNode(JSONObject o)
-    {
-        if (type == Type.NULL)
-        {
+    private void AddNode(JSONObject o) {
+        if (type == Type.NULL) {
             type = Type.ARRAY;
             values = new List<JSONObject>();
         }
@@ -224,29 +190,25 @@ public class JSONObject
         values.Add(o);
     }
 
-    private static JSONObject BoolNode(bool v)
-    {
+    private static JSONObject BoolNode(bool v) {
         JSONObject o = new JSONObject(Type.BOOL);
         o.boolValue = v;
         return o;
     }
 
-    private static JSONObject NumberNode(string jsonNumber)
-    {
+    private static JSONObject NumberNode(string jsonNumber) {
         JSONObject o = new JSONObject(Type.NUMBER);
         o.text = jsonNumber;
         return o;
     }
 
     // JSON has no NaN or infinities: those are kept as the strings "NaN", "Infinity", "-Infinity", which n/f read back.
-    private static JSONObject FloatNode(float v)
-    {
+    private static JSONObject FloatNode(float v) {
         string s = v.ToString("R", CultureInfo.InvariantCulture);
         return float.IsFinite(v) ? NumberNode(s) : StringObject(s);
     }
 
-    private void CopyFrom(JSONObject o)
-    {
+    private void CopyFrom(JSONObject o) {
         type = o.type;
         text = o.text;
         boolValue = o.boolValue;
@@ -254,22 +216,17 @@ public class JSONObject
         names = o.names;
     }
 
-    private static JSONObject FromElement(JsonElement e)
-    {
-        switch (e.ValueKind)
-        {
-            case JsonValueKind.Object:
-            {
+    private static JSONObject FromElement(JsonElement e) {
+        switch (e.ValueKind) {
+            case JsonValueKind.Object: {
                 JSONObject o = new JSONObject(Type.OBJECT);
-                foreach (JsonProperty p in e.EnumerateObject())
-                {
+                foreach (JsonProperty p in e.EnumerateObject()) {
                     o.names.Add(p.Name);
                     o.values.Add(FromElement(p.Value));
                 }
                 return o;
             }
-            case JsonValueKind.Array:
-            {
+            case JsonValueKind.Array: {
                 JSONObject o = new JSONObject(Type.ARRAY);
                 foreach (JsonElement item in e.EnumerateArray())
                     o.values.Add(FromElement(item));
@@ -288,19 +245,15 @@ public class JSONObject
         }
     }
 
-    private static void Print(JSONObject o, StringBuilder sb)
-    {
-        if (ReferenceEquals(o, null))
-        {
+    private static void Print(JSONObject o, StringBuilder sb) {
+        if (ReferenceEquals(o, null)) {
             sb.Append("null");
             return;
         }
-        switch (o.type)
-        {
+        switch (o.type) {
             case Type.OBJECT:
                 sb.Append('{');
-                for (int i = 0; i < o.values.Count; ++i)
-                {
+                for (int i = 0; i < o.values.Count; ++i) {
                     if (i > 0)
                         sb.Append(',');
                     PrintString(o.names[i], sb);
@@ -311,8 +264,7 @@ public class JSONObject
                 break;
             case Type.ARRAY:
                 sb.Append('[');
-                for (int i = 0; i < o.values.Count; ++i)
-                {
+                for (int i = 0; i < o.values.Count; ++i) {
                     if (i > 0)
                         sb.Append(',');
                     Print(o.values[i], sb);
@@ -340,13 +292,10 @@ public class JSONObject
         }
     }
 
-    private static void PrintString(string s, StringBuilder sb)
-    {
+    private static void PrintString(string s, StringBuilder sb) {
         sb.Append('"');
-        foreach (char c in s)
-        {
-            switch (c)
-            {
+        foreach (char c in s) {
+            switch (c) {
                 case '"': sb.Append("\\\""); break;
                 case '\\': sb.Append("\\\\"); break;
                 case '\n': sb.Append("\\n"); break;

@@ -3,11 +3,9 @@
 using System;
 using System.Collections.Generic;
 
-namespace UTNotifications
-{
+namespace UTNotifications {
     /// <summary>One ScheduleNotificationRepeating call, as recorded.</summary>
-    public sealed class ScheduledNotification
-    {
+    public sealed class ScheduledNotification {
         public DateTime FireDate { get; private set; }
         /// <summary>Seconds between repeats.</summary>
         public int RepeatInterval { get; private set; }
@@ -19,8 +17,7 @@ namespace UTNotifications
         public int BadgeNumber { get; private set; }
 
         internal ScheduledNotification(DateTime fireDate, int repeatInterval, string contentTitle, string contentText, int notifyId,
-                                       IDictionary<string, string> userData, string notificationProfile, int badgeNumber)
-        {
+                                       IDictionary<string, string> userData, string notificationProfile, int badgeNumber) {
             FireDate = fireDate;
             RepeatInterval = repeatInterval;
             ContentTitle = contentTitle;
@@ -32,20 +29,16 @@ namespace UTNotifications
         }
     }
 
-    public class Manager
-    {
+    public class Manager {
         private static Manager instance;
         private readonly List<ScheduledNotification> scheduled = new List<ScheduledNotification>();
 
-        private Manager()
-        {
+        private Manager() {
             NotificationsEnabled = true;
         }
 
-        public static Manager Instance
-        {
-            get
-            {
+        public static Manager Instance {
+            get {
                 if (instance == null)
                     instance = new Manager();
                 return instance;
@@ -59,32 +52,27 @@ namespace UTNotifications
         public bool NotificationsEnabled { get; private set; }
 
         /// <summary>The notifications scheduled and not cancelled, in scheduling order.</summary>
-        public IReadOnlyList<ScheduledNotification> ScheduledNotifications
-        {
+        public IReadOnlyList<ScheduledNotification> ScheduledNotifications {
             get { return scheduled.AsReadOnly(); }
         }
 
         /// <summary>Always succeeds.</summary>
-        public bool Initialize(bool willHandleReceivedNotifications, int startId = 0, bool incrementalId = false)
-        {
+        public bool Initialize(bool willHandleReceivedNotifications, int startId = 0, bool incrementalId = false) {
             Initialized = true;
             return true;
         }
 
-        public void CancelAllNotifications()
-        {
+        public void CancelAllNotifications() {
             scheduled.Clear();
         }
 
-        public void SetNotificationsEnabled(bool enabled)
-        {
+        public void SetNotificationsEnabled(bool enabled) {
             NotificationsEnabled = enabled;
         }
 
         /// <summary>Records the notification; one with the same notifyId is replaced (it keeps its place).</summary>
         public void ScheduleNotificationRepeating(DateTime fireDate, int repeatInterval, string contentTitle, string contentText, int notifyId,
-                                                  IDictionary<string, string> userData = null, string notificationProfile = null, int badgeNumber = -1)
-        {
+                                                  IDictionary<string, string> userData = null, string notificationProfile = null, int badgeNumber = -1) {
             ScheduledNotification n = new ScheduledNotification(fireDate, repeatInterval, contentTitle, contentText, notifyId,
                                                                 userData, notificationProfile, badgeNumber);
             int i = scheduled.FindIndex(x => x.NotifyId == notifyId);
@@ -95,8 +83,7 @@ namespace UTNotifications
         }
 
         /// <summary>Test hook: a fresh Instance (not initialized, enabled, nothing scheduled).</summary>
-        public static void ResetForTests()
-        {
+        public static void ResetForTests() {
             instance = null;
         }
     }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: UnityEngine.Application (the save folder, the device language,
-// and OpenURL and Quit recorded instead of done).
+// OpenURL and Quit recorded instead of done, screenshots as empty files).
 using System.Collections.Generic;
 
 namespace UnityEngine {
@@ -20,6 +20,9 @@ namespace UnityEngine {
 
         public static void OpenURL(string url) { openedUrls.Add(url); }
         public static void Quit() { quitRequested = true; }
+
+        /// <summary>Nothing is drawn here, so the screenshot is an empty file at that path.</summary>
+        public static void CaptureScreenshot(string filename) { System.IO.File.WriteAllBytes(filename, new byte[0]); }
 
         internal static void Reset() {
             openedUrls.Clear();

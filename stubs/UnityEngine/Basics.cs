@@ -29,7 +29,7 @@ namespace UnityEngine {
 
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
-    [AttributeUsage(AttributeTargets.Field)]
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
     public sealed class HideInInspector : Attribute { }
 
     [AttributeUsage(AttributeTargets.Field)]

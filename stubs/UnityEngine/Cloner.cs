@@ -27,7 +27,7 @@ namespace UnityEngine {
             root.transform.localRotation = rotation ?? source.transform.rotation;
             root.transform.localScale = source.transform.localScale;
             foreach(var pair in map)
-                if(pair.Key is Component c && !(c is Transform))
+                if(pair.Key is Component c && c.GetType() != typeof(Transform))
                     CopyFields(c, pair.Value, map, 0);
             if(!EngineLoop.Dormant)
                 EngineLoop.Wake(created);

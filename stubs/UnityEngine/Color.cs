@@ -2,25 +2,21 @@
 using System;
 using System.Globalization;
 
-namespace UnityEngine
-{
-    public struct Color : IEquatable<Color>
-    {
+namespace UnityEngine {
+    public struct Color : IEquatable<Color> {
         public float r;
         public float g;
         public float b;
         public float a;
 
-        public Color(float r, float g, float b, float a)
-        {
+        public Color(float r, float g, float b, float a) {
             this.r = r;
             this.g = g;
             this.b = b;
             this.a = a;
         }
 
-        public Color(float r, float g, float b)
-        {
+        public Color(float r, float g, float b) {
             this.r = r;
             this.g = g;
             this.b = b;
@@ -46,8 +42,7 @@ namespace UnityEngine
         public static Color operator /(Color a, float b) { return new Color(a.r / b, a.g / b, a.b / b, a.a / b); }
 
         // Approximate, as in Unity (compared as a Vector4: squared distance below 1e-10).
-        public static bool operator ==(Color lhs, Color rhs)
-        {
+        public static bool operator ==(Color lhs, Color rhs) {
             float dr = lhs.r - rhs.r;
             float dg = lhs.g - rhs.g;
             float db = lhs.b - rhs.b;
@@ -57,8 +52,7 @@ namespace UnityEngine
 
         public static bool operator !=(Color lhs, Color rhs) { return !(lhs == rhs); }
 
-        public static Color Lerp(Color a, Color b, float t)
-        {
+        public static Color Lerp(Color a, Color b, float t) {
             t = Mathf.Clamp01(t);
             return new Color(
                 a.r + (b.r - a.r) * t,
@@ -71,13 +65,11 @@ namespace UnityEngine
         public bool Equals(Color other) { return r == other.r && g == other.g && b == other.b && a == other.a; }
         public override bool Equals(object other) { return other is Color && Equals((Color)other); }
 
-        public override int GetHashCode()
-        {
+        public override int GetHashCode() {
             return r.GetHashCode() ^ (g.GetHashCode() << 2) ^ (b.GetHashCode() >> 2) ^ (a.GetHashCode() >> 1);
         }
 
-        public override string ToString()
-        {
+        public override string ToString() {
             return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
         }
     }

@@ -55,6 +55,9 @@ namespace UnityEngine {
             SceneManagement.SceneManager.Clear();
             Debug.Clear();
             Application.Reset();
+            global::EasyTouch.ResetForTests();
+            Input.Reset();
+            StandInState.Reset();
         }
 
         /// <summary>Runs action at the start of the next frame (plug-ins answer this way).</summary>
@@ -147,6 +150,7 @@ namespace UnityEngine {
             Time.unscaledTime += deltaTime;
             Time.deltaTime = deltaTime * Time.timeScale;
             Time.time += Time.deltaTime;
+            Input.NewFrame();
 
             var actions = later;
             later = new List<Action>();

@@ -1,10 +1,8 @@
 // Stand-in for the Unity engine: UnityEngine.Mathf (value maths only).
 using System;
 
-namespace UnityEngine
-{
-    public struct Mathf
-    {
+namespace UnityEngine {
+    public struct Mathf {
         public const float PI = (float)Math.PI;
         public const float Infinity = float.PositiveInfinity;
         public const float NegativeInfinity = float.NegativeInfinity;
@@ -40,22 +38,19 @@ namespace UnityEngine
 
         public static float Sign(float f) { return f >= 0F ? 1F : -1F; }
 
-        public static float Clamp(float value, float min, float max)
-        {
+        public static float Clamp(float value, float min, float max) {
             if (value < min) value = min;
             else if (value > max) value = max;
             return value;
         }
 
-        public static int Clamp(int value, int min, int max)
-        {
+        public static int Clamp(int value, int min, int max) {
             if (value < min) value = min;
             else if (value > max) value = max;
             return value;
         }
 
-        public static float Clamp01(float value)
-        {
+        public static float Clamp01(float value) {
             if (value < 0F) return 0F;
             if (value > 1F) return 1F;
             return value;
@@ -64,52 +59,44 @@ namespace UnityEngine
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
         public static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }
 
-        public static float LerpAngle(float a, float b, float t)
-        {
+        public static float LerpAngle(float a, float b, float t) {
             float delta = Repeat(b - a, 360F);
             if (delta > 180F) delta -= 360F;
             return a + delta * Clamp01(t);
         }
 
-        public static float InverseLerp(float a, float b, float value)
-        {
+        public static float InverseLerp(float a, float b, float value) {
             if (a != b) return Clamp01((value - a) / (b - a));
             return 0F;
         }
 
-        public static float MoveTowards(float current, float target, float maxDelta)
-        {
+        public static float MoveTowards(float current, float target, float maxDelta) {
             if (Abs(target - current) <= maxDelta) return target;
             return current + Sign(target - current) * maxDelta;
         }
 
-        public static float SmoothStep(float from, float to, float t)
-        {
+        public static float SmoothStep(float from, float to, float t) {
             t = Clamp01(t);
             t = -2.0F * t * t * t + 3.0F * t * t;
             return to * t + from * (1F - t);
         }
 
-        public static float Repeat(float t, float length)
-        {
+        public static float Repeat(float t, float length) {
             return Clamp(t - Floor(t / length) * length, 0.0F, length);
         }
 
-        public static float PingPong(float t, float length)
-        {
+        public static float PingPong(float t, float length) {
             t = Repeat(t, length * 2F);
             return length - Abs(t - length);
         }
 
-        public static float DeltaAngle(float current, float target)
-        {
+        public static float DeltaAngle(float current, float target) {
             float delta = Repeat(target - current, 360.0F);
             if (delta > 180.0F) delta -= 360.0F;
             return delta;
         }
 
-        public static bool Approximately(float a, float b)
-        {
+        public static bool Approximately(float a, float b) {
             return Abs(b - a) < Max(0.000001F * Max(Abs(a), Abs(b)), Epsilon * 8);
         }
     }

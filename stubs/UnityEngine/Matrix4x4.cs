@@ -2,24 +2,19 @@
 using System;
 using System.Globalization;
 
-namespace UnityEngine
-{
+namespace UnityEngine {
     // Field mRC is row R, column C. Points are column vectors (M * p), as in Unity.
-    public struct Matrix4x4 : IEquatable<Matrix4x4>
-    {
+    public struct Matrix4x4 : IEquatable<Matrix4x4> {
         public float m00, m10, m20, m30;
         public float m01, m11, m21, m31;
         public float m02, m12, m22, m32;
         public float m03, m13, m23, m33;
 
-        public float this[int row, int column]
-        {
-            get
-            {
+        public float this[int row, int column] {
+            get {
                 if (row < 0 || row > 3 || column < 0 || column > 3)
                     throw new IndexOutOfRangeException("Invalid matrix index!");
-                switch (row + column * 4)
-                {
+                switch (row + column * 4) {
                     case 0: return m00;
                     case 1: return m10;
                     case 2: return m20;
@@ -39,12 +34,10 @@ namespace UnityEngine
                     default: throw new IndexOutOfRangeException("Invalid matrix index!");
                 }
             }
-            set
-            {
+            set {
                 if (row < 0 || row > 3 || column < 0 || column > 3)
                     throw new IndexOutOfRangeException("Invalid matrix index!");
-                switch (row + column * 4)
-                {
+                switch (row + column * 4) {
                     case 0: m00 = value; break;
                     case 1: m10 = value; break;
                     case 2: m20 = value; break;
@@ -67,18 +60,15 @@ namespace UnityEngine
 
         public static Matrix4x4 zero { get { return new Matrix4x4(); } }
 
-        public static Matrix4x4 identity
-        {
-            get
-            {
+        public static Matrix4x4 identity {
+            get {
                 Matrix4x4 m = new Matrix4x4();
                 m.m00 = 1F; m.m11 = 1F; m.m22 = 1F; m.m33 = 1F;
                 return m;
             }
         }
 
-        public static Matrix4x4 operator *(Matrix4x4 lhs, Matrix4x4 rhs)
-        {
+        public static Matrix4x4 operator *(Matrix4x4 lhs, Matrix4x4 rhs) {
             Matrix4x4 res;
             res.m00 = lhs.m00 * rhs.m00 + lhs.m01 * rhs.m10 + lhs.m02 * rhs.m20 + lhs.m03 * rhs.m30;
             res.m01 = lhs.m00 * rhs.m01 + lhs.m01 * rhs.m11 + lhs.m02 * rhs.m21 + lhs.m03 * rhs.m31;
@@ -103,8 +93,7 @@ namespace UnityEngine
         }
 
         // Full transform with the perspective divide by w.
-        public Vector3 MultiplyPoint(Vector3 point)
-        {
+        public Vector3 MultiplyPoint(Vector3 point) {
             Vector3 res;
             res.x = m00 * point.x + m01 * point.y + m02 * point.z + m03;
             res.y = m10 * point.x + m11 * point.y + m12 * point.z + m13;
@@ -118,8 +107,7 @@ namespace UnityEngine
         }
 
         // Affine transform (the bottom row is ignored).
-        public Vector3 MultiplyPoint3x4(Vector3 point)
-        {
+        public Vector3 MultiplyPoint3x4(Vector3 point) {
             Vector3 res;
             res.x = m00 * point.x + m01 * point.y + m02 * point.z + m03;
             res.y = m10 * point.x + m11 * point.y + m12 * point.z + m13;
@@ -128,8 +116,7 @@ namespace UnityEngine
         }
 
         // Direction transform (no translation).
-        public Vector3 MultiplyVector(Vector3 vector)
-        {
+        public Vector3 MultiplyVector(Vector3 vector) {
             Vector3 res;
             res.x = m00 * vector.x + m01 * vector.y + m02 * vector.z;
             res.y = m10 * vector.x + m11 * vector.y + m12 * vector.z;
@@ -137,8 +124,7 @@ namespace UnityEngine
             return res;
         }
 
-        public static Matrix4x4 Scale(Vector3 vector)
-        {
+        public static Matrix4x4 Scale(Vector3 vector) {
             Matrix4x4 m = new Matrix4x4();
             m.m00 = vector.x;
             m.m11 = vector.y;
@@ -147,8 +133,7 @@ namespace UnityEngine
             return m;
         }
 
-        public static Matrix4x4 Translate(Vector3 vector)
-        {
+        public static Matrix4x4 Translate(Vector3 vector) {
             Matrix4x4 m = identity;
             m.m03 = vector.x;
             m.m13 = vector.y;
@@ -156,14 +141,12 @@ namespace UnityEngine
             return m;
         }
 
-        public static Matrix4x4 Rotate(Quaternion q)
-        {
+        public static Matrix4x4 Rotate(Quaternion q) {
             return TRS(Vector3.zero, q, Vector3.one);
         }
 
         // Translation * Rotation * Scale.
-        public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
-        {
+        public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s) {
             float x = q.x * 2F;
             float y = q.y * 2F;
             float z = q.z * 2F;
@@ -200,10 +183,8 @@ namespace UnityEngine
             return m;
         }
 
-        public Matrix4x4 transpose
-        {
-            get
-            {
+        public Matrix4x4 transpose {
+            get {
                 Matrix4x4 t;
                 t.m00 = m00; t.m01 = m10; t.m02 = m20; t.m03 = m30;
                 t.m10 = m01; t.m11 = m11; t.m12 = m21; t.m13 = m31;
@@ -214,10 +195,8 @@ namespace UnityEngine
         }
 
         // General inverse (computed in double precision); a singular matrix gives Matrix4x4.zero.
-        public Matrix4x4 inverse
-        {
-            get
-            {
+        public Matrix4x4 inverse {
+            get {
                 double[] a = new double[16];
                 double[] inv = new double[16];
                 for (int r = 0; r < 4; r++)
@@ -254,8 +233,7 @@ namespace UnityEngine
         }
 
         // OpenGL-style projection as in Unity: the view space looks down -Z, clip z runs from -1 (near) to 1 (far).
-        public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
-        {
+        public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar) {
             double radians = fov * 0.5 * Math.PI / 180.0;
             double cotangent = Math.Cos(radians) / Math.Sin(radians);
             double deltaZ = zNear - zFar;
@@ -270,8 +248,7 @@ namespace UnityEngine
             return m;
         }
 
-        public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)
-        {
+        public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar) {
             float deltax = right - left;
             float deltay = top - bottom;
             float deltaz = zFar - zNear;
@@ -287,8 +264,7 @@ namespace UnityEngine
         }
 
         // Exact, as in Unity.
-        public bool Equals(Matrix4x4 other)
-        {
+        public bool Equals(Matrix4x4 other) {
             return m00 == other.m00 && m10 == other.m10 && m20 == other.m20 && m30 == other.m30
                 && m01 == other.m01 && m11 == other.m11 && m21 == other.m21 && m31 == other.m31
                 && m02 == other.m02 && m12 == other.m12 && m22 == other.m22 && m32 == other.m32
@@ -297,21 +273,18 @@ namespace UnityEngine
 
         public override bool Equals(object other) { return other is Matrix4x4 && Equals((Matrix4x4)other); }
 
-        public override int GetHashCode()
-        {
+        public override int GetHashCode() {
             return ColumnHash(m00, m10, m20, m30)
                 ^ (ColumnHash(m01, m11, m21, m31) << 2)
                 ^ (ColumnHash(m02, m12, m22, m32) >> 2)
                 ^ (ColumnHash(m03, m13, m23, m33) >> 1);
         }
 
-        private static int ColumnHash(float x, float y, float z, float w)
-        {
+        private static int ColumnHash(float x, float y, float z, float w) {
             return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
         }
 
-        public override string ToString()
-        {
+        public override string ToString() {
             return string.Format(CultureInfo.InvariantCulture,
                 "{0:F5}\t{1:F5}\t{2:F5}\t{3:F5}\n{4:F5}\t{5:F5}\t{6:F5}\t{7:F5}\n{8:F5}\t{9:F5}\t{10:F5}\t{11:F5}\n{12:F5}\t{13:F5}\t{14:F5}\t{15:F5}\n",
                 m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33);

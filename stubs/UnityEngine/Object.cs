@@ -80,6 +80,15 @@ namespace UnityEngine {
                 .FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
         }
 
+        public static T[] FindObjectsOfType<T>() where T : Object {
+            return EngineLoop.LiveObjects()
+                .Where(g => g.activeInHierarchy)
+                .SelectMany(g => g.components)
+                .OfType<T>()
+                .Where(c => !c.destroyed)
+                .ToArray();
+        }
+
         public static T FindObjectOfType<T>() where T : Object {
             return FindObjectOfType(typeof(T)) as T;
         }

@@ -2,10 +2,8 @@
 using System;
 using System.Globalization;
 
-namespace UnityEngine
-{
-    public struct Quaternion : IEquatable<Quaternion>
-    {
+namespace UnityEngine {
+    public struct Quaternion : IEquatable<Quaternion> {
         public const float kEpsilon = 0.000001F;
 
         public float x;
@@ -13,8 +11,7 @@ namespace UnityEngine
         public float z;
         public float w;
 
-        public Quaternion(float x, float y, float z, float w)
-        {
+        public Quaternion(float x, float y, float z, float w) {
             this.x = x;
             this.y = y;
             this.z = z;
@@ -23,8 +20,7 @@ namespace UnityEngine
 
         public static Quaternion identity { get { return new Quaternion(0F, 0F, 0F, 1F); } }
 
-        public static Quaternion operator *(Quaternion lhs, Quaternion rhs)
-        {
+        public static Quaternion operator *(Quaternion lhs, Quaternion rhs) {
             return new Quaternion(
                 lhs.w * rhs.x + lhs.x * rhs.w + lhs.y * rhs.z - lhs.z * rhs.y,
                 lhs.w * rhs.y + lhs.y * rhs.w + lhs.z * rhs.x - lhs.x * rhs.z,
@@ -32,8 +28,7 @@ namespace UnityEngine
                 lhs.w * rhs.w - lhs.x * rhs.x - lhs.y * rhs.y - lhs.z * rhs.z);
         }
 
-        public static Vector3 operator *(Quaternion rotation, Vector3 point)
-        {
+        public static Vector3 operator *(Quaternion rotation, Vector3 point) {
             float x = rotation.x * 2F;
             float y = rotation.y * 2F;
             float z = rotation.z * 2F;
@@ -63,20 +58,17 @@ namespace UnityEngine
         public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
 
         // Angle in degrees between two rotations, in [0, 180].
-        public static float Angle(Quaternion a, Quaternion b)
-        {
+        public static float Angle(Quaternion a, Quaternion b) {
             float dot = Mathf.Min(Mathf.Abs(Dot(a, b)), 1.0F);
             return IsEqualUsingDot(dot) ? 0.0F : Mathf.Acos(dot) * 2.0F * Mathf.Rad2Deg;
         }
 
         // Unity's Inverse is the conjugate (rotations are unit quaternions).
-        public static Quaternion Inverse(Quaternion rotation)
-        {
+        public static Quaternion Inverse(Quaternion rotation) {
             return new Quaternion(-rotation.x, -rotation.y, -rotation.z, rotation.w);
         }
 
-        public static Quaternion Normalize(Quaternion q)
-        {
+        public static Quaternion Normalize(Quaternion q) {
             float mag = (float)Math.Sqrt(Dot(q, q));
             if (mag < Mathf.Epsilon) return identity;
             return new Quaternion(q.x / mag, q.y / mag, q.z / mag, q.w / mag);
@@ -86,11 +78,9 @@ namespace UnityEngine
 
         public Quaternion normalized { get { return Normalize(this); } }
 
-        public static Quaternion AngleAxis(float angle, Vector3 axis)
-        {
+        public static Quaternion AngleAxis(float angle, Vector3 axis) {
             float mag = axis.magnitude;
-            if (mag > 0.000001F)
-            {
+            if (mag > 0.000001F) {
                 float half = angle * Mathf.Deg2Rad * 0.5F;
                 float s = (float)Math.Sin(half) / mag;
                 return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(half));
@@ -99,17 +89,14 @@ namespace UnityEngine
         }
 
         // angle in degrees, in [0, 360]; axis is (1, 0, 0) when there is no rotation.
-        public void ToAngleAxis(out float angle, out Vector3 axis)
-        {
+        public void ToAngleAxis(out float angle, out Vector3 axis) {
             float cw = Mathf.Clamp(w, -1F, 1F);
             float rad = 2.0F * (float)Math.Acos(cw);
             float s2 = 1.0F - cw * cw;
-            if (Math.Abs(rad) <= 0.000001F || s2 <= 0F)
-            {
+            if (Math.Abs(rad) <= 0.000001F || s2 <= 0F) {
                 axis = Vector3.right;
             }
-            else
-            {
+            else {
                 float div = 1.0F / (float)Math.Sqrt(s2);
                 axis = new Vector3(x * div, y * div, z * div);
             }
@@ -117,8 +104,7 @@ namespace UnityEngine
         }
 
         // Unity order: rotate about Z, then X, then Y (q = qY * qX * qZ). Angles in degrees.
-        public static Quaternion Euler(float x, float y, float z)
-        {
+        public static Quaternion Euler(float x, float y, float z) {
             float hx = x * Mathf.Deg2Rad * 0.5F;
             float hy = y * Mathf.Deg2Rad * 0.5F;
             float hz = z * Mathf.Deg2Rad * 0.5F;
@@ -131,14 +117,12 @@ namespace UnityEngine
         public static Quaternion Euler(Vector3 euler) { return Euler(euler.x, euler.y, euler.z); }
 
         // Degrees, each in [0, 360) (as in Unity, values within 0.0057 degrees below 0 are kept as they are).
-        public Vector3 eulerAngles
-        {
+        public Vector3 eulerAngles {
             get { return MakePositive(ToEulerRad(this) * Mathf.Rad2Deg); }
             set { this = Euler(value); }
         }
 
-        private static Vector3 ToEulerRad(Quaternion q)
-        {
+        private static Vector3 ToEulerRad(Quaternion q) {
             // Rotation matrix of q (R = Ry * Rx * Rz), read back in Unity's ZXY order.
             double qx = q.x, qy = q.y, qz = q.z, qw = q.w;
             double m00 = 1.0 - 2.0 * (qy * qy + qz * qz);
@@ -150,23 +134,19 @@ namespace UnityEngine
             double m22 = 1.0 - 2.0 * (qx * qx + qy * qy);
 
             double ex, ey, ez;
-            if (m12 < 0.999)
-            {
-                if (m12 > -0.999)
-                {
+            if (m12 < 0.999) {
+                if (m12 > -0.999) {
                     ex = Math.Asin(-m12);
                     ey = Math.Atan2(m02, m22);
                     ez = Math.Atan2(m10, m11);
                 }
-                else
-                {
+                else {
                     ex = Math.PI * 0.5;
                     ey = Math.Atan2(m01, m00);
                     ez = 0.0;
                 }
             }
-            else
-            {
+            else {
                 ex = -Math.PI * 0.5;
                 ey = Math.Atan2(-m01, m00);
                 ez = 0.0;
@@ -174,8 +154,7 @@ namespace UnityEngine
             return new Vector3((float)ex, (float)ey, (float)ez);
         }
 
-        private static Vector3 MakePositive(Vector3 euler)
-        {
+        private static Vector3 MakePositive(Vector3 euler) {
             const float negativeFlip = -0.0001F * Mathf.Rad2Deg;
             const float positiveFlip = 360.0F + negativeFlip;
 
@@ -191,8 +170,7 @@ namespace UnityEngine
             return euler;
         }
 
-        public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
-        {
+        public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection) {
             float fromMag = fromDirection.magnitude;
             float toMag = toDirection.magnitude;
             if (fromMag < Vector3.kEpsilon || toMag < Vector3.kEpsilon) return identity;
@@ -200,8 +178,7 @@ namespace UnityEngine
             Vector3 to = toDirection / toMag;
 
             float d = Vector3.Dot(from, to);
-            if (d < -1.0F + 0.000001F)
-            {
+            if (d < -1.0F + 0.000001F) {
                 // Opposite directions: half turn about the axis perpendicular to "from" and to the
                 // coordinate axis least aligned with it (the axis Unity's algorithm ends up with).
                 float ax = Math.Abs(from.x), ay = Math.Abs(from.y), az = Math.Abs(from.z);
@@ -221,8 +198,7 @@ namespace UnityEngine
         // Rotation whose +Z points along forward and whose +Y is as close to upwards as possible.
         // If forward is zero the result is identity; if upwards is parallel to forward, the
         // shortest rotation from +Z to forward is returned (as Unity does).
-        public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
-        {
+        public static Quaternion LookRotation(Vector3 forward, Vector3 upwards) {
             float mag = forward.magnitude;
             if (mag < Vector3.kEpsilon) return identity;
             Vector3 zAxis = forward / mag;
@@ -235,10 +211,8 @@ namespace UnityEngine
         }
 
         // Quaternion of the rotation matrix whose columns are the given orthonormal axes.
-        private static Quaternion FromBasis(Vector3 xAxis, Vector3 yAxis, Vector3 zAxis)
-        {
-            float[,] m = new float[3, 3]
-            {
+        private static Quaternion FromBasis(Vector3 xAxis, Vector3 yAxis, Vector3 zAxis) {
+            float[,] m = new float[3, 3] {
                 { xAxis.x, yAxis.x, zAxis.x },
                 { xAxis.y, yAxis.y, zAxis.y },
                 { xAxis.z, yAxis.z, zAxis.z },
@@ -246,8 +220,7 @@ namespace UnityEngine
             float[] q = new float[3];
             float qw;
             float trace = m[0, 0] + m[1, 1] + m[2, 2];
-            if (trace > 0.0F)
-            {
+            if (trace > 0.0F) {
                 float root = (float)Math.Sqrt(trace + 1.0F);
                 qw = 0.5F * root;
                 root = 0.5F / root;
@@ -255,8 +228,7 @@ namespace UnityEngine
                 q[1] = (m[0, 2] - m[2, 0]) * root;
                 q[2] = (m[1, 0] - m[0, 1]) * root;
             }
-            else
-            {
+            else {
                 int i = 0;
                 if (m[1, 1] > m[0, 0]) i = 1;
                 if (m[2, 2] > m[i, i]) i = 2;
@@ -272,24 +244,20 @@ namespace UnityEngine
             return Normalize(new Quaternion(q[0], q[1], q[2], qw));
         }
 
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-        {
+        public static Quaternion Slerp(Quaternion a, Quaternion b, float t) {
             return SlerpUnclamped(a, b, Mathf.Clamp01(t));
         }
 
-        public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
-        {
+        public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t) {
             float dot = Dot(a, b);
             Quaternion to = b;
-            if (dot < 0.0F)
-            {
+            if (dot < 0.0F) {
                 // More than 90 degrees apart: go the short way round.
                 dot = -dot;
                 to = new Quaternion(-b.x, -b.y, -b.z, -b.w);
             }
 
-            if (dot < 0.95F)
-            {
+            if (dot < 0.95F) {
                 float angle = (float)Math.Acos(dot);
                 float sinadiv = 1.0F / (float)Math.Sin(angle);
                 float sinat = (float)Math.Sin(angle * t);
@@ -313,13 +281,11 @@ namespace UnityEngine
         public bool Equals(Quaternion other) { return x == other.x && y == other.y && z == other.z && w == other.w; }
         public override bool Equals(object other) { return other is Quaternion && Equals((Quaternion)other); }
 
-        public override int GetHashCode()
-        {
+        public override int GetHashCode() {
             return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
         }
 
-        public override string ToString()
-        {
+        public override string ToString() {
             return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
         }
     }

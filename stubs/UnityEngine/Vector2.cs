@@ -2,37 +2,29 @@
 using System;
 using System.Globalization;
 
-namespace UnityEngine
-{
-    public struct Vector2 : IEquatable<Vector2>
-    {
+namespace UnityEngine {
+    public struct Vector2 : IEquatable<Vector2> {
         public const float kEpsilon = 0.00001F;
         public const float kEpsilonNormalSqrt = 1e-15F;
 
         public float x;
         public float y;
 
-        public Vector2(float x, float y)
-        {
+        public Vector2(float x, float y) {
             this.x = x;
             this.y = y;
         }
 
-        public float this[int index]
-        {
-            get
-            {
-                switch (index)
-                {
+        public float this[int index] {
+            get {
+                switch (index) {
                     case 0: return x;
                     case 1: return y;
                     default: throw new IndexOutOfRangeException("Invalid Vector2 index!");
                 }
             }
-            set
-            {
-                switch (index)
-                {
+            set {
+                switch (index) {
                     case 0: x = value; break;
                     case 1: y = value; break;
                     default: throw new IndexOutOfRangeException("Invalid Vector2 index!");
@@ -50,59 +42,50 @@ namespace UnityEngine
         public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
         public float sqrMagnitude { get { return x * x + y * y; } }
 
-        public Vector2 normalized
-        {
-            get
-            {
+        public Vector2 normalized {
+            get {
                 Vector2 v = new Vector2(x, y);
                 v.Normalize();
                 return v;
             }
         }
 
-        public void Normalize()
-        {
+        public void Normalize() {
             float mag = magnitude;
             if (mag > kEpsilon) this = this / mag;
             else this = zero;
         }
 
-        public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
-        {
+        public static Vector2 Lerp(Vector2 a, Vector2 b, float t) {
             t = Mathf.Clamp01(t);
             return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
         }
 
-        public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t)
-        {
+        public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t) {
             return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
         }
 
         public static float Dot(Vector2 lhs, Vector2 rhs) { return lhs.x * rhs.x + lhs.y * rhs.y; }
 
         // Unsigned angle in degrees, in [0, 180].
-        public static float Angle(Vector2 from, Vector2 to)
-        {
+        public static float Angle(Vector2 from, Vector2 to) {
             float denominator = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
             if (denominator < kEpsilonNormalSqrt) return 0F;
             float dot = Mathf.Clamp(Dot(from, to) / denominator, -1F, 1F);
             return (float)Math.Acos(dot) * Mathf.Rad2Deg;
         }
 
-        public static float Distance(Vector2 a, Vector2 b)
-        {
+        public static float Distance(Vector2 a, Vector2 b) {
             float dx = a.x - b.x;
             float dy = a.y - b.y;
             return (float)Math.Sqrt(dx * dx + dy * dy);
         }
 
-        public static Vector2 Min(Vector2 lhs, Vector2 rhs)
-        {
+        public static Vector2 Min(Vector2 lhs, Vector2 rhs) {
             return new Vector2(Mathf.Min(lhs.x, rhs.x), Mathf.Min(lhs.y, rhs.y));
         }
 
-        public static Vector2 Max(Vector2 lhs, Vector2 rhs)
-        {
+        public static Vector2 Max(Vector2 lhs, Vector2 rhs) {
             return new Vector2(Mathf.Max(lhs.x, rhs.x), Mathf.Max(lhs.y, rhs.y));
         }
 
@@ -114,8 +97,7 @@ namespace UnityEngine
         public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
 
         // Approximate, as in Unity: the difference is shorter than 1e-5.
-        public static bool operator ==(Vector2 lhs, Vector2 rhs)
-        {
+        public static bool operator ==(Vector2 lhs, Vector2 rhs) {
             float dx = lhs.x - rhs.x;
             float dy = lhs.y - rhs.y;
             return (dx * dx + dy * dy) < 9.99999944E-11F;
@@ -131,8 +113,7 @@ namespace UnityEngine
         public override bool Equals(object other) { return other is Vector2 && Equals((Vector2)other); }
         public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2); }
 
-        public override string ToString()
-        {
+        public override string ToString() {
             return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y);
         }
     }

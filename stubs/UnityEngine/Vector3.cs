@@ -2,39 +2,31 @@
 using System;
 using System.Globalization;
 
-namespace UnityEngine
-{
-    public struct Vector3 : IEquatable<Vector3>
-    {
+namespace UnityEngine {
+    public struct Vector3 : IEquatable<Vector3> {
         public const float kEpsilon = 0.00001F;
 
         public float x;
         public float y;
         public float z;
 
-        public Vector3(float x, float y, float z)
-        {
+        public Vector3(float x, float y, float z) {
             this.x = x;
             this.y = y;
             this.z = z;
         }
 
-        public float this[int index]
-        {
-            get
-            {
-                switch (index)
-                {
+        public float this[int index] {
+            get {
+                switch (index) {
                     case 0: return x;
                     case 1: return y;
                     case 2: return z;
                     default: throw new IndexOutOfRangeException("Invalid Vector3 index!");
                 }
             }
-            set
-            {
-                switch (index)
-                {
+            set {
+                switch (index) {
                     case 0: x = value; break;
                     case 1: y = value; break;
                     case 2: z = value; break;
@@ -57,8 +49,7 @@ namespace UnityEngine
 
         public Vector3 normalized { get { return Normalize(this); } }
 
-        public static Vector3 Normalize(Vector3 value)
-        {
+        public static Vector3 Normalize(Vector3 value) {
             float mag = value.magnitude;
             if (mag > kEpsilon) return value / mag;
             return zero;
@@ -66,21 +57,18 @@ namespace UnityEngine
 
         public void Normalize() { this = Normalize(this); }
 
-        public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
-        {
+        public static Vector3 Lerp(Vector3 a, Vector3 b, float t) {
             t = Mathf.Clamp01(t);
             return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
         }
 
-        public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t)
-        {
+        public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) {
             return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
         }
 
         public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
 
-        public static Vector3 Cross(Vector3 lhs, Vector3 rhs)
-        {
+        public static Vector3 Cross(Vector3 lhs, Vector3 rhs) {
             return new Vector3(
                 lhs.y * rhs.z - lhs.z * rhs.y,
                 lhs.z * rhs.x - lhs.x * rhs.z,
@@ -89,21 +77,18 @@ namespace UnityEngine
 
         public static float Dot(Vector3 lhs, Vector3 rhs) { return lhs.x * rhs.x + lhs.y * rhs.y + lhs.z * rhs.z; }
 
-        public static float Distance(Vector3 a, Vector3 b)
-        {
+        public static float Distance(Vector3 a, Vector3 b) {
             float dx = a.x - b.x;
             float dy = a.y - b.y;
             float dz = a.z - b.z;
             return (float)Math.Sqrt(dx * dx + dy * dy + dz * dz);
         }
 
-        public static Vector3 Min(Vector3 lhs, Vector3 rhs)
-        {
+        public static Vector3 Min(Vector3 lhs, Vector3 rhs) {
             return new Vector3(Mathf.Min(lhs.x, rhs.x), Mathf.Min(lhs.y, rhs.y), Mathf.Min(lhs.z, rhs.z));
         }
 
-        public static Vector3 Max(Vector3 lhs, Vector3 rhs)
-        {
+        public static Vector3 Max(Vector3 lhs, Vector3 rhs) {
             return new Vector3(Mathf.Max(lhs.x, rhs.x), Mathf.Max(lhs.y, rhs.y), Mathf.Max(lhs.z, rhs.z));
         }
 
@@ -115,8 +100,7 @@ namespace UnityEngine
         public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
 
         // Approximate, as in Unity: the difference is shorter than 1e-5.
-        public static bool operator ==(Vector3 lhs, Vector3 rhs)
-        {
+        public static bool operator ==(Vector3 lhs, Vector3 rhs) {
             float dx = lhs.x - rhs.x;
             float dy = lhs.y - rhs.y;
             float dz = lhs.z - rhs.z;
@@ -130,8 +114,7 @@ namespace UnityEngine
         public override bool Equals(object other) { return other is Vector3 && Equals((Vector3)other); }
         public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2); }
 
-        public override string ToString()
-        {
+        public override string ToString() {
             return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
         }
     }

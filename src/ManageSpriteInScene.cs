@@ -1,0 +1,26 @@
+using UnityEngine;
+
+/// <summary>
+/// A touchable sprite in the scene: its renderer shows activeTexture while the sprite is active
+/// and inactiveTexture otherwise. A touch fires the sprite's action only while it is active.
+/// </summary>
+[RequireComponent(typeof(Renderer))]
+public class ManageSpriteInScene : MonoBehaviour {
+	public Texture activeTexture;
+	public Texture inactiveTexture;
+
+	protected bool active = true;
+
+	protected void Start() {
+		setup(active);
+	}
+
+	public void setup(bool a) {
+		active = a;
+		GetComponent<Renderer>().material.mainTexture = a ? activeTexture : inactiveTexture;
+	}
+
+	public bool actived() {
+		return enabled && active;
+	}
+}
