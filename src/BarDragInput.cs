@@ -35,4 +35,8 @@ public class BarDragInput : MonoBehaviour, DragGesture.IDragGesture, SwipeGestur
 		if ( direction.y < 0 ) doContract = true;
 		bar.animate(doContract);
 	}
+
+	protected void Start () {
+		bar = GetComponent<BarDragInfo>();
+	}
 }

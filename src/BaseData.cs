@@ -146,8 +146,8 @@ public abstract class BaseData {
                 // Many fields have no initial save
             }
         } else {
-            // Comparison reads the number form of the baseline value.
-            if(oldNode != null && isChanging && (!oldNode[name] || i != (int)oldNode[name].n)) {
+            // Compared in the string form written below, which the baseline holds.
+            if(oldNode != null && isChanging && (!oldNode[name] || i.ToString() != oldNode[name].str)) {
                 manageChange(isChanging);
             }
             // Stored as a string, matching the string branch of the loader.

@@ -26,7 +26,7 @@ public class CarpetObject : MonoBehaviour
 	/// </summary>
 	public bool isPositionable {
 		get {
-			return info.owned && parentBabyTarget.gameObject.activeSelf && !referenceCoin.setupObjective.current;
+			return info.owned && parentBabyTarget.gameObject.activeSelf && referenceCoin.setupObjective.current;
 		}
 	}
 

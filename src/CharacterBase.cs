@@ -178,13 +178,12 @@ public class CharacterBase : CharacterModifier
 
 	public DragAnimation trapunta;
 	/// <summary>
-	/// Times of day written as hours*100+minutes, so 700 is 07:00 and 2200 is 22:00; the night
-	/// range wraps past midnight.
+	/// Times of day in seconds, as GenerateChildren.inTime reads them: 07:00 to 22:00 awake.
 	/// </summary>
-	public int startDay=700;
-	public int stopDay=2200;
-	public int startNight=2200;
-	public int stopNight=700;
+	public int startDay=7*3600;
+	public int stopDay=22*3600;
+	public int startNight=22*3600;
+	public int stopNight=7*3600;
 	public CharacterComplexAnimation baseAnimation;
 	public AnimationBoolean startCryAfterSleeping;
 	public CharacterStateViewer stateViewer;
@@ -880,6 +879,8 @@ public class CharacterBase : CharacterModifier
 	protected void doChangeSleep()
 	{
 		goChangeSleep=false;
+		// Nothing is pending any more, so the next timed change is scheduled whatever its delay.
+		sleepTime=-1.0f;
 
 		if(!inSleepNow)
 		{
@@ -933,6 +934,8 @@ public class CharacterBase : CharacterModifier
 		currentMaxSleepingAfterPause=defaultMaxSleepingAfterPause;
 
 		setupSleep();
+		// The change a disagreeing clock waited for has come: the next rescan checks the clock.
+		sleepCoroutine=false;
 	}
 
 	/// <summary>
@@ -1162,6 +1165,8 @@ public class CharacterBase : CharacterModifier
 	public override void initialize(Character _character)
 	{
 		character=_character;
+		// The baby's own model plays the tree's clips; their end events move the queue on.
+		character.addModel(character.animationBaby);
 
 		initializeDone=true;
 

@@ -61,7 +61,7 @@ public class CharacterComplexAnimationGrowthEvent : CharacterComplexAnimation
 			currentAnimation=animationList[index];
 			// swapped cuts the current sequence short so the new animation starts at once, unless
 			// skipSwapping is set.
-			swapped=skipSwapping;
+			swapped=!skipSwapping;
 		}
 	}
 

@@ -102,8 +102,9 @@ public class GUIState : MonoBehaviour
 
 	protected void Awake()
 	{
+		GUIInfo found = getInfo();
 		if(info == null)
-			info = getInfo();
+			info = found;
 	}
 
 	/// <summary>

@@ -2,8 +2,9 @@ using UnityEngine;
 
 /// <summary>
 /// The hug: while enabled the baby is held (hugging state, GUIInfo.inHugAction) and the hug time
-/// goes to the hug objective. Crying stops after minimumStopCrying to maximumStopCrying seconds,
-/// which completes the cry objective; with sleep set the calmed baby then falls asleep.
+/// goes to the hug objective. Crying stops after minimumStopCrying to maximumStopCrying seconds, or
+/// earlier by rocking (InputHugBaby); either calm completes the cry objective. With sleep set the
+/// baby falls asleep when the stop comes due.
 /// </summary>
 public class HugBaby : MonoBehaviour {
 	public Transform child;
@@ -16,6 +17,7 @@ public class HugBaby : MonoBehaviour {
 	protected CharacterBase characterBase;
 	protected GUIInfo guiInfo;
 	protected float startTime;
+	protected bool crying;
 
 	protected void OnEnable() {
 		if(characterBase == null)
@@ -23,6 +25,7 @@ public class HugBaby : MonoBehaviour {
 		if(guiInfo == null)
 			guiInfo = GetComponentInParent<GUIInfo>();
 		startTime = Time.time;
+		crying = characterBase.state.crying;
 		setHugging(true);
 		characterBase.stopCry(minimumStopCrying, maximumStopCrying, calmed);
 	}
@@ -38,8 +41,6 @@ public class HugBaby : MonoBehaviour {
 	/// Called by CharacterBase when the stop comes due, just before it clears crying.
 	/// </summary>
 	protected void calmed() {
-		if(characterBase.state.crying && cryObjective != null)
-			cryObjective.calm(Time.time - startTime);
 		if(sleep)
 			characterBase.sleepNow();
 	}
@@ -56,5 +57,8 @@ public class HugBaby : MonoBehaviour {
 	protected void Update() {
 		if(objective != null && objective.current)
 			objective.addTime(Time.deltaTime);
+		if(crying && !characterBase.state.crying && cryObjective != null)
+			cryObjective.calm(Time.time - startTime);
+		crying = characterBase.state.crying;
 	}
 }

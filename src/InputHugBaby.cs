@@ -7,7 +7,6 @@ using UnityEngine;
 /// and a TouchGesture on its object.
 /// </summary>
 public class InputHugBaby : MonoBehaviour, AccelerationInput.IAccelerationInput, TouchGesture.ITouchGesture {
-	public CharacterBase characterBase;
 	public bool canStop = true;
 	public bool canStopCrying = true;
 	// change of the device direction between two readings that counts as rocking
@@ -15,10 +14,14 @@ public class InputHugBaby : MonoBehaviour, AccelerationInput.IAccelerationInput,
 	// rocking summed while crying that calms the baby
 	public float rockingToCalm = 3f;
 
+	protected CharacterBase characterBase;
 	protected Vector3 lastDirection;
 	protected float rocking;
 
 	protected void OnEnable() {
+		// The baby is spawned at run time, so it is found through the GUI of the scene.
+		if (characterBase == null)
+			characterBase = GetComponentInParent<GUIInfo>().baby;
 		lastDirection = Vector3.zero;
 		rocking = 0;
 	}

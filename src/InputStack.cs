@@ -159,7 +159,7 @@ public class InputStack : MonoBehaviour
 		if (excluded == null)
 			excluded = new List<InputObject>();
 
-		// The excluded list is not stored here, so the earlier exclusiveObjects stay in force.
+		exclusiveObjects = excluded;
 		exclusiveMode = true;
 		if (withBackStack)
 		{

@@ -42,7 +42,7 @@ public class LongPressGesture : InputSpecialization
 	virtual protected void OnReset()
 	{
 		if (started && !ended)
-			OnSwipeEnd(oldGesture);
+			OnTouchUp(oldGesture);
 
 		started = false;
 		ended = false;
@@ -130,7 +130,7 @@ public class LongPressGesture : InputSpecialization
 	public override void OnCancel(Gesture gesture)
 	{
 		// try to continue
-		OnSwipeEnd(oldGesture);
+		OnTouchUp(oldGesture);
 	}
 
 	protected void Awake()

@@ -93,6 +93,7 @@ public class ObjectiveDiaper : Objective
 
 	public void setupDiaper()
 	{
+		diaperCheck = baby.GetComponentInChildren<DiaperCheck>();
 		diaperCheck.objective = this;
 		// The last diaper in the chain, or the current one, sets the dirty state; a failed one
 		// hands setup to the next.

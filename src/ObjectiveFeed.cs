@@ -35,13 +35,13 @@ public class ObjectiveFeed : Objective
 	public override void tryDone()
 	{
 		currentRecurrences++;
-		lastTime = System.DateTime.UtcNow.Ticks;
 		// The parameter is not overwritten once done, so the saved done flag survives.
 		if (!done)
-			_param = "0 " + lastTime.ToString() + " " + currentRecurrences.ToString();
+			_param = "0 " + System.DateTime.UtcNow.Ticks.ToString() + " " + currentRecurrences.ToString();
 			
 		if (currentRecurrences >= numberOfRecurrences)
 			done = true;
+		lastTime = System.DateTime.UtcNow.Ticks;
 			
 		// Points are given on every feed, including the one that completes the objective.
 		if (partialRecurrencePoints != 0)

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Linq;
 
 [RequireComponent(typeof(AudioSource))]
-public class Paperelle : Game {
+public class Paperelle : Game, ObjectViewer.Draggable {
     public SlotPositioning[] slots;
     protected System.Random r = new System.Random();
     public Objective objective;
@@ -11,6 +11,13 @@ public class Paperelle : Game {
         if(objective != null && objective.current) {
             objective.done = true;
         }
+    }
+
+    /// <summary>
+    /// The ducks can be dragged out of the viewer only while a bath slot is free.
+    /// </summary>
+    public bool draggable() {
+        return slots.Any(x => !x.withObject);
     }
 
     /// <summary>

@@ -190,9 +190,9 @@ public class PlayAnimationUse : AreaActionBase, IBackStack {
 	}
 	
 	/// <summary>
-	/// dest is a value copy, so the caller's field is not modified; negative sources are ignored.
+	/// Negative sources are ignored.
 	/// </summary>
-	protected void setElement(float dest, float source) {
+	protected void setElement(ref float dest, float source) {
 		if (source >= 0)
 			dest = source;
 	}
@@ -206,13 +206,13 @@ public class PlayAnimationUse : AreaActionBase, IBackStack {
 		bool dressing = dressBaby != null && dressBaby.dressing;
 		bool washing = washBaby != null && washBaby.washing;
 		
-		setElement(characterBase.currentImmediateCry, exit ? currentImmediateCryOut : currentImmediateCryIn);
-		setElement(characterBase.currentMinWaitCry, exit ? currentMinWaitCryOut : currentMinWaitCryIn);
-		setElement(characterBase.currentMaxWaitCry, exit ? currentMaxWaitCryOut : currentMaxWaitCryIn);
-		setElement(characterBase.currentMinCry, exit ? currentMinCryOut : currentMinCryIn);
-		setElement(characterBase.currentMaxCry, exit ? currentMaxCryOut : currentMaxCryIn);
-		setElement(characterBase.currentMinCryAfterPause, exit ? currentMinCryAfterPauseOut : currentMinCryAfterPauseIn);
-		setElement(characterBase.currentMaxCryAfterPause, exit ? currentMaxCryAfterPauseOut : currentMaxCryAfterPauseIn);
+		setElement(ref characterBase.currentImmediateCry, exit ? currentImmediateCryOut : currentImmediateCryIn);
+		setElement(ref characterBase.currentMinWaitCry, exit ? currentMinWaitCryOut : currentMinWaitCryIn);
+		setElement(ref characterBase.currentMaxWaitCry, exit ? currentMaxWaitCryOut : currentMaxWaitCryIn);
+		setElement(ref characterBase.currentMinCry, exit ? currentMinCryOut : currentMinCryIn);
+		setElement(ref characterBase.currentMaxCry, exit ? currentMaxCryOut : currentMaxCryIn);
+		setElement(ref characterBase.currentMinCryAfterPause, exit ? currentMinCryAfterPauseOut : currentMinCryAfterPauseIn);
+		setElement(ref characterBase.currentMaxCryAfterPause, exit ? currentMaxCryAfterPauseOut : currentMaxCryAfterPauseIn);
 		
 		characterBase.currentTransitionTime = 0;
 		

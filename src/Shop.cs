@@ -202,10 +202,10 @@ public class Shop : MonoBehaviour
 
 			foreach(GooglePurchase purchase in IAP.androidPurchasedItems)
 			{
-				objectsData.buyElement(ids[purchase.productId].index, true, oldPremium, ids[purchase.productId].consumable, 1);
+				objectsData.buyElement(ids[purchase.productId].normalIndex, true, oldPremium, ids[purchase.productId].consumable, 1);
 			}
 
-			objectsData.skipUpdate = inRetrievePurchases;
+			objectsData.skipUpdate = false;
 			objectsData.change();
 		}
 

@@ -130,7 +130,6 @@ public class SlotPositioning : AreaActionBase
 		var info = connectedObject.GetComponent<ObjectViewerInfo>();
 		if (info != null)
 		{
-			info.selected = true;
 			// The layer from ObjectViewerInfo is applied after newLayer and overrides it.
 			if (info.layer >= 0) foreach (Transform child in currentObject.GetComponentsInChildren<Transform>()) child.gameObject.layer = info.layer;
 			info.addObject();

@@ -55,8 +55,10 @@ public class StandardAnimationStateManager : AnimationStateManager
 	
 	private void joinRouter(Animation anim)
 	{
-		// Each Animation object gets a router so its clip-end events reach this manager.
-		RouteAnimationEvent r = anim.gameObject.AddComponent<RouteAnimationEvent>();
+		// Each Animation object gets one router, so a clip end advances the animator once.
+		RouteAnimationEvent r = anim.gameObject.GetComponent<RouteAnimationEvent>();
+		if (r == null)
+			r = anim.gameObject.AddComponent<RouteAnimationEvent>();
 		r.stateManager = this;
 	}
 	

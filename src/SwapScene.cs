@@ -434,7 +434,7 @@ public class SwapScene : MonoBehaviour {
 		return GetScene(null).destroyer;
 	}
 
-	protected void babyAnimationEndedUp(string reference) {
+	protected void highLevelAnimationEndedUp(string reference) {
 		BroadcastMessage("babyAnimationEnded", reference, SendMessageOptions.DontRequireReceiver);
 	}
 }

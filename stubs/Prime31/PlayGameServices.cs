@@ -234,18 +234,18 @@ namespace Prime31 {
         }
 
         /// <summary>
-        /// Next frame: loadSnapshotSucceededEvent with a copy of the saved bytes, or loadSnapshotFailedEvent(error)
-        /// when signed out or when nothing was saved under the name.
+        /// Next frame: loadSnapshotSucceededEvent with a copy of the saved bytes (a name never saved is
+        /// opened as a new, empty snapshot, as the Saved Games open does), or loadSnapshotFailedEvent(error)
+        /// when signed out.
         /// </summary>
         public static void loadSnapshot(string snapshotName) {
             byte[] data;
             if (!signedIn) {
                 UnityEngine.EngineLoop.Later(() => GPGManager.RaiseLoadSnapshotFailed(NotSignedIn));
             }
-            else if (!snapshots.TryGetValue(snapshotName ?? string.Empty, out data)) {
-                UnityEngine.EngineLoop.Later(() => GPGManager.RaiseLoadSnapshotFailed("Snapshot not found: " + snapshotName));
-            }
             else {
+                if (!snapshots.TryGetValue(snapshotName ?? string.Empty, out data))
+                    snapshots[snapshotName ?? string.Empty] = data = new byte[0];
                 GPGSnapshot snapshot = new GPGSnapshot((byte[])data.Clone());
                 UnityEngine.EngineLoop.Later(() => GPGManager.RaiseLoadSnapshotSucceeded(snapshot));
             }

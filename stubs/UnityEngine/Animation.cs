@@ -271,7 +271,8 @@ namespace UnityEngine {
             s.enabledField = false;
             s.waiting = false;
             s.removed = true;
-            states.Remove(s);
+            // By reference: a removed state equals every other removed one.
+            states.RemoveAll(x => ReferenceEquals(x, s));
         }
 
         // ---- the frame ----
@@ -306,7 +307,7 @@ namespace UnityEngine {
                 Remove(s);
 
             foreach(var f in firings) {
-                if(destroyed || owner == null || !gameObject.activeInHierarchy)
+                if(destroyed || owner == null || !gameObject.live)
                     break;
                 Fire(f.evt);
             }

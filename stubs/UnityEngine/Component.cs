@@ -56,7 +56,7 @@ namespace UnityEngine {
                 if(value == enabledField)
                     return;
                 enabledField = value;
-                if(this is MonoBehaviour mb && mb.awoken && gameObject.activeInHierarchy) {
+                if(this is MonoBehaviour mb && mb.awoken && gameObject.live) {
                     if(value)
                         Lifecycle.Enable(mb);
                     else

@@ -80,13 +80,13 @@ namespace UnityEngine {
         /// <summary>A prefab or other asset: its objects stay out of the world and never wake;
         /// Instantiate makes live copies.</summary>
         public static GameObject Asset(Func<GameObject> build) {
+            int first = dormantCreated.Count;
             dormantDepth++;
             try {
                 return build();
             } finally {
                 dormantDepth--;
-                foreach(var g in TakeDormant())
-                    g.asset = true;
+                dormantCreated.RemoveRange(first, dormantCreated.Count - first);
             }
         }
 
@@ -114,9 +114,9 @@ namespace UnityEngine {
                 objects.Add(g);
             }
             foreach(var g in created)
-                if(g.activeInHierarchy)
+                if(g.live)
                     foreach(var c in g.components.ToList())
-                        if(g.activeInHierarchy)
+                        if(g.live)
                             Lifecycle.Activate(c);
         }
 
@@ -140,7 +140,7 @@ namespace UnityEngine {
         }
 
         static bool Runs(MonoBehaviour mb) {
-            return !mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy;
+            return !mb.destroyed && mb.enabled && mb.gameObject.live;
         }
 
         /// <summary>One frame of deltaTime seconds (scaled by Time.timeScale).</summary>
@@ -177,7 +177,7 @@ namespace UnityEngine {
             RunCoroutines();
 
             foreach(var g in LiveObjects())
-                if(g.activeInHierarchy)
+                if(g.live)
                     foreach(var c in g.components.ToList())
                         if(!(c is MonoBehaviour) && !c.destroyed && (!(c is Behaviour b) || b.enabled))
                             c.EngineFrame(Time.deltaTime);
@@ -219,7 +219,7 @@ namespace UnityEngine {
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName) {
             if(routine == null)
                 return null;
-            if(owner.destroyed || !owner.gameObject.activeInHierarchy) {
+            if(owner.destroyed || !owner.gameObject.live) {
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }

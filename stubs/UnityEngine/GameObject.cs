@@ -14,7 +14,6 @@ namespace UnityEngine {
         bool selfActive = true;
         /// <summary>Not yet woken (inside EngineLoop.Build) or a prefab (EngineLoop.Asset).</summary>
         internal bool dormant;
-        internal bool asset;
 
         public int layer;
         public string tag = "Untagged";
@@ -35,12 +34,15 @@ namespace UnityEngine {
 
         public bool activeInHierarchy {
             get {
-                if(destroyed || dormant || !selfActive)
+                if(destroyed || !selfActive)
                     return false;
                 var parent = transform.parent;
                 return parent == null || parent.gameObject.activeInHierarchy;
             }
         }
+
+        /// <summary>Active in the world: woken objects only (not a prefab, not a scene still being built).</summary>
+        internal bool live { get { return !dormant && activeInHierarchy; } }
 
         public void SetActive(bool value) {
             if(value == selfActive)
@@ -64,7 +66,7 @@ namespace UnityEngine {
             Cloner.FillDefaults(component, 0);
             component.owner = this;
             components.Add(component);
-            if(activeInHierarchy)
+            if(live)
                 Lifecycle.Activate(component);
             return component;
         }

@@ -112,7 +112,7 @@ namespace UnityEngine {
         internal static void Send(IEnumerable<GameObject> targets, string name, object value, SendMessageOptions options) {
             bool received = false;
             foreach(var go in targets.ToList()) {
-                if(!go.activeInHierarchy)
+                if(!go.live)
                     continue;
                 foreach(var mb in go.components.OfType<MonoBehaviour>().ToList())
                     if(!mb.destroyed && CallByName(mb, name, value, value != null))
@@ -125,18 +125,18 @@ namespace UnityEngine {
 
     static class Lifecycle {
         internal static List<KeyValuePair<GameObject, bool>> ActiveStates(GameObject root) {
-            return root.Descendants(true).Select(g => new KeyValuePair<GameObject, bool>(g, g.activeInHierarchy)).ToList();
+            return root.Descendants(true).Select(g => new KeyValuePair<GameObject, bool>(g, g.live)).ToList();
         }
 
         internal static void ApplyActivation(List<KeyValuePair<GameObject, bool>> before) {
             foreach(var pair in before) {
                 var go = pair.Key;
-                bool now = go.activeInHierarchy;
+                bool now = go.live;
                 if(now == pair.Value || go.destroyed)
                     continue;
                 foreach(var c in go.components.ToList()) {
                     if(now) {
-                        if(go.activeInHierarchy)
+                        if(go.live)
                             Activate(c);
                     } else if(c is MonoBehaviour mb) {
                         Disable(mb);
@@ -156,7 +156,7 @@ namespace UnityEngine {
                 mb.awoken = true;
                 CallLifecycle(mb, "Awake");
             }
-            if(mb.enabled && mb.gameObject.activeInHierarchy && !mb.destroyed)
+            if(mb.enabled && mb.gameObject.live && !mb.destroyed)
                 Enable(mb);
         }
 

@@ -24,7 +24,7 @@ namespace UnityEngine {
             set { m_Enabled = value; }
         }
 
-        internal bool InWorld { get { return m_Enabled && !destroyed && owner != null && gameObject.activeInHierarchy; } }
+        internal bool InWorld { get { return m_Enabled && !destroyed && owner != null && gameObject.live; } }
 
         /// <summary>The world axis-aligned box around the collider.</summary>
         public Bounds bounds { get { return InWorld ? WorldBounds() : new Bounds(Vector3.zero, Vector3.zero); } }

@@ -1,0 +1,64 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class GrowthTests : GameTest {
+	static T Event<T>(GrowthManager growth, string name, int start = -1, int stop = -1) where T : GrowthEvent {
+		var e = BabyLifeRoom.Child(growth.transform, name).AddComponent<T>();
+		e.eventName = name;
+		e.start = start;
+		e.stop = stop;
+		return e;
+	}
+
+	const int Day = 86400;
+
+	[Fact]
+	public void TheBabyGrowsFromItsCreationTimeWhenTheRoomStartsAndAsTimeGoesOn() {
+		var created = DateTime.Now.AddDays(-10);
+		var room = BabyLifeRoom.Start(r => {
+			r.prefab.GetComponent<CharacterBase>().canChangeCryAutomatically = false;
+			var status = r.Data<BabyStatusData>("babyStatus");
+			status.creationTime = status.lastGrowthCalculated = created;
+			var growth = BabyLifeRoom.Child(r.scene.transform, "Growth").AddComponent<GrowthManager>();
+			growth.gameObject.AddComponent<GrowthWeight>().eventName = "weight";
+			var weight = Event<GrowthEventRepeated>(growth, "weight");
+			weight.executeEvery = Day;
+			weight.targets = new[] { growth.gameObject };
+			Event<GrowthEventSimple>(growth, "tooth2", 5 * Day, 6 * Day).broadcastTargets = new[] { r.room.gameObject };
+			Event<GrowthEventSimple>(growth, "belly", 0, 20 * Day).broadcastTargets = new[] { r.room.gameObject };
+			Event<GrowthEventSimple>(growth, "sit", 10 * Day + Day / 2, 12 * Day).broadcastTargets = new[] { r.room.gameObject };
+			r.room.growthManager = growth;
+		});
+		Step(2);
+		var baby = room.Data<BabyData>("baby");
+		var status2 = room.Data<BabyStatusData>("babyStatus");
+		Assert.Equal(11, baby.daysForWeight);
+		Assert.InRange(baby.weight, 3.3f + 10 * 0.01f, 3.3f + 10 * 0.04f);
+		Assert.True(room.baby.transform.Find("Teeth").GetComponent<Renderer>().enabled);
+		Assert.Single(baby.teethNextCouples);
+		Assert.InRange(baby.teethNextCouples[0], 0, 1);
+		var belly = room.character.animationBaby["belly"];
+		Assert.True(belly.enabled);
+		Assert.Equal(0.5f, belly.normalizedTime, 2);
+		Step(90);
+		Assert.Equal("idle", room.Shown());
+		Assert.InRange((DateTime.Now - status2.lastGrowthCalculated).TotalSeconds, 0, 5);
+		var saved = File.ReadAllText(Path.Combine(folder, "save0"));
+		Assert.Contains("\"daysForWeight\":\"11\"", saved);
+		Assert.Contains("\"teeth\":[" + baby.teethNextCouples[0] + "]", saved);
+		Assert.Contains("\"lastGrowthCalculated\":\"" + status2.lastGrowthCalculated.ToString("u"), saved);
+
+		// A day later (the clock of the growth is the time since creation).
+		var weight = baby.weight;
+		status2.creationTime = created.AddDays(-1);
+		Step(5);
+		Assert.Equal(12, baby.daysForWeight);
+		Assert.InRange(baby.weight, weight + 0.01f, weight + 0.04f);
+		Assert.Equal(0.55f, belly.normalizedTime, 2);
+		Step(90);
+		Assert.Equal("sit", room.Shown());
+		Assert.Empty(Debug.errors);
+	}
+}

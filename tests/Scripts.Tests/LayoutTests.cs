@@ -1,0 +1,51 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>J55: the layout helpers place and size their objects from the screen and the camera.</summary>
+public class LayoutTests : RoomTest {
+	[Theory]
+	[InlineData(1280, 720)]
+	[InlineData(1024, 768)]
+	public void TheLayoutHelpersFitTheirObjectsToTheScreen(int width, int height) {
+		Screen.width = width;
+		Screen.height = height;
+		MeshRenderer plane = null;
+		screenPosition corner = null;
+		GUIText label = null;
+		Transform wide = null, tall = null;
+		Room(root => {
+			plane = Add<MeshRenderer>(root, "Fade", new Vector3(0, 0, 5));
+			plane.transform.localRotation = Quaternion.Euler(-90, 0, 0);
+			plane.localBounds = new Bounds(Vector3.zero, new Vector3(10, 0, 10));
+			cam.gameObject.AddComponent<FullscreenPlane>().plane = plane;
+			corner = Add<Transform>(root, "Corner").gameObject.AddComponent<screenPosition>();
+			corner.referenceCamera = cam;
+			corner.x = 0.1f;
+			corner.y = 0.2f;
+			corner.z = 10;
+			label = Add<Transform>(root, "Label").gameObject.AddComponent<GUIText>();
+			label.fontSize = 24;
+			label.gameObject.AddComponent<scaleFont>();
+			wide = Add<Transform>(root, "Wide");
+			wide.gameObject.AddComponent<scaleDimension>().direction = scaleDimension.Direction.Width;
+			tall = Add<Transform>(root, "Tall");
+			tall.localScale = new Vector3(1, 0.1f, 1);
+			tall.gameObject.AddComponent<ResizeGUITexture>();
+		});
+
+		var low = cam.WorldToScreenPoint(plane.bounds.min);
+		var high = cam.WorldToScreenPoint(plane.bounds.max);
+		Assert.InRange(low.x, -0.03f * width, 0);
+		Assert.InRange(low.y, -0.03f * height, 0);
+		Assert.InRange(high.x, width, 1.03f * width);
+		Assert.InRange(high.y, height, 1.03f * height);
+		var at = cam.WorldToScreenPoint(corner.transform.position);
+		Assert.Equal(0.1f * height, at.x, 2);
+		Assert.Equal(0.2f * height, at.y, 2);
+		Assert.Equal(10, at.z, 3);
+		Assert.Equal(Mathf.RoundToInt(24f / 480 * height), label.fontSize);
+		Assert.Equal(9f / 16 * width / height, wide.localScale.x, 3);
+		Assert.Equal(0.1f * width / height, tall.localScale.y, 4);
+		Assert.Empty(Debug.errors);
+	}
+}
