@@ -74,6 +74,9 @@ public static class Scenes {
 	}
 
 	public static void BuildLoader() {
+		// Made first so that its Start, which finds the data, comes before the loader's fade-in
+		// asks it to sync.
+		var sync = new GameObject("DataSync").AddComponent<DataSync>();
 		var managerObject = new GameObject("SceneManager");
 		var manager = managerObject.AddComponent<MySceneManager>();
 		var services = managerObject.transform;
@@ -99,14 +102,16 @@ public static class Scenes {
 		Child<Wait>(services, "Wait");
 		Child<InputManager>(services, "InputManager");
 
+		// Under the manager, as the scenes it loads are, so the fade steps' messages reach it.
 		var loader = SceneRoot(Loader);
+		loader.transform.parent = services;
 		loader.gameObject.AddComponent<StartStopAutoSyncInFade>();
 		var next = loader.gameObject.AddComponent<SwapSceneAfterTime>();
 		next.sceneName = NewGame;
 		next.continueSceneName = Continue;
 		next.level = 1;
 
-		var sync = Child<DataSync>(services, "DataSync");
+		sync.transform.parent = services;
 		sync.syncData = remote;
 		sync.startScene = loader;
 		manager.dataSync = sync;
