@@ -3,7 +3,6 @@ using Xunit;
 
 /// <summary>J27: icon bars expand and retract; a dragged icon lights the areas that take it and a drop runs their actions.</summary>
 public class BarTests : RoomTest {
-	BarDragInfo bar;
 	ButtonInput icon;
 	Material shelfLook;
 	GameObject shown;
