@@ -18,12 +18,7 @@ public class CarpetTests : PlayTest {
 	}
 
 	void Build(Transform root) {
-		var gui = root.gameObject.AddComponent<GUIInfo>();
-		var cam = Add<Camera>(root, "Camera");
-		cam.tag = "MainCamera";
-		var fade = Add<FullscreenFade>(root, "Fade");
-		fade.plane = Add<MeshRenderer>(fade.transform, "Plane");
-		fade.plane.sharedMaterial = new Material("_Color");
+		var (gui, cam, fade) = Place(root);
 		baby = Add<CharacterBase>(root, "Baby");
 		var walk = baby.gameObject.AddComponent<SimpleWalkCycle>();
 		walk.baseJoint = Add<Transform>(baby.transform, "Hips");

@@ -10,6 +10,17 @@ using UnityEngine.SceneManagement;
 public abstract class PlayTest : GameTest {
 	protected SwapScene scene;
 
+	/// <summary>What a place holds around its action: the GUI info, the main camera and the fade.</summary>
+	protected static (GUIInfo gui, Camera cam, FullscreenFade fade) Place(Transform root) {
+		var gui = root.gameObject.AddComponent<GUIInfo>();
+		var cam = Add<Camera>(root, "Camera");
+		cam.tag = "MainCamera";
+		var fade = Add<FullscreenFade>(root, "Fade");
+		fade.plane = Add<MeshRenderer>(fade.transform, "Plane");
+		fade.plane.sharedMaterial = new Material("_Color");
+		return (gui, cam, fade);
+	}
+
 	protected static T Add<T>(Transform parent, string name) where T : Component {
 		var go = new GameObject(name);
 		go.transform.parent = parent;

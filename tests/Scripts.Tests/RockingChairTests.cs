@@ -30,12 +30,7 @@ public class RockingChairTests : PlayTest {
 	}
 
 	void Build(Transform root) {
-		var gui = root.gameObject.AddComponent<GUIInfo>();
-		var cam = Add<Camera>(root, "Camera");
-		cam.tag = "MainCamera";
-		var fade = Add<FullscreenFade>(root, "Fade");
-		fade.plane = Add<MeshRenderer>(fade.transform, "Plane");
-		fade.plane.sharedMaterial = new Material("_Color");
+		var (gui, cam, fade) = Place(root);
 		baby = Add<CharacterBase>(root, "Baby").transform;
 		var manager = Add<ObjectiveManager>(root, "Objectives");
 		manager.scene = root.GetComponent<SwapScene>();
