@@ -23,7 +23,7 @@ namespace UnityEngine {
         static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
         static List<Action> later = new List<Action>();
-        static int dormantDepth;
+        static int dormantDepth, assetDepth;
         static readonly List<GameObject> dormantCreated = new List<GameObject>();
 
         class InvokeEntry {
@@ -46,7 +46,7 @@ namespace UnityEngine {
             invokes.Clear();
             destroyQueue.Clear();
             later = new List<Action>();
-            dormantDepth = 0;
+            dormantDepth = assetDepth = 0;
             dormantCreated.Clear();
             Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = 0f;
             Time.timeScale = 1f;
@@ -82,10 +82,12 @@ namespace UnityEngine {
         public static GameObject Asset(Func<GameObject> build) {
             int first = dormantCreated.Count;
             dormantDepth++;
+            assetDepth++;
             try {
                 return build();
             } finally {
                 dormantDepth--;
+                assetDepth--;
                 dormantCreated.RemoveRange(first, dormantCreated.Count - first);
             }
         }
@@ -99,6 +101,7 @@ namespace UnityEngine {
         }
 
         internal static bool Dormant { get { return dormantDepth > 0; } }
+        internal static bool MakingAsset { get { return assetDepth > 0; } }
 
         internal static void Register(GameObject g) {
             if(dormantDepth > 0) {

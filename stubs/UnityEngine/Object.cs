@@ -9,6 +9,8 @@ namespace UnityEngine {
         int instanceId = ++nextInstanceId;
         string objectName;
         internal bool destroyed;
+        /// <summary>Made inside EngineLoop.Asset or held by Resources: Destroy leaves it alone.</summary>
+        internal bool asset = EngineLoop.MakingAsset;
 
         public string name {
             get { return GetName(); }
@@ -26,7 +28,7 @@ namespace UnityEngine {
 
         public override bool Equals(object other) {
             var o = other as Object;
-            if(other != null && o == null)
+            if(other != null && (object)o == null)
                 return false;
             return this == o;
         }
@@ -51,13 +53,15 @@ namespace UnityEngine {
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
 
         public static void Destroy(Object obj, float t) {
-            if(IsNull(obj))
+            if(IsNull(obj) || obj.asset)
                 return;
             EngineLoop.QueueDestroy(obj, t);
         }
 
         public static void DestroyImmediate(Object obj) {
-            if(!IsNull(obj))
+            if(!IsNull(obj) && obj.asset)
+                Debug.LogError("Destroying assets is not permitted to avoid data loss.");
+            else if(!IsNull(obj))
                 EngineLoop.DestroyNow(obj);
         }
 
@@ -104,6 +108,7 @@ namespace UnityEngine {
         internal void ResetIdentity() {
             instanceId = ++nextInstanceId;
             destroyed = false;
+            asset = EngineLoop.MakingAsset;
         }
     }
 }

@@ -8,7 +8,7 @@ namespace UnityEngine {
         static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
 
         /// <summary>Makes asset loadable at path (a prefab from EngineLoop.Asset, a texture, a clip...).</summary>
-        public static void Register(string path, Object asset) { assets[path] = asset; }
+        public static void Register(string path, Object asset) { assets[path] = asset; asset.asset = true; }
 
         internal static void Clear() { assets.Clear(); }
 

@@ -78,6 +78,15 @@ public class CharacterAnimatorTests : PlayTest {
 			Assert.Equal(1f, anim["wave"].length);
 		}
 		Assert.NotSame(parts[0]["crawl"].clip, parts[1]["crawl"].clip);
+		// A second set replaces the clips; a model joining in a later frame gets it too.
+		set = manager.gameObject.AddComponent<AnimationSet>();
+		set.clips = new[] { "wave" };
+		manager.animationSet = set;
+		Step();
+		var late = Add<AnimationSetObject>(manager.transform, "Shoe").GetComponent<Animation>();
+		Step(2);
+		Assert.Null(parts[0]["crawl"]);
+		Assert.Equal(1f, late["wave"].length);
 		Assert.Empty(Debug.errors);
 	}
 }

@@ -29,10 +29,11 @@ public class GiftJobsTests : ShopAreaTest {
 
 			// The gift button opens a viewer of the wrapped box; GiftAction unwraps it.
 			var camera = Make<Camera>("GiftCamera", root);
-			giftViewer = Make<ObjectViewer>("GiftViewer", root);
+			giftViewer = Make<ObjectViewer>("GiftViewer", root.Find("Input"));
 			giftViewer.objectsToExpand = giftViewer.gameObject.AddComponent<ReorderableListBoxCollider>();
 			giftViewer.objectsToExpand.list.Add(Make<BoxCollider>("Box", root));
 			giftViewer.GetComponent<ObjectViewerInput>().viewer = giftViewer;
+			giftViewer.gameObject.AddComponent<TouchGesture>();
 			giftViewer.expansionCamera = giftViewer.referenceCamera = camera;
 			giftViewer.reference = Make<SphereCollider>("GiftSign", root);
 			var gift = nursery.giftAction;
@@ -61,6 +62,10 @@ public class GiftJobsTests : ShopAreaTest {
 		Assert.Equal("RattleGift(Clone)", place.GetChild(0).name);
 		Assert.Empty(Saved("objects")["gifts"].list);
 		Assert.Equal(1, (int)Saved("objects")["owned"]["rattle"].n);
+		// A tap retracts the viewer, which takes the opened gift away.
+		Tap(Vector2.zero);
+		Step(60);
+		Assert.Equal(0, place.childCount);
 		NoErrors();
 	}
 }
