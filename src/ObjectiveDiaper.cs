@@ -91,6 +91,12 @@ public class ObjectiveDiaper : Objective
 		}
 	}
 
+	protected void Update()
+	{
+		if (inTime)
+			setupDiaper();
+	}
+
 	public void setupDiaper()
 	{
 		diaperCheck = baby.GetComponentInChildren<DiaperCheck>();

@@ -710,7 +710,7 @@ public class BabyCareTests : GameTest {
 	public void J38_TheCurrentDiaperOfTheDayMakesTheBabyDirtyAndFailsWhenTheNextOnesTimePasses() {
 		ObjectiveDiaper morning = null, afternoon = null;
 		ObjectViewerInfo diaper = null;
-		var room = CareRoom.Build(10 * 3600, r => {
+		var room = CareRoom.Build(8 * 3600, r => {
 			morning = r.Objective<ObjectiveDiaper>("diaper1");
 			afternoon = r.Objective<ObjectiveDiaper>("diaper2");
 			foreach (var d in new[] { morning, afternoon }) {
@@ -718,10 +718,11 @@ public class BabyCareTests : GameTest {
 				d.baby = r.generate.transform;
 				d.duration = 3600;
 			}
-			morning.startTime = morning.startInitTime = 8 * 3600;
-			morning.stopTime = morning.stopInitTime = 12 * 3600;
-			afternoon.startTime = 12 * 3600;
-			afternoon.stopTime = afternoon.stopInitTime = 16 * 3600;
+			morning.startTime = 8 * 3600;
+			morning.startInitTime = 9 * 3600;
+			morning.stopTime = afternoon.startTime = afternoon.stopInitTime = 12 * 3600;
+			morning.stopInitTime = 10 * 3600;
+			afternoon.stopTime = 16 * 3600;
 			morning.nextDiaper = afternoon;
 			var configurator = CareRoom.Add<DiaperConfigurator>(r.scene.transform, "Diapers");
 			configurator.baby = r.generate.transform;
@@ -734,8 +735,11 @@ public class BabyCareTests : GameTest {
 		var renderer = check.renderers[0];
 		Step(5);
 		Assert.True(morning.current && !afternoon.current);
+		Assert.False(check.dirty);
 
-		morning.setupDiaper();
+		// At the morning diaper's time (between 9 and 10) the baby gets dirty.
+		room.generate.baseFakeSeconds = 10 * 3600;
+		Step(2);
 		Assert.True(check.dirty);
 		Assert.Same(check.dirtyTexture, renderer.material.mainTexture);
 		Assert.Same(morning, diaper.objective);
@@ -745,7 +749,6 @@ public class BabyCareTests : GameTest {
 		Step(45);
 		Assert.True(morning.failed && !morning.current && afternoon.current);
 		Assert.Contains("diaper1", room.Data<ObjectiveManager.ObjectiveData>("objectives").failedObjectives);
-		morning.setupDiaper();
 		Assert.True(check.dirty);
 		Assert.Same(afternoon, check.objective);
 		Assert.Same(afternoon, diaper.objective);
