@@ -101,8 +101,8 @@ public class WashBaby : MonoBehaviour
 
 		sponge.GetComponent<ChildAnimationOnDrag>().destroyDrops();
 
-		// When the wash is completed the screen stays faded and the dress animation is chained to
-		// run fast next; otherwise the screen fades back in here.
+		// When the wash is completed the screen stays faded while the dress animation is chained to
+		// run fast next, and fades back in once the baby is dressing; otherwise it fades back in here.
 		if(completed)
 		{
 			playAnimation.nextFast = true;
@@ -114,6 +114,8 @@ public class WashBaby : MonoBehaviour
 			// fast undressing pass.
 			playAnimation.playNext = playAnimationDress;
 			child.GetComponentInChildren<CharacterManageDresses>().deleteAllDresses();
+			while(!dressBaby.dressing) yield return null;
+			yield return StartCoroutine(fade(false));
 		}
 		else
 		{

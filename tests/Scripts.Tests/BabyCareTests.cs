@@ -361,13 +361,14 @@ public class BathPlace {
 
 		p.place = Place(room, "Bath", GUIState.Place.Wash);
 		p.dressPlace = Place(room, "Dress", GUIState.Place.Dress);
-		var dressBaby = p.dressPlace.gameObject.AddComponent<DressBaby>();
+
+		var tubAnimation = CareRoom.Add<Animation>(root, "Tub");
+		// The dressing place sits on the washtub, where WashBaby finds it.
+		var dressBaby = tubAnimation.gameObject.AddComponent<DressBaby>();
 		dressBaby.child = room.generate.transform;
 		dressBaby.enabled = false;
 		p.dressPlace.dressBaby = dressBaby;
 		p.dressPlace.enableAtStart = new MonoBehaviour[] { dressBaby };
-
-		var tubAnimation = CareRoom.Add<Animation>(root, "Tub");
 		tubAnimation.clip = new AnimationClip("tubRest", 1);
 		tubAnimation.AddClip(new AnimationClip("tubOpen", 1), "tubOpen");
 		var tubInput = tubAnimation.gameObject.AddComponent<DragGesture>();
@@ -602,7 +603,8 @@ public class BabyCareTests : GameTest {
 		DragThrough(40, BathPlace.SpongeRect.center, BathPlace.BodyRect.center);
 
 		Assert.True(bath.objective.done);
-		StepUntil(() => room.gui.place == GUIState.Place.Dress);
+		// The room is seen again at the dress place.
+		StepUntil(() => room.gui.place == GUIState.Place.Dress && bath.wash.fadeCamera.factor == 0);
 		Assert.False(character.state.washing);
 		Assert.Equal(bath.wash.backTarget, room.generate.transform.parent);
 		Assert.True(diaper.enabled);
