@@ -260,8 +260,7 @@ public class DataSync : MonoBehaviour
 
     public void loadNow()
     {
-        if(!inUpdating)
-            updateData();
+        updateData();
     }
 
     protected void manageConflict()

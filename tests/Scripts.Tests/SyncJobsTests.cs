@@ -115,6 +115,28 @@ public class SyncJobsTests : GameTest {
 		Assert.Empty(Debug.errors);
 	}
 
+	/// <summary>The options' load entry reads the cloud at once, with auto-sync off or on, and gives the input back.</summary>
+	[Fact]
+	public void TheOptionsLoadEntryReadsTheCloudAtOnce() {
+		StartSynced();
+		var scene = MySceneManager.getCurrent();
+		var load = new GameObject("Load").AddComponent<ChangeOptions>();
+		load.transform.parent = scene.transform;
+		load.scene = scene;
+		load.load = true;
+		Step();
+		foreach (bool auto in new[] { false, true }) {
+			(scene.data["game"].data as GameData).autoSync = auto;
+			OtherDeviceUploads(Local().sync + 1, Local().seed, auto ? 2 : 1);
+			load.SendMessage("ActionSelected");
+			Assert.True(scene.inputStack.exclusiveMode);
+			Step(3);
+			Assert.Equal(auto ? 2 : 1, Status().parentPoints);
+			Assert.False(scene.inputStack.exclusiveMode);
+		}
+		Assert.Empty(Debug.errors);
+	}
+
 	/// <summary>How a newer cloud save with the same history is met: taken when nothing changed
 	/// here since the last sync, a conflict when something did, refused when its hash is wrong.</summary>
 	[Theory]
