@@ -244,6 +244,7 @@ public class RockingChairAction : MonoBehaviour {
     }
     
     protected IEnumerator stop () {
+        StopCoroutine("goBackLater");
         yield return StartCoroutine(fade());
         
         child.parent = backTarget;
@@ -288,7 +289,8 @@ public class RockingChairAction : MonoBehaviour {
         yield return StartCoroutine(fade(false));
     }
     
-    protected void goBackLater () {
+    protected IEnumerator goBackLater () {
+        yield return new WaitForSeconds(endAfter);
         backStack.goBack(playAnimation);
     }
     
@@ -347,6 +349,8 @@ public class RockingChairAction : MonoBehaviour {
                     hasOtherCoins = coinsEnumerator.MoveNext();
                     if (hasOtherCoins) {
                         currentCoin = (Coin)coinsEnumerator.Current;
+                    } else {
+                        StartCoroutine("goBackLater");
                     }
                 }
             }

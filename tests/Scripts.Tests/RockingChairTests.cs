@@ -85,7 +85,7 @@ public class RockingChairTests : PlayTest {
 	}
 
 	[Fact]
-	public void TiltingRocksTheSeatedBabyToCatchEveryCoinAndLeavingCommitsThem() {
+	public void TiltingRocksTheSeatedBabyToCatchEveryCoinThenTheGameLeavesByItselfAndCommitsThem() {
 		Resources.Register("games/rockingChair", ChairPrefab());
 		Play(Build);
 		Data<GameData>("game").withTutorial = false;
@@ -104,8 +104,7 @@ public class RockingChairTests : PlayTest {
 		Assert.Equal(2, coins.extraPoints);
 		Assert.Equal(won, objects.winCoins);
 
-		Tap(new Vector2(100, 100));
-		StepUntil(() => baby.parent.name == "Root" || baby.parent == scene.transform, 200);
+		StepUntil(() => baby.parent.name == "Root" || baby.parent == scene.transform, 300);
 		Assert.Equal(won + 2, objects.winCoins);
 		Assert.False(baby.GetComponent<CharacterBase>().state.rocking);
 		Assert.Empty(Debug.errors);
