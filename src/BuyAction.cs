@@ -43,7 +43,7 @@ public class BuyAction : MonoBehaviour
 		ObjectViewer _viewer = null;
 		// Inputs are disabled before the checks below, so an early return here leaves them
 		// disabled.
-		scene.inputStack.disableInputs(withBackStack: true);
+		scene.inputStack.disableInputs((InputObject[])null, true);
 		foreach (ObjectViewer viewer in viewers)
 		{
 			if (!viewer.expanded || viewer.centralObject < 0)

@@ -138,9 +138,6 @@ public class InputStack : MonoBehaviour
 		if (excluded != null)
 			exclusiveObjects = new List<InputObject>(excluded);
 
-		// This line runs even when excluded is null, so it depends on how the List constructor
-		// treats null.
-		exclusiveObjects = new List<InputObject>(excluded);
 		exclusiveMode = true;
 		if (withBackStack)
 		{

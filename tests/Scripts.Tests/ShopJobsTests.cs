@@ -8,15 +8,16 @@ public class ShopJobsTests : ShopAreaTest {
 	const string Crib = "crib", CribSku = "sku.crib";
 
 	ObjectViewer viewer;
-	ObjectViewerInfo crib;
+	ObjectViewerInfo crib, lamp;
 	BuyAction buy;
 	TextBoxShower box;
 	ObjectiveSimple objective;
 
-	/// <summary>The store: its viewer of buyable items, the buy button, the failure box and the
-	/// objective the buy button completes, under an ObjectiveManager.</summary>
+	/// <summary>The store: its viewer of buyable items, swiped, the buy button, the failure box (a
+	/// tap closes it) and the objective the buy button completes, under an ObjectiveManager.</summary>
 	SwapScene Store(bool withCoins, System.Action<Transform> more = null) {
 		var scene = Room(root => {
+			root.gameObject.AddComponent<InputOptions>();
 			var camera = Make<Camera>("StoreCamera", root);
 			viewer = Make<ObjectViewer>("StoreViewer", root);
 			viewer.objectsToExpand = viewer.gameObject.AddComponent<ReorderableListBoxCollider>();
@@ -24,18 +25,26 @@ public class ShopJobsTests : ShopAreaTest {
 			viewer.expansionCamera = viewer.referenceCamera = camera;
 			viewer.reference = Make<SphereCollider>("StoreSign", root);
 			viewer.buyMode = true;
+			var swipe = viewer.gameObject.AddComponent<SwipeGesture>();
+			swipe.directions = new[] { EasyTouch.SwipeDirection.Left, EasyTouch.SwipeDirection.Right };
 			crib = Item(root, Crib);
-			Item(root, "lamp");
+			lamp = Item(root, "lamp");
 
 			objective = Objective(Objectives(root), "buyObject");
 
 			viewer.textArea = Make<Transform>("StoreTexts", root);
 			buy = Make<TMPro.TextMeshPro>("Buy", viewer.textArea).gameObject.AddComponent<BuyAction>();
+			buy.gameObject.AddComponent<SimpleButton>();
+			var rect = buy.gameObject.AddComponent<DropAreaRect>();
+			rect.rect = new Rect(590, 40, 100, 60);
+			buy.gameObject.AddComponent<TouchGesture>().area = rect;
+			viewer.permanentInputs = new[] { swipe.GetComponent<InputObject>(), buy.GetComponent<InputObject>() };
 			buy.scene = root.GetComponent<SwapScene>();
 			buy.viewers = new[] { viewer };
 			buy.withCoins = withCoins;
 			buy.objective = objective;
 			buy.textBox = box = Box(root);
+			box.gameObject.AddComponent<TouchGesture>();
 			if (more != null)
 				more(root);
 		}, (Crib, CribSku, false), ("lamp", "sku.lamp", false), ("premium", "sku.premium", false));
@@ -55,28 +64,37 @@ public class ShopJobsTests : ShopAreaTest {
 		return info;
 	}
 
+	static void TapBuy() {
+		Tap(new Vector2(640, 70));
+		Step(5);
+	}
+
+	static void Swipe() {
+		Drag(new Vector2(1000, 360), new Vector2(300, 360), 8);
+		Step(40);
+	}
+
 	[Fact]
 	public void BuyingWithMoneyFailsUnpaidAndOwnsTheItemOncePaid() {
 		InternationalizationNamedParameter.setupValue("store_points", "");
-		Store(withCoins: false);
+		var scene = Store(withCoins: false);
 		Assert.True(viewer.expanded);
 		Assert.Equal(crib, viewer.objectsToExpand.list[viewer.centralObject].GetComponent<ObjectViewerInfo>());
 		// The labels over the buy button.
 		Assert.Equal("500", InternationalizationNamedParameter.getValue("store_points"));
 		Assert.Equal("0", InternationalizationNamedParameter.getValue("store_coinsGiven"));
 
-		buy.SendMessage("ActionSelected");
-		Step(5);
+		TapBuy();
 		Assert.True(box.gui.enabled);
 		Assert.False(crib.owned);
 		Assert.False(Data<ObjectsData>("objects").buyed.ContainsKey(Crib));
 		Assert.False(objective.done);
 
-		((TouchGesture.ITouchGesture)box).act(); // the tap that closes it (J06)
+		Tap(new Vector2(640, 360)); // closes it (J06), back to the store's inputs
+		Assert.Equal(viewer.permanentInputs, scene.inputStack.exclusiveObjects);
 		int points = Data<BabyStatusData>("babyStatus").parentPoints;
 		IAP.testSetPaid(CribSku);
-		buy.SendMessage("ActionSelected");
-		Step(5);
+		TapBuy();
 		Assert.True(crib.owned);
 		Assert.True(crib.inserted);
 		Assert.Equal(1, (int)Saved("objects")["buyed"][Crib].n);
@@ -84,39 +102,53 @@ public class ShopJobsTests : ShopAreaTest {
 		Assert.True(objective.done);
 		Assert.Equal("1", Saved("objectives")["objectives"]["buyObject"].str);
 		Assert.True(Data<BabyStatusData>("babyStatus").parentPoints >= points + crib.parentPoints);
+		Swipe(); // the store still takes input
+		Assert.Equal(1, viewer.centralObject);
 		NoErrors();
 	}
 
 	void BuyCentred(ObjectViewerInfo info) {
 		viewer.centralObject = viewer.objectsToExpand.list.IndexOf(info.GetComponent<BoxCollider>());
-		buy.SendMessage("ActionSelected");
-		Step(5);
+		TapBuy();
 	}
 
 	[Fact]
-	public void BuyingWithCoinsSpendsThePriceOnceAndRefusesWhatCannotBeBoughtWithCoins() {
-		Store(withCoins: true);
+	public void CoinsWonAndBoughtAreSpentOnceAndAPriceAboveThemIsRefused() {
+		Store(withCoins: true, root => {
+			viewer.coinPriceAction = buy;
+			viewer.coinPriceSyncronizer = buy.gameObject.AddComponent<SyncronizeOverText>();
+			crib.changeCoins = lamp.changeCoins = true;
+			lamp.withCoins = false; // a pack of 20 coins, bought with money
+			lamp.coinReceived = 20;
+			objective.coins = 15;
+			Nursery(root, 12 * 3600, lamp);
+		});
 		var objects = Data<ObjectsData>("objects");
+		var label = buy.GetComponent<TMPro.TMP_Text>();
 		crib.alwaysBuyable = true; // still offered once owned
+		Assert.Equal(buy.endColor, label.color); // 30 coins, none yet
 
-		BuyCentred(crib);
-		Assert.False(box.gui.enabled);
+		TapBuy();
+		Assert.True(box.gui.enabled);
+		Assert.False(crib.owned);
+		Assert.Equal(0, objects.usedCoins);
+
+		Tap(new Vector2(640, 360));
+		IAP.testSetPaid("sku.lamp");
+		Swipe();
+		TapBuy(); // 20 coins bought, 15 won by the objective
+		Assert.True(objective.done);
+		Swipe();
+		Assert.Equal(buy.startColor, label.color);
+		TapBuy();
 		Assert.True(crib.owned);
 		Assert.Equal(30, objects.usedCoins);
+		Assert.Equal(5, objects.unusedCoins);
 		Assert.Equal(30, (int)Saved("objects")["usedCoins"].n);
 		Assert.Equal(1, (int)Saved("objects")["buyed"][Crib].n);
-		Assert.True(objective.done);
 
-		BuyCentred(crib); // owned, not consumable
+		TapBuy(); // owned, not consumable
 		Assert.True(box.gui.enabled);
-		Assert.Equal(30, objects.usedCoins);
-
-		((TouchGesture.ITouchGesture)box).act();
-		var lamp = viewer.objectsToExpand.list[1].GetComponent<ObjectViewerInfo>();
-		lamp.coinPrice = -1; // money only
-		BuyCentred(lamp);
-		Assert.True(box.gui.enabled);
-		Assert.False(lamp.owned);
 		Assert.Equal(30, objects.usedCoins);
 		NoErrors();
 	}
@@ -141,7 +173,7 @@ public class ShopJobsTests : ShopAreaTest {
 		Assert.False(objects.premium);
 		Assert.Empty(nursery.giftList);
 
-		((TouchGesture.ITouchGesture)box).act();
+		Tap(new Vector2(640, 360));
 		IAP.testSetPaid("sku.premium");
 		BuyCentred(premium);
 		Assert.False(box.gui.enabled);
