@@ -57,8 +57,7 @@ public class ObjectsData : BaseData
 	public int totalCoins
 	{
 		get{
-			// A fixed value, so unusedCoins is 999999999 minus usedCoins.
-			return 999999999;
+			return winCoins + buyedCoins;
 		}
 	}
 	public int unusedCoins

@@ -398,7 +398,6 @@ public class TextMonitor : MonoBehaviour {
 		// stays the same while the source changes.
 		switch (monitorType) {
 		case MonitorType.Coins:
-			// Coins are added to winCoins while the display reads unusedCoins.
 			objectsData.winCoins += extraPoints;
 			objectsData.change ();
 			break;

@@ -45,6 +45,7 @@ public class RewardsJobsTests : ShopAreaTest {
 		Assert.False(coin.gameObject.activeSelf);
 		Assert.Equal(100, points.extraPoints);
 		Assert.Contains((parent + 300 + 100).ToString(), points.GetComponent<TMP_Text>().text);
+		Assert.EndsWith(" 3", coins.GetComponent<TMP_Text>().text); // 1 picked up, 2 from the objective
 		// The objective: its points, the happiness of a finished one, coins, and the extra points
 		// of a day whose objectives are all done.
 		Assert.True(objective.done);
