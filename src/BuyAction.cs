@@ -41,9 +41,6 @@ public class BuyAction : MonoBehaviour
 	{
 		ObjectViewerInfo info = null;
 		ObjectViewer _viewer = null;
-		// Inputs are disabled before the checks below, so an early return here leaves them
-		// disabled.
-		scene.inputStack.disableInputs((InputObject[])null, true);
 		foreach (ObjectViewer viewer in viewers)
 		{
 			if (!viewer.expanded || viewer.centralObject < 0)
@@ -59,6 +56,9 @@ public class BuyAction : MonoBehaviour
 		if (!info.buyable)
 			return;
 		
+		// Inputs are disabled only once a buy starts, so the early returns above leave them as
+		// they are.
+		scene.inputStack.disableInputs((InputObject[])null, true);
 		scene.waiter.startWait(false);
 		// Results arrive asynchronously; endBuy stops the waiter and updates the viewer.
 		StartCoroutine(scene.shop.buyObject(info.index, (result) => { endBuy(_viewer, info, result); }, info, info.buyedObjects, withCoins));

@@ -663,8 +663,8 @@ public class ObjectViewer : MonoBehaviour, IBackStack
 		}
 		
 		// currentInfo may still be null here, since the update above is skipped when empty and
-		// activating.
-		if(coinPriceAction != null && currentInfo.changeCoins)
+		// activating, or the central item has no info; the coin texts are then left as they are.
+		if(coinPriceAction != null && currentInfo != null && currentInfo.changeCoins)
 		{
 			coinPriceAction.coins = currentInfo.withCoins;
 			coinPriceAction.withCoins = currentInfo.withCoins;

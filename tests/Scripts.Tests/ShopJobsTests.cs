@@ -154,6 +154,18 @@ public class ShopJobsTests : ShopAreaTest {
 	}
 
 	[Fact]
+	public void AStoreWithEverythingOwnedOpensEmptyAndTakesItsInputs() {
+		var scene = Store(withCoins: true, root => {
+			viewer.coinPriceAction = buy;
+			viewer.coinPriceSyncronizer = buy.gameObject.AddComponent<SyncronizeOverText>();
+			crib.ownedObjects = lamp.ownedObjects = 1;
+		});
+		Assert.True(viewer.isEmpty);
+		Assert.Equal(viewer.permanentInputs, scene.inputStack.exclusiveObjects);
+		NoErrors();
+	}
+
+	[Fact]
 	public void PremiumIsBoughtOnlyOncePaidAndThenGivesItsGift() {
 		GenerateChildren nursery = null;
 		ObjectViewerInfo teddy = null;
