@@ -70,8 +70,8 @@ public class HelpAction : MonoBehaviour {
 			return;
         if (guiInfo == null)
             guiInfo = getInfo();
-        // Objects are hidden before an element is chosen, even if no element turns out valid, in
-        // which case executed stays true and they stay hidden until terminated.
+        // Objects are hidden before an element is chosen; if no element turns out valid, executed
+        // stays true and terminated shows them again at once.
         guiInfo.drLive = true;
         guiInfo.change();
         foreach(var x in disableDuringHelp)
@@ -92,7 +92,8 @@ public class HelpAction : MonoBehaviour {
             valids[r.Next(valids.Count)].execute(this);
             break;
         }
-
+        if (executed)
+            terminated();
     }
     public void startHelpElement(HelpElement element) {
         // Unlike ButtonClicked, this path ignores the actived flag.

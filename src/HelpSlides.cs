@@ -82,6 +82,8 @@ public class HelpSlides : MonoBehaviour {
     }
 
     protected IEnumerator start() {
+        // Set at once, so a click while the start is held by wait is ignored as during a fade.
+        inTransition = true;
         if(crawl != null)
             crawl.terminateSlides = true;
         if(receiver != null) {
@@ -124,7 +126,6 @@ public class HelpSlides : MonoBehaviour {
         foreach(var input in inputs)
             input.enabled = true;
         inputStack.disableInputs(inputs, true);
-        inTransition = true;
         // One frame passes before fading; alpha rises by deltaTime/time per frame, e.g. time 1
         // fades in over about one second.
         yield return null;

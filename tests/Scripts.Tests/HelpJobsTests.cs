@@ -128,6 +128,7 @@ public class HelpJobsTests : ShopAreaTest {
 			feeding.activeObjectives = new Objective[] { feed };
 			feeding.places = new[] { GUIState.Place.Room };
 			var other = Element(root, "Other", 1, otherTip = Show(root, "OtherTip"));
+			other.places = new[] { GUIState.Place.Room };
 			help = Make<MyButton>("DrLive", root).gameObject.AddComponent<HelpAction>();
 			help.gameObject.AddComponent<ButtonInput>();
 			help.elements = new HelpElement[] { sleep, cry, feeding, other };
@@ -155,6 +156,12 @@ public class HelpJobsTests : ShopAreaTest {
 		Assert.True(bars.activeSelf);
 		Assert.True(help.executed);
 		Assert.False(help.GetComponent<ButtonInput>().clicked);
+
+		gui.place = GUIState.Place.Bed; // no element helps there: everything is shown again at once
+		help.SendMessage("ButtonClicked");
+		Step(2);
+		Assert.False(gui.drLive);
+		Assert.True(bars.activeSelf && help.executed);
 		NoErrors();
 	}
 }
