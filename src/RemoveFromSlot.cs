@@ -33,8 +33,10 @@ public class RemoveFromSlot : AreaActionBase
 	{
 		if (audioSource == null)
 		{
-			// Only the first object with the tag is used, looked up once and kept for later calls.
-			audioSource = GameObject.FindGameObjectsWithTag(audioRemotionTag)[0].GetComponent<AudioSource>();
+			// Only the first object with the tag is used, looked up once and kept for later calls;
+			// with none the removal goes on without a sound.
+			var sounds = GameObject.FindGameObjectsWithTag(audioRemotionTag);
+			if (sounds.Length > 0) audioSource = sounds[0].GetComponent<AudioSource>();
 		}
 		if (audioSource != null)
 		{

@@ -188,7 +188,7 @@ public class SlotPositioning : AreaActionBase
 		this.BroadcastMessage("deleted", SendMessageOptions.DontRequireReceiver);
 		ConnectedObject connectedObject = currentObject.GetComponent<ConnectedObject>();
 		if (connectedObject != null) connectedObject.unselected();
-		var info = connectedObject.GetComponent<ObjectViewerInfo>();
+		var info = connectedObject != null ? connectedObject.GetComponent<ObjectViewerInfo>() : null;
 		if (info != null) info.removeObject();
 		removeObjectFast();
 		selected(false);
@@ -212,7 +212,7 @@ public class SlotPositioning : AreaActionBase
 	{
 		enabled = true;
 		area.target = null;
-		ConnectedObject connectedObject = currentObject.GetComponent<ConnectedObject>();
+		ConnectedObject connectedObject = currentObject != null ? currentObject.GetComponent<ConnectedObject>() : null;
 		if (connectedObject != null)
 		{
 			ObjectViewerInfo info = connectedObject.connectedObject.GetComponent<ObjectViewerInfo>();

@@ -45,9 +45,13 @@ public class SlotTests : RoomTest {
 		return slot.transform.Cast<Transform>().FirstOrDefault(t => t.name.StartsWith("toys-"));
 	}
 
-	[Fact]
-	public void AnItemDroppedOnASlotIsPlacedInsertedAndSavedAndAUseDropRemovesIt() {
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void AnItemDroppedOnASlotIsPlacedInsertedAndSavedAndAUseDropRemovesIt(bool removeSound) {
 		Room(BuildSlots);
+		if (!removeSound)
+			Object.DestroyImmediate(GameObject.FindWithTag("removeSound"));
 		var target = OnScreen(shelf);
 		int points = Status.parentPoints;
 
