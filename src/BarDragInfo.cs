@@ -355,6 +355,7 @@ public class BarDragInfo : MonoBehaviour {
 		
 		setupPositions(data.contract ? 0 : 1);
 		if ( receiver != null && receiver.enabled ) receiver.SendMessage ( "barExpansion", !data.contract, SendMessageOptions.DontRequireReceiver );
+		if (!data.contract) { autoRetractIndentation = 1; autoRetract(); autoRetractIndentation = 0; }
 	}
 	
 	protected void ButtonDragging ( MyButton.DragInfo info ) {

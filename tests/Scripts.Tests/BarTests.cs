@@ -47,9 +47,11 @@ public class BarTests : RoomTest {
 			BuildBar(root);
 			bar.gameObject.AddComponent<DragGesture>().area = bar.GetComponent<DropAreaRect>();
 			bar.gameObject.AddComponent(input);
+			Add<SequenceStartAutoRetractBars>(root.Find("Sequence"), "01 Bars").bars = new[] { bar };
 		});
 		var start = new Vector2(1160, 350);
 		var look = icon.GetComponent<GUITexture>();
+		EngineLoop.RunFor(2.5f, Frame);
 
 		Drag(start, start + new Vector2(0, 320));
 		Step(60);
@@ -60,6 +62,8 @@ public class BarTests : RoomTest {
 		Step(60);
 		Assert.Equal(1f, bar.expansion);
 		Assert.True(look.enabled);
+		EngineLoop.RunFor(31, 0.5f); // and it retracts by itself again
+		Assert.Equal(0f, bar.expansion);
 		Assert.Empty(Debug.errors);
 	}
 
