@@ -161,7 +161,7 @@ public class GUIState : MonoBehaviour
 
 		if(requireAwake)
 		{
-			if(awake != info.baby.state.sleeping)
+			if(awake != info.baby.state.awake)
 				return false;
 		}
 

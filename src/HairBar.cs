@@ -173,7 +173,7 @@ public class HairBar : MonoBehaviour, IBackStack, DragGesture.IDragGesture, Touc
             inputStack = scene.inputStack;
             backStack = BackStack.getBackStack();
             canvas = GetComponent<Canvas>();
-            float x1 = getXElement(stopFade, true), x2 = getXElement(stopFade, false);
+            float x1 = getXElement(startFade, true), x2 = getXElement(stopFade, false);
             float size = Mathf.Abs(getXElement(stopFade, true) - x2);
             Shader.SetGlobalFloat("_StartFade", x1);
             Shader.SetGlobalFloat("_StopFade", x2);

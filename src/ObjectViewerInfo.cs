@@ -286,9 +286,10 @@ public class ObjectViewerInfo : MonoBehaviour {
 	
 	public CharacterHairSetup canBeHair(CharacterHairSetup[] setups){
 		if(scene == null) scene = SwapScene.GetScene(transform);
-		if(!forBaby) return null;
+		// An item with no hair in its hairList is no hair for any setup.
+		if(!forBaby || hairList.Length == 0) return null;
 		foreach(CharacterHairSetup setup in setups){
-			// Only the first hairList entry is matched; an empty hairList throws here.
+			// Only the first hairList entry is matched.
 			if(System.Array.IndexOf(setup.hairColors, hairList[0]) > -1){
 				return setup;
 			}
