@@ -66,10 +66,10 @@ public class SyncronizeTextWithLeaderboard : MonoBehaviour
 			playGamesData = SwapScene.GetScene(null).data[playGamesDataString].data as PlayGamesData;
 
 		foreach(var g in enableWhenDisconnected)
-			g.SetActive(playGamesData.connected);
+			g.SetActive(!playGamesData.connected);
 		
 		foreach(var g in disableWhenDisconnected)
-			g.SetActive(!playGamesData.connected);
+			g.SetActive(playGamesData.connected);
 
 		if(error)
 		{

@@ -100,9 +100,9 @@ public class Updater : MonoBehaviour {
     /// <returns></returns>
     /// 
     public bool updateDone() {
-        // An inactive object never runs LateUpdate, so it is reported as done so that callers do
-        // not wait forever.
-        if (!gameObject.activeSelf) {
+        // An object inactive itself or under an inactive parent never runs LateUpdate, so it is
+        // reported as done so that callers do not wait forever.
+        if (!gameObject.activeInHierarchy) {
             return true;
         }
         return framesDone >= updateFrames;

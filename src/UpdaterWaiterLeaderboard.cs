@@ -60,8 +60,8 @@ public class UpdaterWaiterLeaderboard : UpdaterWaiter {
     /// </summary>
     /// 
     protected override IEnumerator doWaiter() {
-        // Clears any earlier refresh so only one leaderboard request runs at a time.
-        StopAllCoroutines();
+        // start() has already stopped any earlier refresh, so only one leaderboard request runs at a
+        // time.
         CancelInvoke();
         foreach (var s in GetComponentsInChildren<SyncronizeTextWithLeaderboard>(true)) {
             s.updating();
