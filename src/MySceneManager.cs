@@ -200,7 +200,9 @@ public class MySceneManager : MonoBehaviour {
 		// Assumes data holds an entry under playGamesDataString that is a PlayGamesData; otherwise
 		// this is null and the next line throws.
 		PlayGames.PlayGamesData playGamesData = getCurrent().data[playGamesDataString].data as PlayGames.PlayGamesData;
-		playGamesData.connected = true;
+		// A new install, with no save yet, connects by default; a saved choice is kept.
+		if (getCurrent().data.isEmpty)
+			playGamesData.connected = true;
 		playGamesData.change();
 		// An empty clientId skips the Play Games setup.
 		if (clientId != "") {

@@ -73,7 +73,9 @@ public class PlayGames : MonoBehaviour
 	{
 		SwapScene scene = MySceneManager.getCurrent();
 		playGamesData = (PlayGamesData)scene.data[playGamesDataString].data;
-		playGamesData.connected = true;
+		// A new install, with no save yet, connects by default; a saved choice is kept.
+		if (scene.data.isEmpty)
+			playGamesData.connected = true;
 		playGamesData.change();
 		if (clientId != string.Empty && playGamesData.connected)
 		{
@@ -154,7 +156,7 @@ public class PlayGames : MonoBehaviour
 		Awake();
 		changingState++;
 		
-		while (isChangingState() || operation || iosAuthenticating)
+		while (changingState > 1 || operation || iosAuthenticating)
 			yield return null;
 		
 		PlayGameServices.signOut();
@@ -246,12 +248,12 @@ public class PlayGames : MonoBehaviour
 		while (!completed)
 			yield return null;
 		
-		if (error == null)
+		if (error != null)
 		{
 			parentScore = parentPoints;
 			happinessScore = happinessPoints;
-			// After a success, the last scores keep being resent periodically by
-			// pendingScoreCoroutine; an error stops that.
+			// After an error, the last scores are resent periodically by pendingScoreCoroutine; a
+			// success stops that.
 			if (!pendingScore && pendingScoreTime >= 0f)
 			{
 				pendingScore = true;
@@ -301,6 +303,7 @@ public class PlayGames : MonoBehaviour
 		}
 		
 		operation = true;
+		error = null;
 		numericCompleted = 0;
 		normalizeLeaderboard();
 		

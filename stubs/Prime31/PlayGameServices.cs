@@ -158,11 +158,13 @@ namespace Prime31 {
 
         /// <summary>
         /// Keeps the player's best score on the board. Next frame: submitScoreSucceededEvent(id, metadata
-        /// with "score" (long) and "newBest" (bool)), or submitScoreFailedEvent(id, error) when signed out.
+        /// with "score" (long) and "newBest" (bool)), or submitScoreFailedEvent(id, error) when signed out
+        /// or while testSubmitError is set.
         /// </summary>
         public static void submitScore(string leaderboardId, long score, string scoreTag = "") {
-            if (!signedIn) {
-                UnityEngine.EngineLoop.Later(() => GPGManager.RaiseSubmitScoreFailed(leaderboardId, NotSignedIn));
+            if (!signedIn || testSubmitError != null) {
+                string error = signedIn ? testSubmitError : NotSignedIn;
+                UnityEngine.EngineLoop.Later(() => GPGManager.RaiseSubmitScoreFailed(leaderboardId, error));
                 return;
             }
 
@@ -259,11 +261,15 @@ namespace Prime31 {
             PlayGameServices.displayName = displayName;
         }
 
+        /// <summary>Test hook: while set, every submission fails with this error, as when the network is down.</summary>
+        public static string testSubmitError;
+
         /// <summary>Test hook: signed out, default player, no scores, no snapshots, no GPGManager subscribers.</summary>
         public static void ResetForTests() {
             signedIn = false;
             playerId = DefaultPlayerId;
             displayName = DefaultDisplayName;
+            testSubmitError = null;
             boards.Clear();
             snapshots.Clear();
             GPGManager.ClearSubscribers();
