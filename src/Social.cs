@@ -210,12 +210,12 @@ public class Social : MonoBehaviour {
 
 	public void connect(System.Action<bool> result = null) {
 		setup();
-		StartCoroutine(doConnect());
+		StartCoroutine(doConnect(result));
     }
 
-    public IEnumerator doConnect()
+    public IEnumerator doConnect(System.Action<bool> result = null)
     {
-        var op = new FacebookConnect();
+        var op = new FacebookConnect(result);
         foreach(var v in op.act())
         {
             yield return v;
