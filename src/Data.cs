@@ -251,7 +251,8 @@ public class Data : MonoBehaviour {
         if(!instantiateBackups)
             yield break;
         yield return null;
-        StartCoroutine(progressiveSavesCoroutine());
+        if(!string.IsNullOrEmpty(progressiveSaves))
+            StartCoroutine(progressiveSavesCoroutine());
         while(true) {
             tryNewBackup();
             yield return new WaitForSeconds(secondsForEachBackup);
@@ -472,7 +473,7 @@ public class Data : MonoBehaviour {
 
     protected void create(int i) {
         // File 2 is only a marker that file 1 is not yet complete; its content is never read.
-        File.Create(getPath(i)).Flush();
+        File.Create(getPath(i)).Close();
     }
 
     /// <summary>
