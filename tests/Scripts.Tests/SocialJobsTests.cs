@@ -31,19 +31,25 @@ public class SocialJobsTests : ShopAreaTest {
 
 		BookText page = null;
 		SyncronizeTextWithLeaderboard[] rows = null;
-		GameObject error = null;
+		GameObject error = null, signIn = new GameObject("SignIn");
+		UpdaterWaiterLeaderboard waiter = null;
 		var scene = Room(root => {
 			Make<Leaderboard>("Board", root).scene = root.GetComponent<SwapScene>();
 			page = Make<BookText>("Leaderboard", root);
 			page.pageCamera = Make<Camera>("PageCamera", page.transform);
 			page.page = page.gameObject.AddComponent<MeshRenderer>();
 			var updater = Make<Updater>("Rows", page.transform);
-			var waiter = updater.gameObject.AddComponent<UpdaterWaiterLeaderboard>();
+			waiter = updater.gameObject.AddComponent<UpdaterWaiterLeaderboard>();
 			updater.waiter = waiter;
 			waiter.scene = root.GetComponent<SwapScene>();
 			waiter.bookText = page;
 			error = new GameObject("Error");
 			error.transform.parent = page.transform;
+			// A page section not shown: its Updater is on, under an object that is off.
+			var friends = new GameObject("Friends");
+			friends.transform.parent = page.transform;
+			Make<Updater>("Rows", friends.transform);
+			friends.SetActive(false);
 			rows = Enumerable.Range(1, 3).Select(i => {
 				var row = Make<SyncronizeTextWithLeaderboard>("Row" + i, updater.transform);
 				row.waiter = waiter;
@@ -51,6 +57,7 @@ public class SocialJobsTests : ShopAreaTest {
 				row.baseColor = Color.black;
 				row.highlightedColor = Color.red;
 				row.enableInError = new[] { error };
+				row.enableWhenDisconnected = new[] { signIn };
 				row.formatters = new[] { "Rank", "Name", "Points" }.Select(n => (FontFormatterBase)Make<TextMeshPro>(n, row.transform).gameObject.AddComponent<FontFormatterTextPro>()).ToArray();
 				return row;
 			}).ToArray();
@@ -67,6 +74,8 @@ public class SocialJobsTests : ShopAreaTest {
 		Assert.Equal(Color.red, rows[1].formatters[0].textColor);
 		Assert.Equal(Color.black, rows[0].formatters[0].textColor);
 		Assert.False(error.activeSelf);
+		Assert.False(signIn.activeSelf);
+		Assert.True(waiter.finished);
 		Assert.True(page.updated);
 
 		// Bob does better; the board refreshes it within a minute, the book on its next update.
@@ -173,6 +182,48 @@ public class SocialJobsTests : ShopAreaTest {
 		connect.SendMessage("ActionSelected");
 		Step(3);
 		Assert.True(Granted("user_friends"));
+		disconnect.SendMessage("ActionSelected");
+		bool connected = false;
+		Social.instance.connect(ok => connected = ok);
+		Step(3);
+		Assert.True(connected);
+		NoErrors();
+	}
+
+	[Fact]
+	public void ScoresTheServiceRefusedAreSentAgainOnItsNextTry() {
+		PlayGameServices.testSetPlayer("me", "Me");
+		Loader();
+		var status = Data<BabyStatusData>("babyStatus");
+		status.parentPoints = 300;
+		status.happyPoints = 200;
+		status.change();
+		EngineLoop.Reset();
+		PlayGameServices.testSubmitError = "network error";
+		var scene = Room(root => Make<Leaderboard>("Board", root).scene = root.GetComponent<SwapScene>());
+		Step(10);
+		PlayGameServices.testSubmitError = null;
+		EngineLoop.RunFor(61);
+		Assert.Equal("Me", scene.playGames.leaderboard[1].name);
+		Assert.Equal(1, scene.playGames.playerPosition);
+		NoErrors();
+	}
+
+	[Fact]
+	public void ANewInstallSignsInToPlayGamesAndALaterStartKeepsTheChoiceNotTo() {
+		Loader();
+		var choice = Data<PlayGames.PlayGamesData>("playGames");
+		Assert.True(choice.connected);
+		Step(5);
+		Assert.True(PlayGameServices.isSignedIn());
+		choice.connected = false;
+		choice.change();
+		EngineLoop.Reset();
+		PlayGameServices.signOut();
+		Loader();
+		Step(5);
+		Assert.False(Data<PlayGames.PlayGamesData>("playGames").connected);
+		Assert.False(PlayGameServices.isSignedIn());
 		NoErrors();
 	}
 }
