@@ -83,7 +83,10 @@ public class FontBreakFormatter : FontFormatter {
 				if (stop > i) {
 					fixStop--;
 				}
-				continue;
+				// A removed space where the line breaks is replaced by the newline.
+				if (!theBreaks.Contains(i)) {
+					continue;
+				}
 			} else {
 				newChars.Add(chars[i]);
 			}

@@ -153,8 +153,8 @@ public class FontFormatterTextPro : FontFormatterBase {
 		
 		LinkedList<string> firstWords = new LinkedList<string>();
 		for (int i = 0; i < words.Length; i++) {
-			// Keeps the words that end within the first page.
-			if (textMesh.textInfo.wordInfo[i].lastCharacterIndex > textMesh.textInfo.pageInfo[0].lastCharacterIndex) {
+			// Keeps the words that end within the first page, and always the first word.
+			if (i > 0 && textMesh.textInfo.wordInfo[i].lastCharacterIndex > textMesh.textInfo.pageInfo[0].lastCharacterIndex) {
 				break;
 			}
 			firstWords.AddLast(words[i]);
@@ -164,11 +164,12 @@ public class FontFormatterTextPro : FontFormatterBase {
 			int oldArrow = arrowNumber;
 			arrowNumber = continueArrow;
 			
-			textMesh.text = getText(String.Join(" ", firstWords.ToArray()));
-			textMesh.text = res.first;
+			res.first = String.Join(" ", firstWords.ToArray());
+			textMesh.text = getText(res.first);
 			textMesh.ForceMeshUpdate();
-			// Drops trailing words until the text fits one page with the continue arrow.
-			while (textMesh.textInfo.pageCount != 1 || res.first == string.Empty) {
+			// Drops trailing words until the text fits one page with the continue arrow; a single
+			// word that cannot fit stays alone on the page.
+			while (textMesh.textInfo.pageCount != 1 && firstWords.Count > 1) {
 				firstWords.RemoveLast();
 				res.first = String.Join(" ", firstWords.ToArray());
 				textMesh.text = getText(res.first);

@@ -57,15 +57,15 @@ public class FontStroke : MonoBehaviour
 	/// </summary>
 	protected Bounds getBounds(Renderer r)
 	{
-		var pro = GetComponent<TextMeshPro>();
+		var pro = r.GetComponent<TextMeshPro>();
 
 		if(pro == null)
 			return r.bounds;
 
 		pro.ForceMeshUpdate();
 
-		var center = transform.TransformPoint(pro.bounds.center);
-		var size = transform.TransformVector(pro.bounds.size);
+		var center = r.transform.TransformPoint(pro.bounds.center);
+		var size = r.transform.TransformVector(pro.bounds.size);
 
 		return new Bounds(center, size);
 	}

@@ -58,9 +58,9 @@ public class InternationalizationStringParameterFromObjectiveNumeric : Internati
 		if(obj.stroke){
 			obj.stroke.line.material.color = lineColor;
 		}
-		// The full-count test here is the reverse of the single-objective version: the early
-		// colour is used only when every listed objective is current, done or failed.
-		Color c = currentCount!=objectiveNames.Length?normalColorText:earlyColorText;
+		// As in the single-objective version, the early colour is used while none of the listed
+		// objectives is current, done or failed yet.
+		Color c = currentCount==0?earlyColorText:normalColorText;
 		foreach(Renderer r in obj.renderers){
 			r.material.color = c;
 		}

@@ -18,9 +18,9 @@ public class LanguageEntry : InternationalizationBase
 
 	public override bool match (string propertyName, Language lang, string[] tags)
 	{
-		// A null lang skips the language check, so any non-skipped branch can match.
-		if(lang!=null){
-			if(!language.sameLanguage(lang) || skipLanguage) return false;
+		// A null lang or skipLanguage skips the language check, so the branch can match in any language.
+		if(lang!=null && !skipLanguage){
+			if(!language.sameLanguage(lang)) return false;
 		}
 		return branch.match(propertyName,lang,tags);
 	}

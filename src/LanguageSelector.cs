@@ -46,14 +46,12 @@ public class LanguageSelector : InternationalizationBase
 	}
 
 	/// <summary>
-	/// Runs once. An empty languageDataString returns early, which leaves entries null so later
-	/// getValue and match calls would throw.
+	/// Runs once. A null or empty languageDataString means no saved language is read.
 	/// </summary>
 	protected void start(){
 		if(started) return;
 		started = true;
-		if(languageDataString == string.Empty) return;
-		if(languageDataString!=null){
+		if(languageDataString!=null && languageDataString!=string.Empty){
 			SwapScene s = SwapScene.GetScene(transform);
 			if(s){
 				languageData = s.data[languageDataString].data as Language.LanguageData;

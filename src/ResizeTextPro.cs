@@ -29,6 +29,9 @@ public class ResizeTextPro : MonoBehaviour
 
 	protected void Start()
 	{
+		// Already run by an earlier resize; reading the scaled size again as the base would scale twice.
+		if(text != null)
+			return;
 		text = GetComponent<TMP_Text>();
 		rect = GetComponent<RectTransform>();
 		

@@ -21,16 +21,18 @@ public class Sequence: SequenceAction, IBackStack {
 	protected bool inExecution = false;
 	protected SequenceAction currentAction;
 	protected bool tutorialUpdated;
+	protected Coroutine execution, actionExecution;
 
 	/// <summary>
-	/// Back is only consumed while an ad hoc list runs; stopping coroutines halts the list, then
-	/// the current action is told to undo its state.
+	/// Back is only consumed while an ad hoc list runs; stopping the list and its current action
+	/// halts it, leaving the main sequence running, then the current action is told to undo its state.
 	/// </summary>
 	bool IBackStack.back() {
 		if (!inExecution)
 			return false;
 		inExecution = false;
-		StopAllCoroutines ();
+		StopCoroutine (execution);
+		StopCoroutine (actionExecution);
 		if (currentAction != null)
 			currentAction.SendMessage ("back", SendMessageOptions.DontRequireReceiver);
 		return true;
@@ -103,7 +105,7 @@ public class Sequence: SequenceAction, IBackStack {
 	public void executeActions(SequenceAction[] actions, HelpAction helpAction = null) {
 		// A second call while a list is running is ignored rather than queued.
 		if (!inExecution)
-			StartCoroutine (doExecution (actions, helpAction));
+			execution = StartCoroutine (doExecution (actions, helpAction));
 	}
 
 	protected IEnumerator doExecution(SequenceAction[] actions, HelpAction helpAction=null) {
@@ -116,7 +118,7 @@ public class Sequence: SequenceAction, IBackStack {
 		withBack = false;
 		foreach (SequenceAction action in actions) {
 			currentAction = action;
-			yield return StartCoroutine(action.act(scene));
+			yield return actionExecution = StartCoroutine(action.act(scene));
 		}
 		if (wb)
 			scene.backStack.removeElement (this);

@@ -104,17 +104,17 @@ public class SequenceDialogue : SequenceAction {
 			if (useDefault)
 				def = GetComponentInParent<SequenceDialogueDefault> ();
 			if (def != null) {
-				drLive = def.drLive;
-				wait = def.wait;
-				textBox = def.textBox;
-				syncronizer = def.syncronizer;
-				objectsToEnable = def.objectsToEnable;
-				behavioursToEnable = def.behavioursToEnable;
-				behavioursToDisable = def.behavioursToDisable;
-				firstWait = def.firstWait;
-				secondWait = def.secondWait;
-				fontFormatter = def.fontFormatter;
-				textForTest = def.textForTest;
+				drLive = drLive != null ? drLive : def.drLive;
+				wait = wait != null ? wait : def.wait;
+				textBox = textBox != null ? textBox : def.textBox;
+				syncronizer = syncronizer != null ? syncronizer : def.syncronizer;
+				objectsToEnable = objectsToEnable.Length > 0 ? objectsToEnable : def.objectsToEnable;
+				behavioursToEnable = behavioursToEnable.Length > 0 ? behavioursToEnable : def.behavioursToEnable;
+				behavioursToDisable = behavioursToDisable.Length > 0 ? behavioursToDisable : def.behavioursToDisable;
+				firstWait = firstWait != null ? firstWait : def.firstWait;
+				secondWait = secondWait != null ? secondWait : def.secondWait;
+				fontFormatter = fontFormatter != null ? fontFormatter : def.fontFormatter;
+				textForTest = textForTest != null ? textForTest : def.textForTest;
 			}
 			initialized = true;
 		}
@@ -156,7 +156,9 @@ public class SequenceDialogue : SequenceAction {
 				if (material != null) {
 					if (setupColor)
 						material.color = meshRenderer.materials[0].color;
-					meshRenderer.materials [0] = material;
+					Material[] materials = meshRenderer.materials;
+					materials [0] = material;
+					meshRenderer.materials = materials;
 				}
 				break;
 			}

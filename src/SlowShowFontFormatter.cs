@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Reveals the text one step at a time; a speed tag sets seconds per step inside its span.
@@ -35,7 +36,7 @@ public class SlowShowFontFormatter : FontBreakFormatter
 		if(tag.name == "speed")
 		{
 			if(open)
-				speeds.Push(float.Parse(tag.attributes));
+				speeds.Push(float.Parse(tag.attributes, CultureInfo.InvariantCulture));
 			else if(!ending)
 				speeds.Pop();
 
@@ -48,7 +49,7 @@ public class SlowShowFontFormatter : FontBreakFormatter
 	protected override string arrow()
 	{
 		if(setArrowTime)
-			return string.Format("<speed={0}>{1}</speed>", arrowTime, base.arrow());
+			return string.Format(CultureInfo.InvariantCulture, "<speed={0}>{1}</speed>", arrowTime, base.arrow());
 		
 		return base.arrow();
 	}

@@ -5,10 +5,9 @@ public class TextBoxShowerSync : TextBoxShower {
 	public float waitTime = 2;
 		
 	protected override void setup (bool enable){
-		// Stopping by name matters only for coroutines started by name; this one is started from
-		// an IEnumerator.
+		// Started by name so that a hide stops a show still waiting to bring up the options.
 		StopCoroutine("setupCoroutine");
-		StartCoroutine(setupCoroutine(enable));
+		StartCoroutine("setupCoroutine", enable);
 	}
 	
 	protected IEnumerator setupCoroutine(bool enable){

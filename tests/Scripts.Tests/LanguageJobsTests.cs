@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -147,5 +148,50 @@ public class LanguageJobsTests : GameTest {
 		on.SendMessage("ActionSelected");
 		Assert.True(UTNotifications.Manager.Instance.NotificationsEnabled);
 		Assert.Empty(Debug.errors);
+	}
+
+	[Fact]
+	public void ATextCommonToEveryLanguageShowsWithASelectorThatKeepsNoLanguage() {
+		var scene = Settled(english => {
+			selector.languageDataString = "";
+			var common = selector.gameObject.AddComponent<LanguageEntry>();
+			common.skipLanguage = true;
+			common.branch = Make<InternationalizationNode>(selector.transform, "Common");
+			Text(common.branch, "brand", "Baby Care");
+		});
+		TextMesh label = null;
+		EngineLoop.Build(() => {
+			label = Make<TextMesh>(scene.transform, "Label");
+			label.gameObject.AddComponent<SyncronizeOverText>().baseString = "brand";
+		});
+		Step();
+		Assert.Equal("Baby Care", label.text);
+		Assert.Empty(Debug.errors);
+	}
+
+	/// <summary>A text shown a character at a time at its tagged speed, broken at 3.2 units, on a
+	/// device whose decimal mark is a comma.</summary>
+	[Fact]
+	public void ASlowTextRevealsAtItsTaggedSpeedAndBreaksItsLongLineAtASpace() {
+		var culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("it-IT");
+		try {
+			var scene = Settled(english => Text(english, "story", "<speed=0.2>aaa bbb ccc</speed>"));
+			TextMesh label = null;
+			EngineLoop.Build(() => {
+				label = Make<TextMesh>(scene.transform, "Label");
+				label.fontSize = 10;
+				label.GetComponent<MeshRenderer>().sharedMaterial = new Material("_Color");
+				var slow = label.gameObject.AddComponent<SlowShowFontFormatter>();
+				slow.utilityText = Make<TextMesh>(scene.transform, "Measure");
+				slow.maxWidth = 3.2f * Screen.height / slow.baseHeight;
+				label.gameObject.AddComponent<SyncronizeText>().baseString = "story";
+			});
+			Step(90);
+			Assert.Contains(">aaa bbb\nccc<", label.text);
+			Assert.Empty(Debug.errors);
+		} finally {
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 }

@@ -145,4 +145,43 @@ public class RewardsJobsTests : ShopAreaTest {
 		Assert.Empty(Saved("objectives")["failedbjectives"].list);
 		NoErrors();
 	}
+
+	/// <summary>The count of two objectives done, beside the last one's label: inked once they have
+	/// started, and struck through over label and count once both are done.</summary>
+	[Fact]
+	public void AnObjectivesCountIsInkedOnceTheyStartAndStruckThroughOverItsLabelWhenAllAreDone() {
+		ObjectiveSimple feed = null, bath = null;
+		var scene = Room(root => {
+			var manager = Objectives(root);
+			feed = Objective(manager, "feed");
+			bath = Objective(manager, "bath");
+			var label = Make<TextMeshPro>("Label", root);
+			label.text = "Bath";
+			bath.stroke = label.gameObject.AddComponent<FontStroke>();
+			bath.stroke.line = Make<MeshRenderer>("Line", root);
+			bath.renderers = new Renderer[] { label.GetComponent<Renderer>() };
+			var line = Make<InternationalizationValue>("bath_count", GameObject.Find("Texts").transform);
+			line.propertyName = "bath_count";
+			line.propertyValue = "{0}/2";
+			var count = line.gameObject.AddComponent<InternationalizationStringParameterFromObjectiveNumeric>();
+			count.manager = manager;
+			count.objectiveNames = new[] { "feed", "bath" };
+			line.parameters = new InternationalizationStringParameter[] { count };
+		});
+		Step(2);
+		feed.done = bath.done = true;
+		TextMeshPro shown = null;
+		EngineLoop.Build(() => {
+			shown = Make<TextMeshPro>("Count", scene.transform);
+			shown.transform.position = new Vector3(10, 0, 0);
+			shown.gameObject.AddComponent<SyncronizeOverText>().baseString = "bath_count";
+			bath.stroke.extraDraws = new Renderer[] { shown.GetComponent<Renderer>() };
+		});
+		Step();
+		Assert.Equal("2/2", shown.text);
+		Assert.Equal(Color.black, bath.renderers[0].material.color);
+		Assert.True(bath.stroke.enabled);
+		Assert.InRange(bath.stroke.line.transform.localScale.x, 17.9f, 18f); // 1.1 x (7.2 + 5.4 + the 3.7 between)
+		NoErrors();
+	}
 }

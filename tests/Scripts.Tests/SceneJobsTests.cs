@@ -218,7 +218,7 @@ public class SceneJobsTests : GameTest {
 	/// <summary>The first scene of a new game: a tutorial Sequence ("sequence") whose step "01"
 	/// is a SequenceDialogue; its text types out on "text" (SkipFontAnimation, first tap) and the
 	/// page turns on the next tap (WaitForNextMessage on "next"); step "02" goes on to Room.</summary>
-	static void TutorialScene() {
+	static SequenceDialogue TutorialScene() {
 		var content = FadedScene(Scenes.NewGame);
 		var root = content.transform.parent;
 		root.gameObject.AddComponent<InputStack>();
@@ -236,7 +236,7 @@ public class SceneJobsTests : GameTest {
 		dialogue.textBox.GetComponent<Animation>().AddClip(new AnimationClip("showDrLive", 0.5f), "showDrLive");
 
 		var text = Part<TMPro.TextMeshPro>(content.transform, "text").gameObject;
-		text.GetComponent<MeshRenderer>().sharedMaterial = new Material("_Color");
+		text.GetComponent<MeshRenderer>().sharedMaterial = new Material("_Color") { name = "text" };
 		var formatter = text.AddComponent<FontFormatterTextPro>();
 		formatter.teleType = true;
 		formatter.characterTime = 1;
@@ -255,13 +255,14 @@ public class SceneJobsTests : GameTest {
 		var change = Part<SequenceChangeScene>(sequence.transform, "02");
 		change.swapSceneAction = root.GetComponent<FadeScene>();
 		change.sceneName = Scenes.Continue;
+		return dialogue;
 	}
 
 	static TMPro.TextMeshPro Page() { return GameObject.Find("text").GetComponent<TMPro.TextMeshPro>(); }
 
 	[Fact]
 	public void TheTutorialDialogueTurnsPagesOnTapsThenItsEndSavesTheAccountAndChangesScene() {
-		LoaderGoingTo(TutorialScene, () => FadedScene(Scenes.Continue));
+		LoaderGoingTo(() => TutorialScene(), () => FadedScene(Scenes.Continue));
 		Text("empty", "");
 		Text("intro0", "Hello there");
 		Text("intro1", "Now feed the baby");
@@ -288,6 +289,60 @@ public class SceneJobsTests : GameTest {
 		Assert.True(saved["game"]["withAccount"].b);
 		Assert.False(saved["game"]["withTutorial"].b);
 		StepUntilShown(Scenes.Continue);
+		Assert.Empty(Debug.errors);
+	}
+
+	/// <summary>The tutorial dialogue with arrows; its last page's text has its own font.</summary>
+	[Fact]
+	public void TheDialogueGivesItsTextBackTheMaterialItHadOnceAPageFontIsDone() {
+		LoaderGoingTo(() => {
+			var dialogue = TutorialScene();
+			dialogue.fontFormatter = dialogue.syncronizer.formatter;
+			((FontFormatterTextPro)dialogue.fontFormatter).arrowNumbers = new[] { 0, 1 };
+		}, () => FadedScene(Scenes.Continue));
+		Text("empty", "");
+		Text("intro0", "Hello there");
+		Text("intro1", "Now feed the baby");
+		GameObject.Find("intro1").GetComponent<InternationalizationValue>().font = new Material("_Color") { name = "bold" };
+		StepUntilShown(Scenes.NewGame);
+		var centre = new Vector2(640, 360);
+		StepUntil(() => Page().text == "Hello there<sprite=0>");
+		Tap(centre);
+		Tap(centre);
+		StepUntil(() => Page().text == "Now feed the baby<sprite=0>", 10);
+		Assert.Equal("bold", Page().GetComponent<MeshRenderer>().sharedMaterial.name);
+		Tap(centre);
+		Tap(centre);
+		Assert.Equal("text (Instance)", Page().GetComponent<MeshRenderer>().sharedMaterial.name);
+		Assert.Empty(Debug.errors);
+	}
+
+	/// <summary>The tutorial dialogue under shared defaults, keeping its own references, with its
+	/// keys joined into one text cut into pages of 5 units by 1 line, each ended by an arrow.</summary>
+	[Fact]
+	public void AJoinedDialogueKeepsItsOwnReferencesAndFillsEachPageUpToItsArrow() {
+		LoaderGoingTo(() => {
+			var dialogue = TutorialScene();
+			dialogue.transform.parent.gameObject.AddComponent<SequenceDialogueDefault>();
+			var formatter = (FontFormatterTextPro)dialogue.syncronizer.formatter;
+			dialogue.fontFormatter = dialogue.textForTest = formatter;
+			formatter.arrowNumbers = new[] { 0, 1, 2 };
+			formatter.continueArrow = 2;
+			dialogue.syncronizer.updateWithString = true;
+			var page = formatter.GetComponent<TMPro.TextMeshPro>();
+			page.fontSize = 10;
+			page.wrapWidth = 5;
+			page.pageHeight = 1.2f;
+		}, () => FadedScene(Scenes.Continue));
+		Text("intro0", "aaa bbb");
+		Text("intro1", "ccc ddd");
+		StepUntilShown(Scenes.NewGame);
+		var centre = new Vector2(640, 360);
+		StepUntil(() => Page().text.StartsWith("aaa"));
+		Assert.Equal("aaa bbb<sprite=2>", Page().text);
+		Tap(centre);
+		Tap(centre);
+		StepUntil(() => Page().text == "ccc ddd<sprite=0>", 10);
 		Assert.Empty(Debug.errors);
 	}
 
@@ -349,6 +404,7 @@ public class SceneJobsTests : GameTest {
 	public void TheBackKeyUndoesTheTopOfTheBackStackThenShowsTheFallbackBox() {
 		LoaderGoingTo(() => BackScene());
 		StepUntilShown(Scenes.NewGame);
+		GameObject.Find("helper").GetComponent<Sequence>().tutorialOff = true;
 		var wait = RunHelperWithBack();
 
 		Back();
@@ -356,6 +412,7 @@ public class SceneJobsTests : GameTest {
 		Step(3);
 		Assert.False(Marker());
 		Assert.False(Shown("exit"));
+		StepUntil(() => !(Current.data["game"].data as GameData).withTutorial, 90); // the helper's own steps still end
 
 		Back();
 		Assert.True(Shown("exit"));
