@@ -63,7 +63,8 @@ public class AnimationSetManager : MonoBehaviour {
 	protected void addObjectToAnimationSet(AnimationSetObject animObj)
 	{
 		init();
-		objects.Add(animObj);
+		if(!objects.Contains(animObj))
+			objects.Add(animObj);
 		// A newly added object gets the current set at once; this needs animationSet to have been
 		// assigned first.
 		AnimationClip[] clips = _animationSet.clips.Select(c => load(c)).ToArray();

@@ -308,7 +308,7 @@ public class Character : MonoBehaviour
 			Quaternion Rot = deltaAnimationReference.rotation;
 			foreach (var model in animations) {
 				var newState = model.PlayQueued (anim, QueueMode.PlayNow);
-				newState.normalizedTime = 0;
+				newState.normalizedTime = 1;
 				model.Sample ();
 			}	
 

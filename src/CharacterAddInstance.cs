@@ -25,8 +25,10 @@ public class CharacterAddInstance : CharacterModifier
 		}
 		character.removeModel (instance);
 		// The old instance is removed from the character before it is destroyed, so no destroyed
-		// model is left in the animation list.
-		Destroy (instance.gameObject);
+		// model is left in the animation list; a component disabled at initialize made none.
+		if (instance != null) {
+			Destroy (instance.gameObject);
+		}
 		enabled = true;
 		initialize (character);
 	}
@@ -46,7 +48,7 @@ public class CharacterAddInstance : CharacterModifier
 		if (instance == null) {
 			return;
 		}
-		BroadcastMessage ("hideWithLayer", l, SendMessageOptions.DontRequireReceiver);
+		instance.BroadcastMessage ("hideWithLayer", l, SendMessageOptions.DontRequireReceiver);
 	}
 
 	public override void initialize (Character c)

@@ -148,7 +148,7 @@ public class PlayAnimation : AreaActionBase, IBackStack, TriggerActionSprite.Act
 		
 		// An active camera rotation is brought back first so the animation starts from the
 		// camera's normal view.
-		if (cameraRotation.actived)
+		if (cameraRotation && cameraRotation.actived)
 			cameraRotation.back();
 		doAnimation(false, true);
 	}

@@ -117,7 +117,7 @@ public class PlayAnimationUse : AreaActionBase, IBackStack {
 			return;
 		}
 		
-		if (cameraRotation.actived)
+		if (cameraRotation && cameraRotation.actived)
 			cameraRotation.back();
 		doAnimation(false, true);
 	}

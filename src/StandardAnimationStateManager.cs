@@ -79,8 +79,10 @@ public class StandardAnimationStateManager : AnimationStateManager
 			if(play)
 			{
 				animation.Play(name);
-				// Syncs the new clip to the running one; this assumes clips[0] holds a state.
-				tempState.time = clips[0].time;
+				// Syncs the new clip to the first animation that holds a running state.
+				AnimationState running = Array.Find(clips, c => c != null);
+				if(running != null)
+					tempState.time = running.time;
 			}
 		}
 		clips = temp;
@@ -98,11 +100,15 @@ public class StandardAnimationStateManager : AnimationStateManager
 	public override void animationReplaced(int animation, Animation oldAnimation)
 	{
 		joinRouter(animator.animations[animation]);
-		joinClip(oldAnimation[name].clip, animator.animations[animation]);
+		clips[animation] = animator.animations[animation][name];
+		if(clips[animation] == null)
+			return;
+		joinClip(clips[animation].clip, animator.animations[animation]);
 		if(play)
 		{
 			animator.animations[animation].Play(name);
-			clips[animation].time = oldAnimation[name].time;
+			if(oldAnimation[name] != null)
+				clips[animation].time = oldAnimation[name].time;
 		}
 	}
 	
@@ -117,6 +123,8 @@ public class StandardAnimationStateManager : AnimationStateManager
 			// no transition it plays at once.
 			if(transition != 0)
 			{
+				if(anim[name] == null)
+					continue;
 				anim[name].enabled = true;
 				anim[name].weight = 0;
 				anim[name].speed = 1;
@@ -159,7 +167,8 @@ public class StandardAnimationStateManager : AnimationStateManager
 		if (play) {
 			foreach(AnimationState clip in clips)
 			{
-				clip.weight = w;
+				if(clip != null)
+					clip.weight = w;
 			}
 		}
 	}

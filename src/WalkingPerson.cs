@@ -63,7 +63,7 @@ public class WalkingPerson : MonoBehaviour
 		// Example: the clip moves the start 4 units forward by time, with multiplier 1.5, so the
 		// start is shifted 6 units back.
 		Vector3 deltaPos= (startPos - walkingPersonStart.transform.position) * distanceMultiplier;
-		walkingPersonStart.transform.position-= deltaPos;
+		walkingPersonStart.transform.position+= deltaPos;
 		
 		// Both animations return to their first frame and stop until the start trigger plays them.
 		anim[anim.clip.name].time= 0;

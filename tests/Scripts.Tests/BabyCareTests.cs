@@ -685,6 +685,13 @@ public class BabyCareTests : GameTest {
 			}).ToArray();
 			bar.inputs = icons.Select(x => x.GetComponent<InputObject>()).Concat(new[] { bar.GetComponent<InputObject>() }).ToArray();
 			bar.gameObject.SetActive(false);
+			// Hair 1 has a model of its own, on an add that is off until that hair is picked.
+			var child = r.generate.child.GetComponent<CharacterGenerateChild>();
+			child.hairModel = child.gameObject.AddComponent<CharacterAddInstance>();
+			child.hairModel.skipTransforms = true;
+			child.hairModel.enabled = false;
+			child.extraModelsMale = new[] { CareRoom.Model("Curls").transform };
+			child.extraModelsMaleHairs = new[] { 1 };
 		});
 		var baby = room.Data<BabyData>("baby");
 		Step(5);
@@ -697,6 +704,7 @@ public class BabyCareTests : GameTest {
 		Tap(new Vector2(350, 150));
 		Assert.Equal(1, baby.hairNumber);
 		Assert.True(icons[1].activated && !icons[0].activated);
+		Assert.Equal("Curls(Clone)", room.baby.GetComponent<CharacterGenerateChild>().hairModel.instance.name);
 		var hair = room.baby.GetComponent<CharacterAddInstance>().instance.GetComponentInChildren<Renderer>();
 		Assert.Same(texture, hair.material.mainTexture);
 		Assert.Equal(1, (Scenes.BuildData(new GameObject("Other").transform, "Data", "save")["baby"].data as BabyData).hairNumber);

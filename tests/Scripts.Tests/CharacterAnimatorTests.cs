@@ -89,4 +89,53 @@ public class CharacterAnimatorTests : PlayTest {
 		Assert.Equal(1f, late["wave"].length);
 		Assert.Empty(Debug.errors);
 	}
+
+	[Fact]
+	public void AModelLackingAClipJoinsAndThatClipStillBlendsInOnTheOthers() {
+		CharacterAnimator animator = null;
+		Play(root => {
+			var player = Add<DefaultPlayerGenerator>(root, "Player");
+			player.model = Model();
+			player.gameObject.AddComponent<StartPlayerGeneration>();
+			animator = player.GetComponent<CharacterAnimator>();
+		});
+		var hat = new GameObject("Hat").AddComponent<Animation>();
+		hat.AddClip(new AnimationClip("idle", 1), "idle");
+		animator.addAnimation(animator.mainJoint, hat);
+		animator.clips["idle"].Step().Play();
+		Step();
+		animator.clips["walk"].Step().Play(0.2f);
+		Step(10);
+		Assert.Equal(1f, animator.animations[0]["walk"].weight);
+		Assert.Empty(Debug.errors);
+	}
+
+	[Fact]
+	public void AModelUnderTheSetAtItsAwakeIsListedOnceAndLeavesWhenDestroyed() {
+		AnimationSetManager manager = null;
+		Animation body = null;
+		Resources.Register("animations/wave", ClipAsset("wave", 1));
+		Resources.Register("animations/crawl", ClipAsset("crawl", 2));
+		Play(root => {
+			var baby = new GameObject("Baby");
+			baby.transform.parent = root;
+			baby.SetActive(false);
+			body = Add<AnimationSetObject>(baby.transform, "Body").GetComponent<Animation>();
+			manager = baby.AddComponent<AnimationSetManager>();
+			manager.scene = root.GetComponent<SwapScene>();
+			baby.AddComponent<AnimationSet>().clips = new[] { "wave" };
+		});
+		// The baby comes in with its model: the manager lists it at Awake, the set comes before its Start.
+		manager.gameObject.SetActive(true);
+		manager.animationSet = manager.GetComponent<AnimationSet>();
+		Step();
+		Assert.Equal(1f, body["wave"].length);
+		Object.Destroy(body.gameObject);
+		Step();
+		// A later set goes to the models still there only.
+		manager.GetComponent<AnimationSet>().clips = new[] { "crawl" };
+		manager.animationSet = manager.GetComponent<AnimationSet>();
+		Assert.Null(body["crawl"]);
+		Assert.Empty(Debug.errors);
+	}
 }

@@ -89,4 +89,19 @@ public class PlaceTests : RoomTest {
 		Assert.False(box.gui.enabled);
 		Assert.Empty(Debug.errors);
 	}
+
+	[Theory]
+	[InlineData(typeof(PlayAnimation), InputHighlighterButton.DraggingType.Observe)]
+	[InlineData(typeof(PlayAnimationUse), InputHighlighterButton.DraggingType.Use)]
+	public void APlaceWithNoCameraRotationStillPlaysItsAnimation(System.Type place, InputHighlighterButton.DraggingType drag) {
+		Room(root => {
+			BuildPlace(root, place, drag);
+			toChair.cameraRotation = null;
+		});
+		Drag(EyePosition, new Vector2(640, 360));
+		Assert.True(rig.isPlaying);
+		EngineLoop.RunFor(1, Frame);
+		Assert.Equal(GUIState.Place.HighChair, info.place);
+		Assert.Empty(Debug.errors);
+	}
 }
