@@ -155,7 +155,7 @@ public class InputGenerator: MonoBehaviour
 				mask = genMask(dispatcher.dispatchEvent(ievt, mask));
 				endMultiTouch = true;
 			}
-			else
+			else if (!endMultiTouch)
 			{
 				Touch touch = touches[0];
 				
@@ -195,7 +195,6 @@ public class InputGenerator: MonoBehaviour
 					touchTime = Time.time;
 					dragStart = touch.position;
 					dt = 0;
-					dp = 0;
 					dd = 0;
 					
 					dragInfo.start = dragStart;
@@ -220,6 +219,7 @@ public class InputGenerator: MonoBehaviour
 						// A touch far away ends the old sequence as a Touch, starts a new count at
 						// 1, and sends a Change that carries the PartialTouch event.
 						mask = genMask(dispatcher.dispatchEvent(multiTouchEvt, mask));
+						position = touch.position;
 						numTouches = 1;
 						startTime = Time.time;
 						
@@ -381,6 +381,7 @@ public class InputGenerator: MonoBehaviour
 					ievt.type = InputTypes.EndRotoTranslateScale;
 					ievt.data = lastRotoTranslateScaleInfo;
 					mask = genMask(dispatcher.dispatchEvent(ievt, mask));
+					multiTouch = false;
 					break;
 				}
 				
@@ -447,7 +448,7 @@ public class InputGenerator: MonoBehaviour
 			float myTrans = lastRotoTranslateScaleInfo.delta.magnitude * translationStrength / System.Math.Min(Screen.width, Screen.height) * 4f;
 			
 			// The log makes pinch in and out symmetric: a scale of 2 gives about +2.77, a scale of
-			// 0.5 gives -2.77.
+			// 0.5 gives -2.77; both rank by their size.
 			float myScale = Mathf.Log(lastRotoTranslateScaleInfo.scale) * scaleStrength * 4;
 			
 			lastRotoTranslateScaleInfo.rotationStrength = myRot;
@@ -460,7 +461,7 @@ public class InputGenerator: MonoBehaviour
 			float[] features = new float[3];
 			features[0]= myRot;
 			features[1]= myTrans;
-			features[2]= myScale;
+			features[2]= Mathf.Abs(myScale);
 			
 			for (int i=1; i<3; ++i)
 			{

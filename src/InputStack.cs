@@ -210,6 +210,8 @@ public class InputStack : MonoBehaviour
 		EasyTouch.On_TouchStart2Fingers -= OnTouchStart2Fingers;
 		EasyTouch.On_Pinch -= OnPinch;
 		EasyTouch.On_PinchEnd -= OnPinchEnd;
+		// The main loop and its step stop here; OnEnable starts a fresh one.
+		StopAllCoroutines();
 	}
 	/// <summary>
 	/// Se non ci sono restrizioni.

@@ -53,6 +53,7 @@ public class TwoFingersGestures : InputSpecialization
 	protected void send(Gesture gesture, bool? b = null)
 	{
 		oldGesture = gesture;
+		current = b != false;
 		oldRotoScaleInfo = new RotoScaleInfo(gesture, b == true ? (RotoScaleInfo?)null : oldRotoScaleInfo, b);
 		foreach (ITwoFingersGestures r in getActives(gestures)) r.rotoScale(oldRotoScaleInfo);
 	}
@@ -65,11 +66,13 @@ public class TwoFingersGestures : InputSpecialization
 		OnTouchUp(gesture);
 	}
 	/// <summary>
-	/// Lifting a finger ends the pinch with the last stored gesture, so targets always get a stop.
+	/// Lifting a finger during a pinch ends it with the last stored gesture, so targets always get a
+	/// stop.
 	/// </summary>
 	public override InputSpecialization.State OnTouchUp(Gesture gesture)
 	{
-		OnPinchEnd(oldGesture);
+		if (current)
+			OnPinchEnd(oldGesture);
 		return State.DontCapture;
 	}
 	public override InputSpecialization.State OnTouchStart2Fingers(Gesture gesture)

@@ -34,6 +34,12 @@ public class InputRoutingTests : PlayTest {
 		Tap(Centre);
 		Assert.False(high.clicked);
 		Assert.True(low.clicked);
+
+		// A stack disabled and enabled again runs one loop, which gets the whole drag.
+		s.inputStack.enabled = false;
+		s.inputStack.enabled = true;
+		Drag(Centre, Centre + new Vector2(0, 100));
+		Assert.Equal(Centre + new Vector2(0, 100), high.GetComponent<MyButton>().position);
 		Assert.Empty(Debug.errors);
 	}
 
@@ -72,6 +78,17 @@ public class InputRoutingTests : PlayTest {
 		Assert.Equal(10f, euler.y, 2);
 		Assert.Equal(5f, euler.x, 2);
 
+		// A second finger landing on a drag, before any pinch, ends the drag.
+		Input.SetTouches(Finger(0, Centre, TouchPhase.Began));
+		Step();
+		Input.SetTouches(Finger(0, Centre + new Vector2(-50, 0), TouchPhase.Moved));
+		Step();
+		Input.SetTouches(Finger(0, Centre + new Vector2(-50, 0), TouchPhase.Moved), Finger(1, Centre, TouchPhase.Began));
+		Step();
+		Input.SetTouches();
+		Step();
+		Assert.Empty(Debug.errors);
+
 		Pinch(100, 150);
 		Assert.Equal(40f, rotation.fovCamera.fieldOfView, 1);
 		Assert.Empty(Debug.errors);
@@ -104,6 +121,30 @@ public class InputRoutingTests : PlayTest {
 		var myButton = button.GetComponent<MyButton>();
 		Drag(Centre, Centre + new Vector2(0, -200));
 		Assert.Equal(Centre + new Vector2(0, -200), myButton.position);
+		Assert.Equal(Centre + new Vector2(300, 0), other.GetComponent<MyButton>().position);
+
+		// A quick second tap far from the first is a tap of its own, on its own button.
+		Tap(myButton.position);
+		Tap(Centre + new Vector2(300, 0));
+		Step(20);
+		Assert.True(other.clicked);
+
+		// After a pinch, the finger left down moves nothing until every finger lifts.
+		Vector2 a = new Vector2(200, 600), b = new Vector2(400, 600);
+		Input.SetTouches(Finger(0, a, TouchPhase.Began), Finger(1, b, TouchPhase.Began));
+		Step();
+		Input.SetTouches(Finger(0, a, TouchPhase.Moved), Finger(1, b + new Vector2(50, 0), TouchPhase.Moved));
+		Step();
+		Input.SetTouches(Finger(0, a, TouchPhase.Stationary), Finger(1, b + new Vector2(50, 0), TouchPhase.Ended));
+		Step();
+		for (int i = 1; i <= 20; ++i) {
+			Input.SetTouches(Finger(0, a + new Vector2(0, -5 * i), TouchPhase.Moved));
+			Step();
+		}
+		Input.SetTouches(Finger(0, a + new Vector2(0, -100), TouchPhase.Ended));
+		Step();
+		Input.SetTouches();
+		Step();
 		Assert.Equal(Centre + new Vector2(300, 0), other.GetComponent<MyButton>().position);
 		Assert.Empty(Debug.errors);
 	}
