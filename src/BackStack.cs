@@ -61,8 +61,9 @@ public class BackStack : MonoBehaviour {
 		// going until neither is set. Each of the two is cleared before acting on it.
 		while ( removeNextElement != null || skipNextElement ) {
 			if ( removeNextElement != null ) {
-				if ( removeNextElement.back  ( ) ) removeElement ( removeNextElement );
+				IBackStack next = removeNextElement;
 				removeNextElement = null;
+				if ( next.back ( ) ) removeElement ( next );
 			}
 			if ( skipNextElement ) {
 				skipNextElement = false;
@@ -76,8 +77,9 @@ public class BackStack : MonoBehaviour {
 		if ( element.back ( ) ) removeElement ( element );
 		while ( removeNextElement != null || skipNextElement ) {
 			if ( removeNextElement != null ) {
-				if ( removeNextElement.back ( ) ) removeElement ( removeNextElement );
+				IBackStack next = removeNextElement;
 				removeNextElement = null;
+				if ( next.back ( ) ) removeElement ( next );
 			}
 			if ( skipNextElement ) {
 				skipNextElement = false;

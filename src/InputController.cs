@@ -25,13 +25,12 @@ public abstract class InputController : MonoBehaviour {
 	/// </summary>
 	protected void Awake()
 	{
-		// Starts from touch screen input and removes touch events, partial touches and cancel.
+		// Starts from touch screen input and removes touch events, partial touches, cancel and revert.
 		filter = InputTypes.TouchScreen;
 		_filter &= ~InputTypes.TouchEvent;
 		_filter &= ~InputTypes.PartialTouch;
 		_filter &= ~InputTypes.Cancel;
-		// This AND keeps only bits shared with Revert, not all but Revert.
-		_filter &= InputTypes.Revert;
+		_filter &= ~InputTypes.Revert;
 
 		// By default cancel and change end the last action, never revert or cancel it.
 		cancelAsEnd = InputTypes.All;

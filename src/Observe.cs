@@ -86,9 +86,8 @@ public class Observe : MonoBehaviour
     {
       Ray ray = observe.inputCamera.ScreenPointToRay(v);
       Vector3 v2 = ray.origin - observe.center.position;
-      float b = Vector3.Dot (ray.direction, v2);
-      // This is four times the usual quarter discriminant, so the roots below are half the
-      // textbook ones; with a normalized ray the returned point is scaled accordingly.
+      // The linear coefficient of |v2 + t d|^2 = r^2 for a normalized ray direction d.
+      float b = 2.0f * Vector3.Dot (ray.direction, v2);
       float c = b * b - 4.0f * (v2.sqrMagnitude - observe.radius * observe.radius);
       if (c < 0)
         return null;
@@ -399,7 +398,7 @@ public class Observe : MonoBehaviour
 
 			if (!Mathf.Approximately(d, 0.0f))
 			{
-				float r = di / d;
+				float r = d / di;
 				// Each doubling of the spread multiplies the FOV by powerZoom; for example
 				// starting at 60 with powerZoom 0.5, doubling the spread gives 30.
 				float fieldOfView = startingFOV * Mathf.Pow(observe.powerZoom, Mathf.Log(r, 2.0f));
