@@ -53,10 +53,12 @@ public class Observe : MonoBehaviour
   }
 
 	/// <summary>
-	/// Assumes DragAction ran first; otherwise zoom and pinch are still null.
+	/// Does nothing until DragAction has registered the gestures.
 	/// </summary>
 	public void ExitDragAction(DraggableIcon icon)
 	{
+    if (!initialized)
+      return;
     zoom.disable();
     pinch.disable();
   }

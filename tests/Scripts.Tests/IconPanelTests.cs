@@ -3,8 +3,8 @@ using Xunit;
 
 /// <summary>J52: the legacy icon panels and multitouch (SelsaNia banks, automata, 3D touches).</summary>
 public class IconPanelTests : PlayTest {
-	static Touch Finger(Vector2 at, TouchPhase phase) {
-		return new Touch { fingerId = 0, position = at, deltaTime = Frame, tapCount = 1, phase = phase };
+	static Touch Finger(Vector2 at, TouchPhase phase, int id = 0) {
+		return new Touch { fingerId = id, position = at, deltaTime = Frame, tapCount = 1, phase = phase };
 	}
 
 	/// <summary>A finger put down, moved through the points one per frame, then lifted.</summary>
@@ -94,6 +94,54 @@ public class IconPanelTests : PlayTest {
 		Step();
 		Assert.IsType<OpenBuggy.OpenBuggyAutomata.Free>(buggy.automata.currentState);
 
+		Assert.Empty(Debug.errors);
+	}
+
+	[Fact]
+	public void TheLookIconOrbitsWithOneFingerAndZoomsWithTwo() {
+		Observe observe = null;
+		Play(root => {
+			var pannel = Add<IconPannel>(root, "Panel");
+			pannel.IconSizeX = pannel.IconSizeY = 100;
+			pannel.hiddenTime = -1;
+			var go = new GameObject("1 Look");
+			go.transform.parent = pannel.transform;
+			go.AddComponent<GUITexture>();
+			var icon = go.AddComponent<DraggableIcon>();
+			icon.normal = icon.touched = new Texture2D(100, 100);
+			pannel.selectedIcon = icon;
+			observe = go.AddComponent<Observe>();
+			observe.inputCamera = Add<Camera>(root, "Camera");
+			observe.center = Add<Transform>(root, "Centre");
+			observe.center.position = new Vector3(0, 0, 5);
+			observe.radius = 2;
+			observe.rotate = Add<Transform>(root, "Model");
+			observe.rotate.position = new Vector3(0, 0, 5);
+			observe.powerPinch = 1;
+			observe.minPhi = 90;
+			observe.maxPhi = 270;
+			observe.minTheta = -90;
+			observe.maxTheta = 90;
+			observe.minFOV = 10;
+			observe.maxFOV = 120;
+			observe.powerZoom = 0.5f;
+		});
+		Stroke(new Vector2(640, 360), new Vector2(650, 360), new Vector2(670, 360), new Vector2(700, 360));
+		// A drag to the right turns the model to the right about the camera, at the same distance.
+		Assert.InRange(observe.rotate.position.x, 0.2f, 0.3f);
+		Assert.Equal(5f, observe.rotate.position.magnitude, 3);
+
+		Vector2 c = new Vector2(640, 360), d = new Vector2(50, 0);
+		Input.SetTouches(Finger(c - d, TouchPhase.Began), Finger(c + d, TouchPhase.Began, 1));
+		Step();
+		for (int i = 1; i <= 4; ++i) {
+			Input.SetTouches(Finger(c - d * (1 + i / 4f), TouchPhase.Moved), Finger(c + d * (1 + i / 4f), TouchPhase.Moved, 1));
+			Step();
+		}
+		Input.SetTouches();
+		Step(3);
+		// Spreading the fingers zooms in: powerZoom 0.5 about halves the view for a doubled spread.
+		Assert.InRange(observe.inputCamera.fieldOfView, 30f, 40f);
 		Assert.Empty(Debug.errors);
 	}
 }
