@@ -102,7 +102,7 @@ public class BuggyMover : MonoBehaviour {
 	public bool pause {
 		get { return paused; }
 		set {
-			CancelInvoke();
+			CancelInvoke("stopPause");
 			if (value)
 				paused = value;
 			else

@@ -140,4 +140,24 @@ public class BuggyWalkTests : PlayTest {
 		Assert.True(mover.buggyAnimation.isPlaying);
 		Assert.Empty(Debug.errors);
 	}
+
+	[Fact]
+	public void ClosingTheFirstRunsHelpBeforeTheMusicIsDueStillStartsTheMusic() {
+		AudioSource music = null;
+		Play(root => BuildWalk(root, track => {
+			mover.helpSlides = CrawlTests.Slides(root, "slides/walk");
+			mover.helpSlides.buggy = mover;
+			mover.helpSlides.time = 0.2f;
+			music = mover.backgroundAudio = Add<AudioSource>(root, "Music");
+			Data<GameData>("game").withMusic = true;
+		}));
+		StepUntil(() => mover.pause, 10);
+		Step(10);
+		Tap(new Vector2(640, 360)); // past the only slide: the help closes
+		Step(10);
+		Assert.False(music.isPlaying); // not due yet
+		Step(60);
+		Assert.True(music.isPlaying);
+		Assert.Empty(Debug.errors);
+	}
 }
