@@ -160,10 +160,10 @@ public class BuggyMover : MonoBehaviour {
 	}
 
 	protected BoxCollider[] getRectSection(int i) {
-		// Maps straight section i to the index of its start boundary in elementsAdvancing; section
-		// 0 starts at y = 0.
-		int j = (i - 1) * 2 + (firstElementStraight ? 1 : 0);
-		float y = (i == 0 ? 0f : elementsAdvancing[j]);
+		// Maps straight section i to the index of its start boundary in elementsAdvancing; a first
+		// straight section starts at y = 0.
+		int j = i * 2 - (firstElementStraight ? 1 : 0);
+		float y = (j < 0 ? 0f : elementsAdvancing[j]);
 
 		// Samples the rails animation at the section start so the joint transforms below describe
 		// that point on the path.
@@ -373,7 +373,7 @@ public class BuggyMover : MonoBehaviour {
 	/// frontal until re-enabled after a hit. Disabling happens only when send is true.
 	/// </summary>
 	protected IEnumerable collisions(Vector2 position, bool send = true, Vector3? dir = null) {
-		getTransformation(position, false);
+		getTransformation(position, true);
 		Vector3 p = currentNormalizedTransform.position + deltaCollision;
 
 		if (send)

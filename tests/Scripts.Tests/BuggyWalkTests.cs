@@ -160,4 +160,21 @@ public class BuggyWalkTests : PlayTest {
 		Assert.True(music.isPlaying);
 		Assert.Empty(Debug.errors);
 	}
+
+	[Fact]
+	public void AFastSidewaysMoveIntoABoxAlongsideStepsUpToTheBox() {
+		Play(root => BuildWalk(root, track => {
+			Data<ObjectsData>("objects").helpSlidesDone = true;
+			Box(track, "Wall", new Vector3(0.7f, 0, 0), new Vector3(0.2f, 1, 2));
+		}));
+		mover.length = 300;
+		mover.speed = 3;
+		mover.maximumStepInCollision = 0.01f;
+
+		Tilt(0.5f);
+		Step(120);
+		// The sphere touches the wall from x 0.7; the steps back stop at most one step short of it.
+		Assert.InRange(mover.currentPosition.x, 0.69f, 0.7f);
+		Assert.Empty(Debug.errors);
+	}
 }
