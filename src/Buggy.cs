@@ -103,7 +103,7 @@ public class Buggy : MonoBehaviour {
 				// from where the stroller is.
 				this.startingPoint = this.buggy.inputCamera.WorldToScreenPoint(Vector3.Lerp(p1, p2, this.t));
 
-				this.partialDrag = new Vector2(Mathf.Lerp(t.totalDrag.x, -4.0f, 4.0f), Mathf.Lerp(t.totalDrag.y, -4.0f, 4.0f));
+				this.partialDrag = new Vector2(Mathf.Clamp(t.totalDrag.x, -4.0f, 4.0f), Mathf.Clamp(t.totalDrag.y, -4.0f, 4.0f));
 
 				this.shouldBeActive = true;
 			}
