@@ -486,14 +486,18 @@ public class CarpetAction : MonoBehaviour
 		ended = true;
 
 		gameStarted = false;
+		if (backStack == null) {
+			backStack = BackStack.getBackStack();
+		}
 		yield return StartCoroutine("fade", true);
 		
 		exclusiveShower.exclusiveMode = false;
 		exclusiveShower.extraReceivers = oldExtraReceivers;
 
-		// stop() may run before Start has cached the component.
+		// stop() may run before Start has cached the components.
 		if (characterBase == null) {
 			characterBase = child.GetComponentInChildren<CharacterBase>();
+			walkCycle = child.GetComponentInChildren<SimpleWalkCycle>();
 		}
 		setup(false);
 		
