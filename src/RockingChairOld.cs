@@ -84,8 +84,8 @@ public class RockingChairOld : MonoBehaviour
     float fdiv = 1.0f / (2.0f * n);
     float sqmag_ci_v1 = ci_v1.sqrMagnitude;
     float sqmag_ci_v2 = ci_v2.sqrMagnitude;
-    float cx = fdiv * (v2.y * sqmag_ci_v1 - v1.y * sqmag_ci_v2);
-    float cy = fdiv * (v1.x * sqmag_ci_v2 - v2.x * sqmag_ci_v1);
+    float cx = fdiv * (ci_v2.y * sqmag_ci_v1 - ci_v1.y * sqmag_ci_v2);
+    float cy = fdiv * (ci_v1.x * sqmag_ci_v2 - ci_v2.x * sqmag_ci_v1);
     center = ci + new Vector2(cx, cy);
 
     radius = (center - ci).magnitude;

@@ -97,6 +97,46 @@ public class IconPanelTests : PlayTest {
 		Assert.Empty(Debug.errors);
 	}
 
+	/// <summary>The first test's panel with one icon that drops on a floor area; what the icon
+	/// stands for is added by with before it wakes.</summary>
+	static DraggableIcon PanelIcon(Transform root, System.Action<GameObject> with) {
+		var pannel = Add<IconPannel>(root, "Panel");
+		pannel.IconSizeX = pannel.IconSizeY = 100;
+		pannel.hiddenTime = -1;
+		var sm = pannel.GetComponent<DraggableInputStateMachine>();
+		sm.draggable = true;
+		sm.area = new Rect(0.8f, 0, 0.2f, 0.5f);
+		sm.iconsPerColumn = 2;
+		sm.leftSpace = 0.9f;
+		sm.lenghtColumn = 0.5f;
+		var go = new GameObject("1 Icon");
+		go.SetActive(false);
+		go.transform.parent = pannel.transform;
+		go.AddComponent<GUITexture>();
+		var icon = go.AddComponent<DraggableIcon>();
+		icon.normal = icon.touched = new Texture2D(100, 100);
+		var area = Add<DropAreaRect>(root, "Floor");
+		area.rect = new Rect(100, 100, 400, 400);
+		icon.dropArea = area;
+		with(go);
+		go.SetActive(true);
+		return icon;
+	}
+
+	/// <summary>Slides the panel in and drags the icon onto the floor.</summary>
+	static void DropIcon(DraggableIcon icon) {
+		Stroke(new Vector2(1150, 300), new Vector2(1150, 260));
+		Step(10);
+		Vector2 at = new Vector2(icon.getX(), icon.getY());
+		Stroke(at, at + new Vector2(-10, -10), at + new Vector2(-300, -150), new Vector2(300, 300));
+	}
+
+	static BonePositionInformations Points(Transform parent, params Vector3[] positions) {
+		var b = Add<BonePositionInformations>(parent, "Points");
+		b.positions = positions;
+		return b;
+	}
+
 	[Fact]
 	public void TheLookIconOrbitsWithOneFingerAndZoomsWithTwo() {
 		Observe observe = null;
@@ -147,59 +187,63 @@ public class IconPanelTests : PlayTest {
 
 	[Fact]
 	public void TheStrollerDroppedFromThePanelOpensByTheDragPastItsFourPixelStart() {
-		DraggableInputStateMachine sm = null;
 		DraggableIcon icon = null;
 		Camera cam = null;
 		Animation stroller = null;
 		Play(root => {
-			var pannel = Add<IconPannel>(root, "Panel");
-			pannel.IconSizeX = pannel.IconSizeY = 100;
-			pannel.hiddenTime = -1;
-			sm = pannel.GetComponent<DraggableInputStateMachine>();
-			sm.draggable = true;
-			sm.area = new Rect(0.8f, 0, 0.2f, 0.5f);
-			sm.iconsPerColumn = 2;
-			sm.leftSpace = 0.9f;
-			sm.lenghtColumn = 0.5f;
 			cam = Add<Camera>(root, "Camera");
 			var shown = Add<ShowObjects>(root, "Objects");
 			stroller = Add<Animation>(shown.transform, "Stroller");
 			foreach (var name in new[] { "open1", "open2", "open3" })
 				stroller.AddClip(new AnimationClip(name, 1), name);
-			var go = new GameObject("1 Stroller");
-			go.transform.parent = pannel.transform;
-			go.AddComponent<GUITexture>();
-			icon = go.AddComponent<DraggableIcon>();
-			icon.normal = icon.touched = new Texture2D(100, 100);
-			var area = Add<DropAreaRect>(root, "Floor");
-			area.rect = new Rect(100, 100, 400, 400);
-			icon.dropArea = area;
-			var buggy = go.AddComponent<Buggy>();
-			buggy.objects = shown;
-			buggy.buggy = stroller.gameObject;
-			buggy.inputCamera = cam;
-			var handle = Add<DropAreaRect>(root, "Handle");
-			handle.rect = new Rect(500, 300, 300, 120);
-			buggy.dragCollider = handle;
-			BonePositionInformations At(params float[] xs) {
-				var b = Add<BonePositionInformations>(stroller.transform, "Open");
-				b.positions = System.Array.ConvertAll(xs, x => new Vector3(x, 0, 10));
-				return b;
-			}
-			buggy.pos1 = At(-1);
-			buggy.pos2 = At(1);
-			buggy.pos3 = At(3, 5);
+			icon = PanelIcon(root, go => {
+				var buggy = go.AddComponent<Buggy>();
+				buggy.objects = shown;
+				buggy.buggy = stroller.gameObject;
+				buggy.inputCamera = cam;
+				var handle = Add<DropAreaRect>(root, "Handle");
+				handle.rect = new Rect(500, 300, 300, 120);
+				buggy.dragCollider = handle;
+				buggy.pos1 = Points(stroller.transform, new Vector3(-1, 0, 10));
+				buggy.pos2 = Points(stroller.transform, new Vector3(1, 0, 10));
+				buggy.pos3 = Points(stroller.transform, new Vector3(3, 0, 10), new Vector3(5, 0, 10));
+			});
 		});
-		Stroke(new Vector2(1150, 300), new Vector2(1150, 260));
-		Step(10);
-		Vector2 at = new Vector2(icon.getX(), icon.getY());
-		Stroke(at, at + new Vector2(-10, -10), at + new Vector2(-300, -150), new Vector2(300, 300));
+		DropIcon(icon);
 		Assert.True(stroller.gameObject.activeSelf);
 
 		float from = cam.WorldToScreenPoint(new Vector3(-1, 0, 10)).x, to = cam.WorldToScreenPoint(new Vector3(1, 0, 10)).x;
 		Stroke(new Vector2(from, 360), new Vector2(from + 3, 360), new Vector2(from + 6, 360), new Vector2(from + 50, 360));
 		// The first 4 pixels only start the drag; the rest moves the stroller along its first part.
 		Assert.Equal(46 / (to - from), stroller["open1"].normalizedTime, 3);
+		Assert.Empty(Debug.errors);
+	}
+
+	[Fact]
+	public void TheRockingChairDroppedFromThePanelRestsWhereItsRestPointLiesOnItsArc() {
+		DraggableIcon icon = null;
+		Animation chair = null;
+		Play(root => {
+			var shown = Add<ShowObjects>(root, "Objects");
+			chair = Add<Animation>(shown.transform, "Chair");
+			chair.AddClip(new AnimationClip("move", 1), "move");
+			chair.gameObject.SetActive(false);
+			// An arc of radius 2 about (z 0, y 3): the ends at 70 and 130 degrees, the rest at 90.
+			Vector3 On(float degrees) {
+				return new Vector3(0, 3 - 2 * Mathf.Sin(degrees * Mathf.Deg2Rad), 2 * Mathf.Cos(degrees * Mathf.Deg2Rad));
+			}
+			icon = PanelIcon(root, go => {
+				var rocking = go.AddComponent<RockingChairOld>();
+				rocking.objects = shown;
+				rocking.rockingChair = chair.gameObject;
+				rocking.positions = Points(chair.transform, On(70), On(130));
+				rocking.initialPosition = Points(chair.transform, On(90));
+			});
+		});
+		DropIcon(icon);
+		Assert.True(chair.gameObject.activeSelf);
+		Step(10);
+		Assert.Equal(1f / 3, chair["move"].normalizedTime, 3);
 		Assert.Empty(Debug.errors);
 	}
 }
