@@ -17,10 +17,10 @@ public class FullscreenPlaneBackground : MonoBehaviour
 
 		plane.transform.position = GetComponent<Camera>().ScreenToWorldPoint(new Vector3(Screen.width / 2, Screen.height / 2, z));
 
-		var v2 = (Vector2) GetComponent<Camera>().WorldToScreenPoint(plane.bounds.max);
+		var v2 = (Vector2) GetComponent<Camera>().WorldToScreenPoint(plane.bounds.max) - (Vector2) GetComponent<Camera>().WorldToScreenPoint(plane.transform.position);
 
-		// v2 is the screen position of the maximum corner in pixels, and its reciprocal gives the
-		// new scale.
-		plane.transform.localScale = new Vector3(1f / v2.x, 1f, 1f / v2.y);
+		// v2 is half the plane's screen size in pixels, from its centre to its maximum corner, so the
+		// screen over twice v2 gives the new scale.
+		plane.transform.localScale = new Vector3(Screen.width / (2f * v2.x), 1f, Screen.height / (2f * v2.y));
 	}
 }

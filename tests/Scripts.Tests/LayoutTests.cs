@@ -9,7 +9,7 @@ public class LayoutTests : RoomTest {
 	public void TheLayoutHelpersFitTheirObjectsToTheScreen(int width, int height) {
 		Screen.width = width;
 		Screen.height = height;
-		MeshRenderer plane = null;
+		MeshRenderer plane = null, back = null;
 		screenPosition corner = null;
 		GUIText label = null;
 		Transform wide = null, tall = null;
@@ -18,6 +18,10 @@ public class LayoutTests : RoomTest {
 			plane.transform.localRotation = Quaternion.Euler(-90, 0, 0);
 			plane.localBounds = new Bounds(Vector3.zero, new Vector3(10, 0, 10));
 			cam.gameObject.AddComponent<FullscreenPlane>().plane = plane;
+			back = Add<MeshRenderer>(root, "Background", new Vector3(0, 0, 20));
+			back.transform.localRotation = plane.transform.localRotation;
+			back.localBounds = plane.localBounds;
+			cam.gameObject.AddComponent<FullscreenPlaneBackground>().plane = back;
 			corner = Add<Transform>(root, "Corner").gameObject.AddComponent<screenPosition>();
 			corner.referenceCamera = cam;
 			corner.x = 0.1f;
@@ -39,6 +43,9 @@ public class LayoutTests : RoomTest {
 		Assert.InRange(low.y, -0.03f * height, 0);
 		Assert.InRange(high.x, width, 1.03f * width);
 		Assert.InRange(high.y, height, 1.03f * height);
+		// The background fills the screen exactly.
+		Assert.InRange(((Vector2)cam.WorldToScreenPoint(back.bounds.min) - Vector2.zero).magnitude, 0, 0.1f);
+		Assert.InRange(((Vector2)cam.WorldToScreenPoint(back.bounds.max) - new Vector2(width, height)).magnitude, 0, 0.1f);
 		var at = cam.WorldToScreenPoint(corner.transform.position);
 		Assert.Equal(0.1f * height, at.x, 2);
 		Assert.Equal(0.2f * height, at.y, 2);
