@@ -70,7 +70,7 @@ public class FullscreenPlane : MonoBehaviour
 			// wider than widthPercent, width is fixed and height follows.
 			v3.x /= ratio;
 
-			var p = v3.x / v2.x * heightPercent;
+			var p = v3.x / v2.x;
 
 			if(p > widthPercent)
 			{
