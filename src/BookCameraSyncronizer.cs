@@ -19,7 +19,7 @@ public class BookCameraSyncronizer : MonoBehaviour {
             return;
         }
         camera = GetComponent<Camera>();
-        parentCamera = GetComponentInParent<Camera>();
+        parentCamera = transform.parent.GetComponentInParent<Camera>();
         camera.aspect = GetComponentInParent<BookText>().ratio;
     }
     protected void OnEnable() {

@@ -55,4 +55,27 @@ public class LayoutTests : RoomTest {
 		Assert.Equal(0.1f * width / height, tall.localScale.y, 4);
 		Assert.Empty(Debug.errors);
 	}
+
+	[Fact]
+	public void TheBookPageCameraTakesTheBooksViewStretchedToThePageEachTimeItShows() {
+		Camera view = null;
+		BookCameraSyncronizer page = null;
+		Room(root => {
+			var book = Add<BookText>(root, "Book");
+			book.pageCamera = Add<Camera>(book.transform, "PageCamera");
+			book.page = book.gameObject.AddComponent<MeshRenderer>();
+			view = book.gameObject.AddComponent<Camera>();
+			page = Add<Camera>(book.transform, "PageView").gameObject.AddComponent<BookCameraSyncronizer>();
+			page.bookCamera = cam;
+			page.pageReference = Add<SkinnedMeshRenderer>(root, "Page", new Vector3(0, 0, 5));
+			// The page spans half the picture's width: its view is stretched twice in x.
+			page.pageReference.sharedMesh = new Mesh { vertices = new[] { new Vector3(-1, -1, 0), new Vector3(1, 1, 0) }, uv = new[] { Vector2.zero, new Vector2(0.5f, 1) } };
+		});
+		var stretched = view.worldToCameraMatrix * Matrix4x4.Scale(new Vector3(2, 1, 1));
+		Assert.Equal(stretched, page.GetComponent<Camera>().worldToCameraMatrix);
+		page.gameObject.SetActive(false);
+		page.gameObject.SetActive(true);
+		Assert.Equal(stretched, page.GetComponent<Camera>().worldToCameraMatrix);
+		Assert.Empty(Debug.errors);
+	}
 }
