@@ -72,12 +72,14 @@ public class Border : MonoBehaviour {
         Matrix4x4 toWorld = filter.transform.localToWorldMatrix;
         Matrix4x4 fromWorld = filter.transform.worldToLocalMatrix;
         Vector3[] vertices = mesh.vertices;
+        // Corners are read as they were, so a vertex shared by triangles is not moved twice.
+        Vector3[] source = mesh.vertices;
         int[] triangles = mesh.triangles;
         for (int i = 0; i < mesh.triangles.Length; i += 3) {
             Vector3[] points = new Vector3[3];
-            points[0] = borderCamera.WorldToScreenPoint(toWorld.MultiplyPoint(vertices[mesh.triangles[i]]));
-            points[1] = borderCamera.WorldToScreenPoint(toWorld.MultiplyPoint(vertices[mesh.triangles[i + 1]]));
-            points[2] = borderCamera.WorldToScreenPoint(toWorld.MultiplyPoint(vertices[mesh.triangles[i + 2]]));
+            points[0] = borderCamera.WorldToScreenPoint(toWorld.MultiplyPoint(source[mesh.triangles[i]]));
+            points[1] = borderCamera.WorldToScreenPoint(toWorld.MultiplyPoint(source[mesh.triangles[i + 1]]));
+            points[2] = borderCamera.WorldToScreenPoint(toWorld.MultiplyPoint(source[mesh.triangles[i + 2]]));
             Vector3 center = (points[0] + points[1] + points[2]) / 3.0f;
             for (int j = 0; j < 3; j++) {
                 Vector3 dir = (points[j] - center).normalized * pixels;

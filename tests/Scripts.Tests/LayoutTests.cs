@@ -78,4 +78,24 @@ public class LayoutTests : RoomTest {
 		Assert.Equal(stretched, page.GetComponent<Camera>().worldToCameraMatrix);
 		Assert.Empty(Debug.errors);
 	}
+
+	[Fact]
+	public void TheOutlineMovesEachCornerOfASharedMeshByItsPixelsOnScreen() {
+		Border border = null;
+		MeshFilter card = null;
+		Room(root => {
+			border = Add<Border>(root, "Outline");
+			border.borderCamera = cam;
+			border.borderPrefab = EngineLoop.Asset(() => new GameObject("Edge").AddComponent<MeshFilter>().gameObject);
+			card = Add<MeshFilter>(root, "Card", new Vector3(0, 0, 5));
+			// Two triangles sharing corners 0 and 2.
+			card.mesh = new Mesh { vertices = new[] { new Vector3(-1, -1, 0), new Vector3(1, -1, 0), new Vector3(1, 1, 0), new Vector3(-1, 1, 0) }, triangles = new[] { 0, 1, 2, 0, 2, 3 } };
+			border.meshes = new Renderer[] { card.gameObject.AddComponent<MeshRenderer>() };
+		});
+		var edge = border.GetComponentsInChildren<MeshFilter>(true)[0];
+		Vector3[] from = card.mesh.vertices, to = edge.mesh.vertices;
+		for (int i = 0; i < from.Length; ++i)
+			Assert.Equal(border.pixels, Vector2.Distance(cam.WorldToScreenPoint(card.transform.TransformPoint(from[i])), cam.WorldToScreenPoint(edge.transform.TransformPoint(to[i]))), 2);
+		Assert.Empty(Debug.errors);
+	}
 }
