@@ -77,9 +77,11 @@ public class ButtonInput : MonoBehaviour,
             draggedSelected = clicked;
             // A viewer that forbids dragging plays the error sound and ignores the drag until its
             // stop.
-            if ((bool)viewer && errorSound && !viewer.draggable) {
+            if ((bool)viewer && !viewer.draggable) {
                 skipCurrentDrag = true;
-                errorSound.Play();
+                if (errorSound) {
+                    errorSound.Play();
+                }
             }
             if (!skipCurrentDrag) {
                 startingButtonPosition = button.position;
@@ -91,6 +93,12 @@ public class ButtonInput : MonoBehaviour,
             if (info.stop) {
                 skipCurrentDrag = false;
                 inDrag = false;
+                if (inputToLock != null) {
+                    inputToLock.locked = false;
+                }
+                if (inputObjectToLock != null) {
+                    inputObjectToLock.locked = false;
+                }
             }
             return;
         }

@@ -55,6 +55,7 @@ public class SlotTests : RoomTest {
 		var target = OnScreen(shelf);
 		int points = Status.parentPoints;
 
+		Pick();
 		DragAndCheck(IconPosition, target, () => Assert.Equal("toys-0(Clone)", Placed(shelf).name));
 		Assert.NotNull(Placed(shelf).GetComponent<ConnectedObject>());
 		Assert.True(items[0].inserted && items[0].selected);
@@ -75,6 +76,7 @@ public class SlotTests : RoomTest {
 		Room(BuildSlots);
 		var floor = bar.dropArea.transform.Find("Floor");
 
+		Pick();
 		Drag(IconPosition, OnScreen(floor));
 		Assert.Null(Placed(floor));
 		Assert.False(items[0].inserted || items[0].selected);

@@ -69,6 +69,7 @@ public class ToyTests : RoomTest {
 		Room(root => BuildToys(root, 0, InputHighlighterButton.DraggingType.SlotAccessories));
 		Cry();
 
+		Pick();
 		Drag(IconPosition, OnScreen(baby));
 		Assert.True(baby.state.pacifier);
 		Assert.False(baby.state.crying);
@@ -85,6 +86,7 @@ public class ToyTests : RoomTest {
 	public void ADuckGoesToAFreeBathSlotAndSqueaksWhenTapped() {
 		Room(root => BuildToys(root, 1, InputHighlighterButton.DraggingType.SlotAccessories));
 
+		Pick();
 		Drag(IconPosition, OnScreen(baby));
 		var slot = bath.Single(s => s.withObject);
 		var duck = slot.GetComponentInChildren<Paperella>();
@@ -100,6 +102,7 @@ public class ToyTests : RoomTest {
 	public void TheMusicBoxSpinsPlaysAndSoothesTheCrying() {
 		Room(root => BuildToys(root, 2, InputHighlighterButton.DraggingType.SlotRoom));
 		var crib = bar.dropArea.transform.Find("Crib");
+		Pick();
 		Drag(IconPosition, OnScreen(crib));
 		var box = crib.GetComponentInChildren<CarillonAnimator>();
 		Cry();
