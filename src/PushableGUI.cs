@@ -173,20 +173,20 @@ public class PushableGUI : MonoBehaviour, DragGesture.IDragGesture {
     }
     
     /// <summary>
-    /// Disabling is deferred: the component turns itself back on so the fade-out coroutine can run,
-    /// and showHide disables it again at the end.
+    /// Disabling a selfSufficient button is deferred: the component turns itself back on so the
+    /// fade-out coroutine can run, and showHide disables it again at the end.
     /// </summary>
     protected void OnDisable () {
         if (inDynamic)
         {
             return;
         }
-        inDynamic = true;
-        enabled = true;
         if (!gameObject.activeSelf)
         {
             restoreImmediately = true;
         } else if (selfSufficient) {
+            inDynamic = true;
+            enabled = true;
             StartCoroutine(showHide(false));
         }
     }
@@ -242,9 +242,9 @@ public class PushableGUI : MonoBehaviour, DragGesture.IDragGesture {
     protected void elaborateInput (bool firstCall, bool inArea, bool end) {
         if (firstCall || isGrowing != inArea || end) {
             isGrowing = inArea;
-            // Stopping all coroutines also cancels any running showHide or pending rect
-            // regeneration.
-            StopAllCoroutines();
+            // Only the running animation is stopped; a running showHide or pending rect
+            // regeneration goes on.
+            StopCoroutine("doAnimation");
             StartCoroutine("doAnimation", inArea && !end);
         }
     }

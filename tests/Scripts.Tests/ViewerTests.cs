@@ -35,4 +35,50 @@ public class ViewerTests : RoomTest {
 		Assert.False(items[1].gameObject.activeSelf);
 		Assert.Empty(Debug.errors);
 	}
+
+	[Fact]
+	public void TheIconIsNotDraggedBeforeAnItemIsChosenAndGivesBackTheInputItLocked() {
+		InputObject other = null;
+		Room(root => {
+			BuildViewer(root, SwipeAction.Cathegory.Floor);
+			other = Add<InputObject>(root, "Other");
+			viewer.GetComponent<ButtonInput>().inputObjectToLock = other;
+		});
+		var from = IconPosition;
+		DragAndCheck(from, new Vector2(640, 360), () => Assert.Equal(from, IconPosition));
+		Assert.False(other.locked);
+		Assert.Empty(Debug.errors);
+	}
+
+	[Fact]
+	public void OpeningTheViewerSwitchesOffItsButtonsEvenOneDraggedWhileItFades() {
+		PushableGUI plain = null, faded = null;
+		Room(root => {
+			BuildViewer(root, SwipeAction.Cathegory.Floor);
+			PushableGUI Button(string name, float x) {
+				var look = Add<GUITexture>(root, name, new Vector3(x, 0.9f, 0));
+				look.pixelInset = new Rect(-50, -50, 100, 100);
+				look.transform.localScale = Vector3.zero;
+				var button = look.gameObject.AddComponent<PushableGUI>();
+				button.GetComponent<DragGesture>().area = button.GetComponent<DropAreaRect>();
+				return button;
+			}
+			plain = Button("Plain", 0.2f);
+			faded = Button("Faded", 0.4f);
+			faded.selfSufficient = true;
+			viewer.sendEnabling = new[] { plain, faded };
+		});
+		Tap(IconPosition);
+		Step(5);
+		DragAndCheck(new Vector2(512, 648), new Vector2(600, 648), null);
+		Step(30);
+		Assert.False(plain.enabled);
+		Assert.False(faded.enabled);
+		Assert.Equal(0f, faded.alpha);
+		Input.PressKey(KeyCode.Escape);
+		Step(40);
+		Assert.True(plain.enabled && faded.enabled);
+		Assert.Equal(1f, faded.alpha);
+		Assert.Empty(Debug.errors);
+	}
 }
