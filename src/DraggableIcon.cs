@@ -146,7 +146,7 @@ public class DraggableIcon : Icon
 				return;
 			}
 
-			partialDrag = new Vector2(Mathf.Lerp(touch.totalDrag.x, -4.0f, 4.0f), Mathf.Lerp(touch.totalDrag.y, -4.0f, 4.0f));
+			partialDrag = new Vector2(Mathf.Clamp(touch.totalDrag.x, -4.0f, 4.0f), Mathf.Clamp(touch.totalDrag.y, -4.0f, 4.0f));
 
 			maybeActive = false;
 			shouldBeActive = true;

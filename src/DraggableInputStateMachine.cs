@@ -570,7 +570,7 @@ public class DraggableInputStateMachine : MonoBehaviour, Icon.IAction
 	void Start ()
 	{
 		pannel = getPannel (transform);
-		direction = horizontal ? Vector2.right : -Vector2.up;
+		direction = horizontal ? -Vector2.right : -Vector2.up;
 		if (inverseDirection)
 			direction = -direction;
 		skipActivations = true;

@@ -61,6 +61,20 @@ public class IconPanelTests : PlayTest {
 		Vector2 at = new Vector2(icon.getX(), icon.getY());
 		Assert.Equal(new Vector2(1152, 630), at);
 
+		// Past its 4 px start the icon follows the finger less that start.
+		Input.SetTouches(Finger(at, TouchPhase.Began));
+		Step();
+		Input.SetTouches(Finger(at + new Vector2(10, 0), TouchPhase.Moved));
+		Step();
+		Input.SetTouches(Finger(at + new Vector2(20, 0), TouchPhase.Moved));
+		Step();
+		Assert.Equal(at + new Vector2(16, 0), new Vector2(icon.getX(), icon.getY()));
+		Input.SetTouches(Finger(at + new Vector2(20, 0), TouchPhase.Ended));
+		Step();
+		Input.SetTouches();
+		Step(3);
+		Assert.Equal(at, new Vector2(icon.getX(), icon.getY()));
+
 		Stroke(at, at + new Vector2(-10, -10), at + new Vector2(-300, -150), new Vector2(300, 300));
 		Assert.True(bottle.activeSelf);
 		Assert.False(sphere.activeSelf);
@@ -69,6 +83,35 @@ public class IconPanelTests : PlayTest {
 		Step(10);
 		Assert.IsType<DraggableInputStateMachine.DraggableInputAutomata.Hidden>(sm.automata.currentState);
 		Assert.False(icon.isShowed());
+		Assert.Empty(Debug.errors);
+	}
+
+	[Fact]
+	public void AHorizontalPanelSlidesInOnASwipeTheWayItsIconsComeAndOutOnTheSwipeBack() {
+		DraggableInputStateMachine sm = null;
+		Play(root => {
+			var pannel = Add<IconPannel>(root, "Panel");
+			pannel.IconSizeX = pannel.IconSizeY = 100;
+			pannel.hiddenTime = -1;
+			sm = pannel.GetComponent<DraggableInputStateMachine>();
+			sm.draggable = sm.horizontal = true;
+			sm.area = new Rect(0.5f, 0, 0.5f, 0.3f);
+			sm.iconsPerColumn = 2;
+			sm.leftSpace = 0.1f;
+			sm.lenghtColumn = 0.5f;
+			var go = new GameObject("1 Toy");
+			go.transform.parent = pannel.transform;
+			go.AddComponent<GUITexture>();
+			var icon = go.AddComponent<DraggableIcon>();
+			icon.normal = icon.touched = new Texture2D(100, 100);
+			icon.dropArea = Add<DropAreaRect>(root, "Table");
+		});
+		Stroke(new Vector2(1150, 180), new Vector2(1110, 180));
+		Step(10);
+		Assert.IsType<DraggableInputStateMachine.DraggableInputAutomata.Draggable>(sm.automata.currentState);
+		Stroke(new Vector2(1000, 180), new Vector2(1040, 180));
+		Step(10);
+		Assert.IsType<DraggableInputStateMachine.DraggableInputAutomata.Hidden>(sm.automata.currentState);
 		Assert.Empty(Debug.errors);
 	}
 
