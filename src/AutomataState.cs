@@ -111,11 +111,12 @@ public abstract class AutomataState
 	
 	/// <summary>
 	/// Acquires temporarily for OnReset if not already held, then restores the previous acquired
-	/// state.
+	/// and registered state.
 	/// </summary>
 	public void Reset()
 	{
 		bool lastAcquired = acquired;
+		bool lastRegistered = registered;
 		if (!lastAcquired)
 			Acquire();
 		
@@ -123,6 +124,8 @@ public abstract class AutomataState
 		
 		if (!lastAcquired)
 			Release();
+		if (lastRegistered)
+			Register();
 	}
 	
 	protected virtual void OnReset()

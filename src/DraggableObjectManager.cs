@@ -43,7 +43,7 @@ public class DraggableObjectManager : MonoBehaviour {
 	{
 		foreach(DraggableObject obj in objects)
 		{
-			Destroy((obj.target == null) ? obj.gameObject : obj.target);
+			DestroyImmediate((obj.target == null) ? obj.gameObject : obj.target);
 		}
 		// The list is rebuilt from the children still present, including inactive ones.
 		objects = new List<DraggableObject>(GetComponentsInChildren<DraggableObject>(true));

@@ -92,7 +92,7 @@ public class LongPressGesture : InputSpecialization
 		if (area != null && area.drop(gesture.startPosition) == null)
 			return State.DontCapture;
 
-		if (!skip(gesture))
+		if (!skip(gesture) && test(gesture))
 			started = true;
 		if (send(gesture, start: true))
 			return State.Capture;
