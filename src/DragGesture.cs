@@ -229,8 +229,9 @@ public class DragGesture : InputSpecialization {
 		{
 			return State.DontCapture;
 		}
-		// While skipping, started stays false, so no start message reaches targets.
-		if(!skip(gesture))
+		// While skipping, or before the test passes, started stays false, so no start message
+		// reaches targets.
+		if(!skip(gesture) && test(gesture))
 		{
 			started = true;
 		}
