@@ -60,11 +60,10 @@ public class CharacterNurseryMovements : CharacterModifier
 			}
 			
 			string newAnimation = null;
-			// Never repeats the previous clip, which loops forever if only one quiet animation
-			// exists.
+			// Never repeats the previous clip, unless it is the only quiet animation.
 			do {
 				newAnimation = quietAnimations[rand.Next(quietAnimations.Length)];
-			} while (newAnimation == currentAnimation);
+			} while (newAnimation == currentAnimation && quietAnimations.Length > 1);
 
 			character.resetAnimations(true);
 			

@@ -65,6 +65,8 @@ public class DropAreaBaby : DropArea
 	{
 		if (childCollider == null) {
 			rescan ();
+			if (childCollider == null)
+				return null;
 		}
 		return childCollider.drop (point);
 	}
@@ -73,6 +75,8 @@ public class DropAreaBaby : DropArea
 	{
 		if (childCollider == null) {
 			rescan ();
+			if (childCollider == null)
+				return null;
 		}
 		// Type filtering is done here, then the child also applies its own filters.
 		foreach (InputHighlighterButton.DraggingType thisType in types) {
@@ -90,6 +94,8 @@ public class DropAreaBaby : DropArea
 	{
 		if (childCollider == null) {
 			rescan ();
+			if (childCollider == null)
+				return null;
 		}
 		foreach (InputHighlighterButton.DraggingType thisType in types) {
 			if (thisType == type) {

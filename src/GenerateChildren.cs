@@ -115,8 +115,7 @@ public class GenerateChildren : MonoBehaviour
         bool withAll=false)
     {
         List<ObjectViewerInfo> objects=new List<ObjectViewerInfo>();
-        // The loop bound of 3 means the fourth flag and otherObjects are never consulted here.
-        for(int j=0;j < 3;j++)
+        for(int j=0;j < 4;j++)
         {
             ReorderableListBoxCollider list=(new[]{dressesObjects, homeObjects, gamesObjects, otherObjects})[
                     j];
@@ -282,12 +281,10 @@ public class GenerateChildren : MonoBehaviour
         }
         BaseData genericData=scene.data["baby"].data;
         BabyData data=genericData as BabyData;
-        data.cap=false;
-        genericData.change();
-        // deltaSeconds is read before the null check on data, so a missing BabyData fails here.
-        deltaSeconds=data.deltaSeconds;
         if(data != null)
         {
+            data.cap=false;
+            deltaSeconds=data.deltaSeconds;
             test.babyData=data;
             genericData.change();
         } else
@@ -550,6 +547,7 @@ public class GenerateChildren : MonoBehaviour
         if(objectData.extraGifts > 0)
         {
             unselectable=false;
+            endedGifts=false;
         }
         if(!unselectable)
         {

@@ -90,9 +90,9 @@ public class GrowthTooth : MonoBehaviour {
 			initialize ();
 		}
 
-		// Example: couple 2 with increment 1 listens for tooth5. The chosen tooth value is not
-		// part of the name.
-		string eventName = this.teethEventBase + (this.couple * 2 + this.increment).ToString();
+		// Example: couple 2 with increment 1 listens for tooth5 when the chosen tooth is 0 and for
+		// tooth4 when it is 1.
+		string eventName = this.teethEventBase + (this.couple * 2 + (this.increment + this.tooth) % 2).ToString();
 
 		if (evt.name == eventName) {
 			target.enabled = true;

@@ -83,9 +83,8 @@ public class GrowthWeight : MonoBehaviour {
 
 			float mid = 1;
 			if (powerFactor != 1) {
-				// Pow(0, powerFactor) is 0 when startingDays is 0 and powerFactor is positive, so
-				// the division below is then not finite.
-				mid = Mathf.Pow(startingDays, powerFactor);
+				// A startingDays of 0 counts as 1, so the division below stays finite.
+				mid = Mathf.Pow(Mathf.Max(startingDays, 1), powerFactor);
 			}
 			for (int i = start; i <= stop; ++ i) {
 				// The first day counted only advances the counter and adds no weight.

@@ -137,7 +137,6 @@ public class ObjectiveManager : MonoBehaviour
 				continue;
 
 			objective.parameter = pair.Value;
-			currentObjectives.Add(objective);
 		}
 
 		foreach (string objname in data.currentObjectives) {

@@ -149,6 +149,7 @@ public class WashBaby : MonoBehaviour
 		// restore.
 		if(!inWash || !reverse || !expanded) return;
 
+		expanded = false;
 		StopAllCoroutines();
 		StartCoroutine(returnBack());
 	}
