@@ -36,9 +36,10 @@ public class GrowthTests : GameTest {
 		var status2 = room.Data<BabyStatusData>("babyStatus");
 		Assert.Equal(11, baby.daysForWeight);
 		Assert.InRange(baby.weight, 3.3f + 10 * 0.01f, 3.3f + 10 * 0.04f);
-		Assert.True(room.baby.transform.Find("Teeth").GetComponent<Renderer>().enabled);
 		Assert.Single(baby.teethNextCouples);
 		Assert.InRange(baby.teethNextCouples[0], 0, 1);
+		// The side picked at random for the couple: 0 grows its tooth on tooth2, 1 on tooth3.
+		Assert.Equal(baby.teethNextCouples[0] == 0, room.baby.transform.Find("Teeth").GetComponent<Renderer>().enabled);
 		var belly = room.character.animationBaby["belly"];
 		Assert.True(belly.enabled);
 		Assert.Equal(0.5f, belly.normalizedTime, 2);
@@ -59,6 +60,35 @@ public class GrowthTests : GameTest {
 		Assert.Equal(0.55f, belly.normalizedTime, 2);
 		Step(90);
 		Assert.Equal("sit", room.Shown());
+		Assert.Empty(Debug.errors);
+	}
+
+	[Fact]
+	public void ThePowerFactorScalesTheWeightAndTheSavedToothSideChoosesTheToothEvent() {
+		var room = BabyLifeRoom.Start(r => {
+			var status = r.Data<BabyStatusData>("babyStatus");
+			status.creationTime = status.lastGrowthCalculated = DateTime.Now.AddDays(-2);
+			r.Data<BabyData>("baby").teethNextCouples = new[] { 1 };
+			var growth = BabyLifeRoom.Child(r.scene.transform, "Growth").AddComponent<GrowthManager>();
+			var grows = growth.gameObject.AddComponent<GrowthWeight>();
+			grows.eventName = "weight";
+			grows.powerFactor = 2;
+			grows.minimumIncrement = grows.maximumIncrement = 0.1f;
+			var weight = Event<GrowthEventRepeated>(growth, "weight");
+			weight.executeEvery = Day;
+			weight.targets = new[] { growth.gameObject };
+			Event<GrowthEventSimple>(growth, "tooth2", 0, Day).broadcastTargets = new[] { r.room.gameObject };
+			Event<GrowthEventSimple>(growth, "tooth3", 3 * Day, 4 * Day).broadcastTargets = new[] { r.room.gameObject };
+			r.room.growthManager = growth;
+		});
+		Step(2);
+		// Days 1 and 2 add 0.1 * (1 - 1) and 0.1 * (4 - 1).
+		Assert.Equal(3.3f + 0.3f, room.Data<BabyData>("baby").weight, 3);
+		var teeth = room.baby.transform.Find("Teeth").GetComponent<Renderer>();
+		Assert.False(teeth.enabled);
+		room.Data<BabyStatusData>("babyStatus").creationTime = DateTime.Now.AddDays(-3);
+		Step(5);
+		Assert.True(teeth.enabled);
 		Assert.Empty(Debug.errors);
 	}
 }
