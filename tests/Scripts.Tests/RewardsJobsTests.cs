@@ -184,4 +184,27 @@ public class RewardsJobsTests : ShopAreaTest {
 		Assert.InRange(bath.stroke.line.transform.localScale.x, 17.9f, 18f); // 1.1 x (7.2 + 5.4 + the 3.7 between)
 		NoErrors();
 	}
+
+	[Fact]
+	public void ALoadOnTheSameDayKeepsTheDaysObjectivesAndItsExtraPoints() {
+		ObjectiveSimple feed = null;
+		for (int start = 0; start < 2; start++) {
+			if (start > 0)
+				EngineLoop.Reset();
+			Room(root => {
+				var manager = Objectives(root);
+				feed = Objective(manager, "feed");
+				// Never picked, so never one of the day's objectives.
+				var walk = Objective(manager, "walk");
+				walk.baseObjective = false;
+				walk.unselectable = true;
+			});
+			Step(2);
+		}
+		var status = Data<BabyStatusData>("babyStatus");
+		int parent = status.parentPoints;
+		feed.done = true;
+		Assert.Equal(parent + 100 + 200, status.parentPoints);
+		NoErrors();
+	}
 }
