@@ -201,6 +201,17 @@ public class SceneJobsTests : GameTest {
 		Assert.Empty(Debug.errors);
 	}
 
+	[Fact]
+	public void WithASingleQuietClipTheNurseryBabyPlaysItAgain() {
+		LoaderGoingTo(NurseryScene);
+		StepUntilShown(Scenes.NewGame);
+		GameObject.Find("baby").GetComponent<CharacterNurseryMovements>().quietAnimations = new[] { "kick" };
+		// Past two of the longest waits, so the clip has been drawn twice.
+		Step(320);
+		Assert.Equal("kick", Idle());
+		Assert.Empty(Debug.errors);
+	}
+
 	/// <summary>A text of the loader's internationalization (its English branch, "Texts").</summary>
 	protected static void Text(string key, string value) {
 		var entry = new GameObject(key).AddComponent<InternationalizationValue>();
