@@ -68,4 +68,25 @@ public class GiftJobsTests : ShopAreaTest {
 		Assert.Equal(0, place.childCount);
 		NoErrors();
 	}
+
+	[Fact]
+	public void AGiftMayComeFromTheOtherObjects() {
+		GenerateChildren nursery = null;
+		ObjectViewerInfo ball = null;
+		Room(root => {
+			nursery = Nursery(root, 12 * 3600);
+			ball = Toy(root, "ball");
+			nursery.otherObjects.list.Add(ball.GetComponent<BoxCollider>());
+			nursery.giftPoints = new[] { 100 };
+			nursery.giftAdded = new[] { 1 };
+			nursery.giftMarkers = new[] { new GameObject("Marker") };
+		});
+		Step(5);
+		var status = Data<BabyStatusData>("babyStatus");
+		status.parentPoints += 150;
+		status.change();
+		Step(5);
+		Assert.Equal(new[] { ball }, nursery.giftList);
+		NoErrors();
+	}
 }
