@@ -822,4 +822,32 @@ public class BabyCareTests : GameTest {
 		Assert.False(ill.match || curing.match);
 		Errors();
 	}
+
+	[Fact]
+	public void J35_ABathLeftAgainBeforeTheTubIsOpenedIsLeftWithoutAFade() {
+		BathPlace bath = null;
+		var room = CareRoom.Build(more: BathPlace.In(b => bath = b));
+		var fade = bath.wash.fadeCamera;
+		Step(5);
+		bath.place.act();
+		StepUntil(() => room.gui.place == GUIState.Place.Wash);
+		Drag(BathPlace.TubRect.center, BathPlace.TubRect.center + new Vector2(0, 400));
+		StepUntil(() => room.character.state.washing && fade.factor == 0);
+		Input.PressKey(KeyCode.Escape);
+		StepUntil(() => !room.character.state.washing && room.gui.place != GUIState.Place.None && fade.factor == 0);
+		Assert.Equal(bath.wash.backTarget, room.generate.transform.parent);
+
+		// Back in the bath and out again with the tub closed: the baby is where it was, no fade.
+		bath.place.act();
+		StepUntil(() => room.gui.place == GUIState.Place.Wash);
+		Input.PressKey(KeyCode.Escape);
+		float darkest = 0;
+		for (int i = 0; i < 90; ++i) {
+			Step();
+			darkest = Mathf.Max(darkest, fade.factor);
+		}
+		Assert.Equal(0, darkest);
+		Assert.NotEqual(GUIState.Place.Wash, room.gui.place);
+		Errors();
+	}
 }
