@@ -68,6 +68,26 @@ public class BarTests : RoomTest {
 	}
 
 	[Fact]
+	public void ABarDraggedOnlyUpAndDownIgnoresASidewaysDrag() {
+		Room(root => {
+			BuildBar(root);
+			bar.gameObject.AddComponent<DirectionalDragGesture>().area = bar.GetComponent<DropAreaRect>();
+			bar.gameObject.AddComponent<BarDragInput>();
+		});
+		var start = new Vector2(1160, 350);
+		EngineLoop.RunFor(2.5f, Frame);
+
+		Drag(start, start + new Vector2(-420, 320));
+		Step(60);
+		Assert.Equal(1f, bar.expansion);
+
+		Drag(start, start + new Vector2(0, 320));
+		Step(60);
+		Assert.Equal(0f, bar.expansion);
+		Assert.Empty(Debug.errors);
+	}
+
+	[Fact]
 	public void TheBarRetractsByItselfThirtySecondsAfterAnIconIsTapped() {
 		Room(root => {
 			BuildBar(root);
