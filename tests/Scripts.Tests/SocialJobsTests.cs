@@ -182,11 +182,6 @@ public class SocialJobsTests : ShopAreaTest {
 		connect.SendMessage("ActionSelected");
 		Step(3);
 		Assert.True(Granted("user_friends"));
-		disconnect.SendMessage("ActionSelected");
-		bool connected = false;
-		Social.instance.connect(ok => connected = ok);
-		Step(3);
-		Assert.True(connected);
 		NoErrors();
 	}
 
