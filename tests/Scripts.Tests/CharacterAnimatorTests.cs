@@ -16,8 +16,8 @@ public class CharacterAnimatorTests : PlayTest {
 		});
 	}
 
-	[Fact]
-	public void TheGeneratedPlayerPlaysItsStepsInTurnAtEachClipEndWithTheDeformationPosesFrozen() {
+	/// <summary>A scene whose player is generated from Model() at its start; returns its animator.</summary>
+	CharacterAnimator GeneratedPlayer() {
 		CharacterAnimator animator = null;
 		Play(root => {
 			var player = Add<DefaultPlayerGenerator>(root, "Player");
@@ -25,6 +25,12 @@ public class CharacterAnimatorTests : PlayTest {
 			player.gameObject.AddComponent<StartPlayerGeneration>();
 			animator = player.GetComponent<CharacterAnimator>();
 		});
+		return animator;
+	}
+
+	[Fact]
+	public void TheGeneratedPlayerPlaysItsStepsInTurnAtEachClipEndWithTheDeformationPosesFrozen() {
+		CharacterAnimator animator = GeneratedPlayer();
 		Assert.Equal(new[] { "idle", "walk" }, animator.clips.Keys.OrderBy(k => k));
 		var model = animator.animations.Single();
 		Assert.Equal(animator.mainJoint, model.transform.parent);
@@ -92,13 +98,7 @@ public class CharacterAnimatorTests : PlayTest {
 
 	[Fact]
 	public void AModelLackingAClipJoinsAndThatClipStillBlendsInOnTheOthers() {
-		CharacterAnimator animator = null;
-		Play(root => {
-			var player = Add<DefaultPlayerGenerator>(root, "Player");
-			player.model = Model();
-			player.gameObject.AddComponent<StartPlayerGeneration>();
-			animator = player.GetComponent<CharacterAnimator>();
-		});
+		CharacterAnimator animator = GeneratedPlayer();
 		var hat = new GameObject("Hat").AddComponent<Animation>();
 		hat.AddClip(new AnimationClip("idle", 1), "idle");
 		animator.addAnimation(animator.mainJoint, hat);

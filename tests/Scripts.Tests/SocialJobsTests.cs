@@ -12,6 +12,16 @@ public class SocialJobsTests : ShopAreaTest {
 		PlayGameServices.submitScore("general", general);
 	}
 
+	/// <summary>A first session that ends with 300 parent and 200 happiness points saved.</summary>
+	void FirstSessionEarnsPoints() {
+		Loader();
+		var status = Data<BabyStatusData>("babyStatus");
+		status.parentPoints = 300;
+		status.happyPoints = 200;
+		status.change();
+		EngineLoop.Reset();
+	}
+
 	[Fact]
 	public void TheStartSubmitsTheScoresAndTheBookShowsTheRankedList() {
 		// Two other players on the service.
@@ -22,12 +32,7 @@ public class SocialJobsTests : ShopAreaTest {
 		PlayGameServices.testSetPlayer("me", "Me");
 		PlayGameServices.signOut();
 		// A first session earns points; the next start submits them.
-		Loader();
-		var status = Data<BabyStatusData>("babyStatus");
-		status.parentPoints = 300;
-		status.happyPoints = 200;
-		status.change();
-		EngineLoop.Reset();
+		FirstSessionEarnsPoints();
 
 		BookText page = null;
 		SyncronizeTextWithLeaderboard[] rows = null;
@@ -188,12 +193,7 @@ public class SocialJobsTests : ShopAreaTest {
 	[Fact]
 	public void ScoresTheServiceRefusedAreSentAgainOnItsNextTry() {
 		PlayGameServices.testSetPlayer("me", "Me");
-		Loader();
-		var status = Data<BabyStatusData>("babyStatus");
-		status.parentPoints = 300;
-		status.happyPoints = 200;
-		status.change();
-		EngineLoop.Reset();
+		FirstSessionEarnsPoints();
 		PlayGameServices.testSubmitError = "network error";
 		var scene = Room(root => Make<Leaderboard>("Board", root).scene = root.GetComponent<SwapScene>());
 		Step(10);
