@@ -51,7 +51,7 @@ public class LanguageSelector : InternationalizationBase
 	protected void start(){
 		if(started) return;
 		started = true;
-		if(languageDataString!=null && languageDataString!=string.Empty){
+		if(!string.IsNullOrEmpty(languageDataString)){
 			SwapScene s = SwapScene.GetScene(transform);
 			if(s){
 				languageData = s.data[languageDataString].data as Language.LanguageData;
