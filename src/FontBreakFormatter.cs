@@ -19,7 +19,7 @@ public class FontBreakFormatter : FontFormatter {
 	
 	protected override void globalFilter () {
 		Renderer renderer = utilityText.GetComponent<Renderer>();
-		TextMesh obj = GetComponent<TextMesh>();
+		TextMesh realText = GetComponent<TextMesh>();
 		
 		HashSet<int> theBreaks = new HashSet<int>();
 		HashSet<int> removals = new HashSet<int>();
@@ -31,13 +31,13 @@ public class FontBreakFormatter : FontFormatter {
 		int fixStop = 0;
 		
 		// The measuring mesh copies every font setting so its bounds match the real text.
-		utilityText.font = obj.font;
-		utilityText.fontSize = obj.fontSize;
-		utilityText.fontStyle = obj.fontStyle;
-		utilityText.characterSize = obj.characterSize;
-		utilityText.lineSpacing = obj.lineSpacing;
-		utilityText.tabSize = obj.tabSize;
-		utilityText.richText = obj.richText;
+		utilityText.font = realText.font;
+		utilityText.fontSize = realText.fontSize;
+		utilityText.fontStyle = realText.fontStyle;
+		utilityText.characterSize = realText.characterSize;
+		utilityText.lineSpacing = realText.lineSpacing;
+		utilityText.tabSize = realText.tabSize;
+		utilityText.richText = realText.richText;
 		
 		// Starts at 1, so the first character can never become a break.
 		for (int i = 1; i < chars.Count; i++) {

@@ -123,10 +123,10 @@ public class FontFormatter : FontFormatterBase  {
 		// The first n tags of each stack are skipped as already open and shared with the previous
 		// char.
 		string res = string.Empty;
-		int ls = n;
+		int toSkip = n;
 		foreach (Tag t in olds) {
-			if (ls > 0) {
-				ls--;
+			if (toSkip > 0) {
+				toSkip--;
 				continue;
 			}
 			// Old tags are prepended so they close in reverse opening order.
@@ -134,13 +134,13 @@ public class FontFormatter : FontFormatterBase  {
 		}
 		// With nothing open before, every new tag must be opened, so no tag is skipped.
 		if (olds.Count == 0) {
-			ls = 0;
+			toSkip = 0;
 		} else {
-			ls = n;
+			toSkip = n;
 		}
 		foreach (Tag t in news) {
-			if (ls > 0) {
-				ls--;
+			if (toSkip > 0) {
+				toSkip--;
 				continue;
 			}
 			res += openCloseFilteredTag(t, true, outline, ending);
@@ -393,15 +393,15 @@ public class FontFormatter : FontFormatterBase  {
 		}
 		complete = true;
 		
-		int start2 = Mathf.Max(start, 0);
+		int startIndex = Mathf.Max(start, 0);
 		// Reading lenString here sees complete already true, so it returns chars.Count without
 		// recursing.
-		int stop2 = Mathf.Min(stop, lenString);
+		int stopIndex = Mathf.Min(stop, lenString);
 		if (stop < 0) {
-			stop2 = lenString;
+			stopIndex = lenString;
 		}
 		// Negative stop means to the end; start and stop must otherwise lie within chars.
-		List<SingleChar> subChars = chars.GetRange(start2, stop2-start2);
+		List<SingleChar> subChars = chars.GetRange(startIndex, stopIndex-startIndex);
 		_text += setupText(subChars);
 		_outline += setupOutline(subChars);
 		if (!skipFormatting) {
