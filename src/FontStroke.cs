@@ -35,7 +35,7 @@ public class FontStroke : MonoBehaviour
 
 	protected void setup()
 	{
-		bool v = line.enabled;
+		bool wasEnabled = line.enabled;
 		line.enabled = true;
 
 		// Divides by the line's width at scale 1, so multiplying a target width by baseW gives the
@@ -43,7 +43,7 @@ public class FontStroke : MonoBehaviour
 		// are read while it is shown.
 		baseW = (1 + pad) / line.bounds.size.x;
 
-		line.enabled = v;
+		line.enabled = wasEnabled;
 	}
 	
 	protected void Start()
@@ -95,18 +95,18 @@ public class FontStroke : MonoBehaviour
 			}
 		}
 
-		bool v = GetComponent<Renderer>().enabled;
+		bool wasEnabled = GetComponent<Renderer>().enabled;
 		GetComponent<Renderer>().enabled = true;
-		GetComponent<Renderer>().enabled = v;
+		GetComponent<Renderer>().enabled = wasEnabled;
 
-		var newp = bounds.center;
-		newp.x = bounds.center.x;
+		var position = bounds.center;
+		position.x = bounds.center.x;
 
-		line.transform.position = newp;
+		line.transform.position = position;
 
-		var news = line.transform.localScale;
+		var scale = line.transform.localScale;
 		// Width follows the combined bounds, so the line covers text plus extras.
-		news.x = bounds.size.x * baseW;	
-		line.transform.localScale = news;
+		scale.x = bounds.size.x * baseW;	
+		line.transform.localScale = scale;
 	}
 }
