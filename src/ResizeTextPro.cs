@@ -25,7 +25,7 @@ public class ResizeTextPro : MonoBehaviour
 	protected Vector2 oldSize;
 	protected Vector3 oldCanvasSize;
 
-	protected float param;
+	protected float rectHeight;
 
 	protected void Start()
 	{
@@ -90,16 +90,16 @@ public class ResizeTextPro : MonoBehaviour
 		
 		// Height of the rect in screen pixels; the sign depends on corner order, which is why
 		// update takes the absolute value.
-		param = (canvasCamera.WorldToScreenPoint(c1) - canvasCamera.WorldToScreenPoint(c2)).y;
+		rectHeight = (canvasCamera.WorldToScreenPoint(c1) - canvasCamera.WorldToScreenPoint(c2)).y;
 
 		update();
 	}
 
 	protected void update()
 	{
-		// Example: fontSize 20, factor 1, param 400 and naturalSizeRect 200 give size 40.
+		// Example: fontSize 20, factor 1, rectHeight 400 and naturalSizeRect 200 give size 40.
 		// naturalSizeRect must not be zero.
-		text.fontSize = Mathf.Abs(fontSize * factor * param / naturalSizeRect);
+		text.fontSize = Mathf.Abs(fontSize * factor * rectHeight / naturalSizeRect);
 	}
 	
 	public void resize(float f)

@@ -58,11 +58,11 @@ public class resizeText : MonoBehaviour, DragGesture.IDragGesture {
                 updated = true;
                 // The bounds are read with the renderer switched on, and its earlier enabled state
                 // is put back afterwards, so this call never changes visibility.
-                bool enabled = GetComponent<Renderer>().enabled;
+                bool rendererEnabled = GetComponent<Renderer>().enabled;
                 GetComponent<Renderer>().enabled = true;
                 Vector3 min = referenceCamera.WorldToScreenPoint(GetComponent<Renderer>().bounds.min),
                         max = referenceCamera.WorldToScreenPoint(GetComponent<Renderer>().bounds.max);
-                GetComponent<Renderer>().enabled = enabled;
+                GetComponent<Renderer>().enabled = rendererEnabled;
                 float padScale = 1;
                 // The aspect ratio is capped at maximumWidthRatio. For example, 1920x1080 gives
                 // 1.78*1920 ≈ 3413, while 2560x1080 is capped to 2*2560 = 5120.

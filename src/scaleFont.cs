@@ -13,22 +13,22 @@ public class scaleFont : MonoBehaviour
 	{
 		// The inspector font size is read as a size designed for a screen baseSize pixels tall or
 		// wide.
-		float widthScale = GetComponent<GUIText>().fontSize / baseSize;
+		float scale = GetComponent<GUIText>().fontSize / baseSize;
 		
 		switch (direction)
 		{
 			case Direction.Width:
 				// Example: size 24 at base 480 on a 960-pixel screen gives 48.
-				GetComponent<GUIText>().fontSize = (int)Mathf.Round(widthScale * Screen.width);
+				GetComponent<GUIText>().fontSize = (int)Mathf.Round(scale * Screen.width);
 				break;
 			case Direction.Height:
-				GetComponent<GUIText>().fontSize = (int)Mathf.Round(widthScale * Screen.height);
+				GetComponent<GUIText>().fontSize = (int)Mathf.Round(scale * Screen.height);
 				break;
 			case Direction.Minimum:
-				GetComponent<GUIText> ().fontSize= (int)Mathf.Round (widthScale * Mathf.Min (Screen.width, Screen.height));
+				GetComponent<GUIText> ().fontSize= (int)Mathf.Round (scale * Mathf.Min (Screen.width, Screen.height));
 				break;
 			default:
-				GetComponent<GUIText> ().fontSize= (int)Mathf.Round (widthScale * Mathf.Max (Screen.width, Screen.height));
+				GetComponent<GUIText> ().fontSize= (int)Mathf.Round (scale * Mathf.Max (Screen.width, Screen.height));
 				break;
 		}
 	}
