@@ -40,32 +40,32 @@ public class SyncronizeText : MonoBehaviour
 			database = scene.internationalization;
 		}
 
-		var v = baseString;
+		var text = baseString;
 
 		// With updateWithString set, baseString is shown as it is and no translation or material
 		// is looked up.
 		if(!updateWithString)
 		{
-			v = database.getValue(baseString, language, tags);
+			text = database.getValue(baseString, language, tags);
 
 			if(setupMaterial && !updateWithString && meshRenderer != null)
 			{
-				var m = database.getFont(baseString, language, tags);
+				var font = database.getFont(baseString, language, tags);
 
 				// When no font is given for this language, the material from Start is used again.
-				if(m == null)
-					m = oldMaterial;
+				if(font == null)
+					font = oldMaterial;
 
 				// The current color moves onto the new material so a font swap does not change the
 				// tint.
 				if(setupColorInMaterial)
-					m.color = meshRenderer.sharedMaterial.color;
+					font.color = meshRenderer.sharedMaterial.color;
 
-				meshRenderer.sharedMaterial = m;
+				meshRenderer.sharedMaterial = font;
 			}
 		}
 
-		formatter.rawText = v;
+		formatter.rawText = text;
 	}
 
 	protected void Start()
