@@ -15,9 +15,9 @@ public class InternationalizationAffectionIndex : InternationalizationStringPara
 		// Average points per day picks the first band whose limit is above it. For example, 12
 		// points over 4 days is 3, which with values {2,5} picks baseStrings[1]. With zero days
 		// unknownString is used.
-		int total = objectiveData.daysNumber;
-		if (total == 0) return unknownString;
-		float average = (float)babyStatusData.points / total;
+		int days = objectiveData.daysNumber;
+		if (days == 0) return unknownString;
+		float average = (float)babyStatusData.points / days;
 		for (int i = 0; i < values.Length; i++) if (average < values[i]) return baseStrings[i];
 		// Averages past every limit use the last string; baseStrings therefore needs at least
 		// values.Length entries.

@@ -18,10 +18,10 @@ public class InternationalizationGroup : InternationalizationBase
 		if (started) return;
 		started = true;
 		dictionary = new Dictionary<string, List<InternationalizationNamed>>();
-		foreach (InternationalizationNamed latin in GetComponents<InternationalizationNamed>())
+		foreach (InternationalizationNamed named in GetComponents<InternationalizationNamed>())
 		{
-			if (!dictionary.ContainsKey(latin.propertyName)) dictionary[latin.propertyName] = new List<InternationalizationNamed>();
-			dictionary[latin.propertyName].Add(latin);
+			if (!dictionary.ContainsKey(named.propertyName)) dictionary[named.propertyName] = new List<InternationalizationNamed>();
+			dictionary[named.propertyName].Add(named);
 		}
 	}
 	public override string getValue(string propertyName, Language language, string[] tags)

@@ -12,10 +12,10 @@ public class InternationalizationNode : InternationalizationGroup
 		started = true;
 		dictionary = new Dictionary<string, List<InternationalizationNamed>>();
 		foreach (Transform child in transform)
-			foreach (InternationalizationNamed latin in child.GetComponents<InternationalizationNamed>())
+			foreach (InternationalizationNamed named in child.GetComponents<InternationalizationNamed>())
 			{
-				if (!dictionary.ContainsKey(latin.propertyName)) dictionary[latin.propertyName] = new List<InternationalizationNamed>();
-				dictionary[latin.propertyName].Add(latin);
+				if (!dictionary.ContainsKey(named.propertyName)) dictionary[named.propertyName] = new List<InternationalizationNamed>();
+				dictionary[named.propertyName].Add(named);
 			}
 	}
 }

@@ -17,19 +17,19 @@ public class InternationalizationValue : InternationalizationNamed
 		if(scene==null && getFromInternationalization){
 			scene = SwapScene.GetScene(transform);
 		}
-		string temp = propertyValue;
+		string text = propertyValue;
 		if(parameters!=null && parameters.Length>=1){
 			// Each parameter's ToString is evaluated on every call, which also re-runs any
 			// recolouring side effects.
 			object[] parametri = System.Array.ConvertAll(parameters,x=>x.ToString());
-			temp = string.Format(propertyValue, parametri);
+			text = string.Format(propertyValue, parametri);
 		}
 		// When this flag is set, the formatted text is treated as a key, so parameters can select
 		// which key gets looked up.
 		if(getFromInternationalization){
-			return scene.internationalization.getValue(temp, language, tags);
+			return scene.internationalization.getValue(text, language, tags);
 		}
-		return temp;
+		return text;
 	}
 
 	/// <summary>

@@ -12,11 +12,11 @@ public class LanguagePhrase : InternationalizationNamed
 	public override string getValue (string propertyName, Language language, string[] tags)
 	{
 		string str = baseString.getValue(propertyName,language,tags);
-		string[] ss = new string[parameters.Length];
+		string[] values = new string[parameters.Length];
 		for(int i=0;i<parameters.Length;i++){
-			ss[i]=parameters[i].getValue(propertyName,language,tags);
+			values[i]=parameters[i].getValue(propertyName,language,tags);
 		}
-		return string.Format(str,ss);
+		return string.Format(str,values);
 	}
 
 	/// <summary>

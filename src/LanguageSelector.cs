@@ -76,21 +76,21 @@ public class LanguageSelector : InternationalizationBase
 		if(autoLanguage!=null){
 			return autoLanguage;
 		}
-		string l = Language.defaultLanguage();
+		string langName = Language.defaultLanguage();
 		if(languageData!=null && languageData.lang!=null && languageData.lang!=string.Empty){
-			l = languageData.lang;
+			langName = languageData.lang;
 		}
-		Language d = null;
+		Language fallback = null;
 		foreach(LanguageEntry entry in GetComponents<LanguageEntry>()){
 			if(entry.skipLanguage){
 				continue;
 			}
-			if(entry.language.lang==l) return entry.language;
+			if(entry.language.lang==langName) return entry.language;
 			if(entry.defaultLanguage){
-				d = entry.language;
+				fallback = entry.language;
 			}
 		}
-		return d;
+		return fallback;
 	}
 
 	/// <summary>
