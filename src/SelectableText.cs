@@ -244,7 +244,7 @@ public class SelectableText : MonoBehaviour {
             }
         }
         
-        bool oldE = e;
+        bool activating = e;
         if (mutual >= 0)
         {
             // For a single mutual side, the behaviours and colour follow mutualEmpty instead of e.
@@ -253,7 +253,7 @@ public class SelectableText : MonoBehaviour {
         
         for (int i = 0; i < 2; i++)
         {
-            MonoBehaviour[] bs = new MonoBehaviour[][]{followBehaviours1, followBehaviours2}[i];
+            MonoBehaviour[] behaviours = new MonoBehaviour[][]{followBehaviours1, followBehaviours2}[i];
             if (mutual >= 0 && mutual != i)
             {
                 continue;
@@ -263,7 +263,7 @@ public class SelectableText : MonoBehaviour {
             {
                 continue;
             }
-            foreach (MonoBehaviour m in bs) {
+            foreach (MonoBehaviour m in behaviours) {
                 m.enabled = e;
             }
         }
@@ -300,7 +300,7 @@ public class SelectableText : MonoBehaviour {
             {
                 t = newT;
             }
-            setColor(Color.Lerp(activatedColor, deactivatedColor, newT), oldE, mutual);
+            setColor(Color.Lerp(activatedColor, deactivatedColor, newT), activating, mutual);
         }
     }
 }

@@ -112,7 +112,7 @@ public class Sequence: SequenceAction, IBackStack {
 		inExecution = true;
 		// withBack is a one-shot request consumed here; the local copy decides whether to pop this
 		// sequence from the back stack at the end.
-		bool wb = withBack;
+		bool onBackStack = withBack;
 		if (withBack)
 			scene.backStack.addToStack (this);
 		withBack = false;
@@ -120,7 +120,7 @@ public class Sequence: SequenceAction, IBackStack {
 			currentAction = action;
 			yield return actionExecution = StartCoroutine(action.act(scene));
 		}
-		if (wb)
+		if (onBackStack)
 			scene.backStack.removeElement (this);
 		if (helpAction != null)
 			helpAction.terminated ();

@@ -176,14 +176,14 @@ public class SequenceDialogue : SequenceAction {
 				if (!last && !pars.newPage)
 					continue;
 				else {
-					FontFormatterTextPro.SplitData spd;
+					FontFormatterTextPro.SplitData split;
 					while (true) {
-						spd = textForTest.splitInPage (str);
+						split = textForTest.splitInPage (str);
 						// Only the final piece of the final text counts as last; earlier pieces
 						// show a continue arrow.
-						yield return StartCoroutine (actMessage (spd.last == string.Empty ? last : false,
-							spd.first, internationalization, spd.last != string.Empty));
-						str = spd.last;
+						yield return StartCoroutine (actMessage (split.last == string.Empty ? last : false,
+							split.first, internationalization, split.last != string.Empty));
+						str = split.last;
 						if (str == string.Empty)
 							break;
 					}
