@@ -52,7 +52,7 @@ public class SequenceExpandBar : SequenceAction {
 			return;
 		if (bar.receiver == null)
 			return;
-		if (((MonoBehaviour)bar.receiver).GetInstanceID () != GetInstanceID ())
+		if (bar.receiver.GetInstanceID () != GetInstanceID ())
 			return;
 		if (expanded == contract)
 			return;

@@ -75,7 +75,7 @@ public class SyncronizeText : MonoBehaviour
 		if(formatter == null)
 			formatter = GetComponent<FontFormatterBase>();
 
-		meshRenderer = formatter.GetComponent<MeshRenderer>() as Renderer;
+		meshRenderer = formatter.GetComponent<MeshRenderer>();
 
 		if(meshRenderer != null)
 			oldMaterial = meshRenderer.sharedMaterial;
