@@ -6,7 +6,7 @@ using Xunit;
 using Xunit.Abstractions;
 
 /// <summary>
-/// The room the care jobs (issue 13: J32-J39) run in: the new-game scene the start's loader goes on
+/// The room the care tests run in: the new-game scene the start's loader goes on
 /// to, built as its scene file would hold it (GUIInfo, Sequence and InputStack on the root, a camera,
 /// the GenerateChildren that spawns the baby from its prefab, the quilt, the catalogue lists and the
 /// objective manager). The places' prefabs are made before the start, as a prefab made inside a

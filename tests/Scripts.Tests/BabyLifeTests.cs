@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J45 the baby's life by the clock and its animation tree; J40 the hug that calms it.</summary>
+/// <summary>The baby's life by the clock and its animation tree; the hug that calms it.</summary>
 public class BabyLifeTests : GameTest {
 	/// <summary>Whole seconds as frames until the condition holds.</summary>
 	static void Seconds(Func<bool> condition, int max) {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J27: icon bars expand and retract; a dragged icon lights the areas that take it and a drop runs their actions.</summary>
+/// <summary>Icon bars expand and retract; a dragged icon lights the areas that take it and a drop runs their actions.</summary>
 public class BarTests : RoomTest {
 	ButtonInput icon;
 	Material shelfLook;

@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J47: the birthday, announced at 180 days and run by BirthdayAction in the room.</summary>
+/// <summary>The birthday, announced at 180 days and run by BirthdayAction in the room.</summary>
 public class BirthdayTests : GameTest {
 	BabyLifeRoom room;
 	SequenceBirthday announce;

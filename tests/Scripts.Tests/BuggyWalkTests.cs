@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>J48: the buggy walk, from the room's button to the run counted back in the room.</summary>
+/// <summary>The buggy walk, from the room's button to the run counted back in the room.</summary>
 public class BuggyWalkTests : PlayTest {
 	const string Walk = "Walk";
 	BuggyMover mover;

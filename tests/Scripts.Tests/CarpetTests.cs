@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J50: carpet play, the baby crawling to the toys dropped on the mat.</summary>
+/// <summary>Carpet play, the baby crawling to the toys dropped on the mat.</summary>
 public class CarpetTests : PlayTest {
 	CarpetAction carpet;
 	PlayAnimationUse toMat;

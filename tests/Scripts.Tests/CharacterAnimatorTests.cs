@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J53: the generic animated character and the animation sets.</summary>
+/// <summary>The generic animated character and the animation sets.</summary>
 public class CharacterAnimatorTests : PlayTest {
 	static GameObject Model() {
 		return EngineLoop.Asset(() => {

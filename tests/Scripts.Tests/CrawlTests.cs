@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J51: the crawl pad's run counter and help, and the draggable floor objects.</summary>
+/// <summary>The crawl pad's run counter and help, and the draggable floor objects.</summary>
 public class CrawlTests : PlayTest {
 	/// <summary>The help slideshow's camera prefab (its plane is reference 20) and one slide.</summary>
 	internal static HelpSlides Slides(Transform root, string slide) {

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J20: the gift queue and opening a gift.</summary>
+/// <summary>The gift queue and opening a gift.</summary>
 public class GiftJobsTests : ShopAreaTest {
 	static ObjectViewerInfo Toy(Transform root, string index) {
 		var info = Make<BoxCollider>(index, root).gameObject.AddComponent<ObjectViewerInfo>();

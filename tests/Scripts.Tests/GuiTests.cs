@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J54: a GUIInfo change switches on exactly the icons, inputs and drop areas whose GUIState matches.</summary>
+/// <summary>A GUIInfo change switches on exactly the icons, inputs and drop areas whose GUIState matches.</summary>
 public class GuiTests : RoomTest {
 	ButtonInput icon;
 	GUIState iconState;

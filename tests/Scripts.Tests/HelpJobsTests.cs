@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J24 help slides, J25 context help.</summary>
+/// <summary>Help slides, context help.</summary>
 public class HelpJobsTests : ShopAreaTest {
 	/// <summary>The slides' camera prefab: a plane (reference 20) that shows the slide, faded in.</summary>
 	static HelpSlides Slides(Transform root, params string[] slides) {
@@ -75,7 +75,7 @@ public class HelpJobsTests : ShopAreaTest {
 		});
 		Assert.False(Data<ObjectsData>("objects").helpCrawlDone);
 
-		pad.SendMessage("endPlayAnimationUse", false); // the pad's PlayAnimationUse has arrived (J31)
+		pad.SendMessage("endPlayAnimationUse", false); // the pad's PlayAnimationUse has arrived
 		Assert.True(help.showed);
 		Assert.True(Saved("objects")["helpCrawlDone"].b);
 		pad.SendMessage("startPlayAnimationUse", true); // going back closes them

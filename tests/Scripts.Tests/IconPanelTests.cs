@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J52: the legacy icon panels and multitouch (SelsaNia banks, automata, 3D touches).</summary>
+/// <summary>The legacy icon panels and multitouch (SelsaNia banks, automata, 3D touches).</summary>
 public class IconPanelTests : PlayTest {
 	static Touch Finger(Vector2 at, TouchPhase phase, int id = 0) {
 		return new Touch { fingerId = id, position = at, deltaTime = Frame, tapCount = 1, phase = phase };

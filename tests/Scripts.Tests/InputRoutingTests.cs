@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J56: touches and tilt routed to game objects (InputStack and the older chain).</summary>
+/// <summary>Touches and tilt routed to game objects (InputStack and the older chain).</summary>
 public class InputRoutingTests : PlayTest {
 	static readonly Vector2 Centre = new Vector2(640, 360);
 

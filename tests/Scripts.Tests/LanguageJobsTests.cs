@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J12 switch language, J13 localised text with parameters, J14 reminders: the loader's
+/// <summary>Switch language, localised text with parameters, reminders: the loader's
 /// languages (English and Italian texts) and objects of the scene it goes on to.</summary>
 public class LanguageJobsTests : GameTest {
 	LanguageSelector selector;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J55: the layout helpers place and size their objects from the screen and the camera.</summary>
+/// <summary>The layout helpers place and size their objects from the screen and the camera.</summary>
 public class LayoutTests : RoomTest {
 	[Theory]
 	[InlineData(1280, 720)]

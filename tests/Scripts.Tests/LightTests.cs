@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J42: the lamp is turned on and off; the room mixes its day and night looks by the clock.</summary>
+/// <summary>The lamp is turned on and off; the room mixes its day and night looks by the clock.</summary>
 public class LightTests : RoomTest {
 	GenerateChildren room;
 	Material walls;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J44: the rotation icon lets a drag turn the camera; the tutorial waits for the turn; back resets it.</summary>
+/// <summary>The rotation icon lets a drag turn the camera; the tutorial waits for the turn; back resets it.</summary>
 public class LookAroundTests : RoomTest {
 	CameraRotation look;
 	ButtonRotation rotation;

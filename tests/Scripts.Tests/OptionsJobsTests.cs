@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J10 erase the account, J11 options (music, auto-sync, shadows), J15 open a link: entries of an
+/// <summary>Erase the account, options (music, auto-sync, shadows), open a link: entries of an
 /// options menu in the scene the loader goes on to.</summary>
 public class OptionsJobsTests : GameTest {
 	/// <summary>The loader, gone on to its next scene.</summary>

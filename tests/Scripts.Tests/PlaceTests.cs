@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J31: going to a place of the room (the high chair) and back.</summary>
+/// <summary>Going to a place of the room (the high chair) and back.</summary>
 public class PlaceTests : RoomTest {
 	CharacterBase baby;
 	Animation rig;

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// Base of the issue-14 tests (mini-games, animation and input frameworks): the start's loader
+/// Base of the tests (mini-games, animation and input frameworks): the start's loader
 /// goes on to a scene these tests build, under the SceneManager and its services (the
 /// TouchManager with EasyTouch included).
 /// </summary>

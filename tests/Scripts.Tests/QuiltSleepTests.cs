@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J41: the quilt over the crib and the baby's naps.</summary>
+/// <summary>The quilt over the crib and the baby's naps.</summary>
 public class QuiltSleepTests : GameTest {
 	[Fact]
 	public void CoveringTheBabySavesTheQuiltAndStopsTheNapTimeOfTheObjective() {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J30: a quilt pattern dropped on the crib is applied and saved; 0 and 1 follow the baby's sex.</summary>
+/// <summary>A quilt pattern dropped on the crib is applied and saved; 0 and 1 follow the baby's sex.</summary>
 public class QuiltTests : RoomTest {
 	QuiltManager quilt;
 

@@ -3,7 +3,7 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J19 coins and points, J21 daily objectives.</summary>
+/// <summary>Coins and points, daily objectives.</summary>
 public class RewardsJobsTests : ShopAreaTest {
 	static TextMonitor Monitor(Transform root, TextMonitor.MonitorType type) {
 		var monitor = Make<TextMeshProUGUI>(type.ToString(), root).gameObject.AddComponent<TextMonitor>();

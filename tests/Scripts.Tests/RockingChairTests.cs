@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J49: the rocking-chair mini-game.</summary>
+/// <summary>The rocking-chair mini-game.</summary>
 public class RockingChairTests : PlayTest {
 	RockingChairAction action;
 	SlotPositioningGames slot;

@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// Base of the room tests (issue 12): the start runs to the new-game scene, built here as a room
+/// Base of the room tests: the start runs to the new-game scene, built here as a room
 /// with what a test adds (its input stack, GUI info, sequence, main camera and icon sizes).
 /// </summary>
 public abstract class RoomTest : GameTest {

@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J07 save and load, J08 backups: the Data of the loader scene and its files.</summary>
+/// <summary>Save and load, backups: the Data of the loader scene and its files.</summary>
 public class SaveJobsTests : GameTest {
 	string FilePath(string name) { return Path.Combine(folder, name); }
 

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>J01-J06: scene swaps, intro video, new game, tutorial sequence, back, modal boxes.</summary>
+/// <summary>Scene swaps, intro video, new game, tutorial sequence, back, modal boxes.</summary>
 public class SceneJobsTests : GameTest {
 	static SwapScene Current { get { return MySceneManager.getCurrent(); } }
 

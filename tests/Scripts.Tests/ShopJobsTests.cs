@@ -3,7 +3,7 @@ using Prime31;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J16-J18: buying in the store (money, coins), prices and restore.</summary>
+/// <summary>Buying in the store (money, coins), prices and restore.</summary>
 public class ShopJobsTests : ShopAreaTest {
 	const string Crib = "crib", CribSku = "sku.crib";
 
@@ -90,7 +90,7 @@ public class ShopJobsTests : ShopAreaTest {
 		Assert.False(Data<ObjectsData>("objects").buyed.ContainsKey(Crib));
 		Assert.False(objective.done);
 
-		Tap(new Vector2(640, 360)); // closes it (J06), back to the store's inputs
+		Tap(new Vector2(640, 360)); // closes it, back to the store's inputs
 		Assert.Equal(viewer.permanentInputs, scene.inputStack.exclusiveObjects);
 		int points = Data<BabyStatusData>("babyStatus").parentPoints;
 		IAP.testSetPaid(CribSku);
@@ -227,7 +227,7 @@ public class ShopJobsTests : ShopAreaTest {
 		IAP.testSetPaid("sku.premium");
 		var objects = Data<ObjectsData>("objects");
 
-		loader.SendMessage("endPlayAnimation", false); // from the store place's PlayAnimation (J31)
+		loader.SendMessage("endPlayAnimation", false); // from the store place's PlayAnimation
 		Step(30);
 		Assert.Equal("Crib", scene.shop[Crib].title);
 		Assert.Equal("1,99 €", scene.shop[Crib].price);

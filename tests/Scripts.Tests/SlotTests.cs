@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J28: an item dragged out of the viewer is placed in a room slot; a Use drop on it takes it away.</summary>
+/// <summary>An item dragged out of the viewer is placed in a room slot; a Use drop on it takes it away.</summary>
 public class SlotTests : RoomTest {
 	SlotPositioning shelf;
 	ButtonInput hand;

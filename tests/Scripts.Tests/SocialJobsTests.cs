@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>J22 leaderboard, J23 Facebook.</summary>
+/// <summary>The leaderboard and Facebook.</summary>
 public class SocialJobsTests : ShopAreaTest {
 	static void Score(string player, string name, long general) {
 		PlayGameServices.testSetPlayer(player, name);

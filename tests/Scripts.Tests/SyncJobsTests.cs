@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>J09 cloud sync: the loader's DataSync with the Play Games stand-in, and the conflict box.</summary>
+/// <summary>Cloud sync: the loader's DataSync with the Play Games stand-in, and the conflict box.</summary>
 public class SyncJobsTests : GameTest {
 	TextBoxShowerSync box;
 	SyncBoxAction keepRemote, keepLocal;

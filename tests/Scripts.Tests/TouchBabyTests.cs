@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J43: a tap on the baby makes it react, except during a forced nap.</summary>
+/// <summary>A tap on the baby makes it react, except during a forced nap.</summary>
 public class TouchBabyTests : RoomTest {
 	CharacterBase baby;
 

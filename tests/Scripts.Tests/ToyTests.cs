@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J29: the pacifier, the bath ducks and the music box, used on the baby.</summary>
+/// <summary>The pacifier, the bath ducks and the music box, used on the baby.</summary>
 public class ToyTests : RoomTest {
 	CharacterBase baby;
 	SlotPositioning[] bath;

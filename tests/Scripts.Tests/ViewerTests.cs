@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J26: a bar icon opens the object viewer; swipes and category buttons move it; back closes it.</summary>
+/// <summary>A bar icon opens the object viewer; swipes and category buttons move it; back closes it.</summary>
 public class ViewerTests : RoomTest {
 	[Fact]
 	public void TheIconOpensTheViewerASwipeAndACategoryMoveItAndBackClosesIt() {
