@@ -774,7 +774,7 @@ public class BabyCareTests : GameTest {
 
 	static CareRoom IllRoom(out IllnessObjective illness, out GUISync ill, out GUISync curing) {
 		IllnessObjective o = null;
-		GUISync a = null, b = null;
+		GUISync illSync = null, cureSync = null;
 		var room = CareRoom.Build(more: r => {
 			o = r.Objective<IllnessObjective>("illness");
 			o.patologiesBaseNames = new[] { "cold", "fever" };
@@ -783,16 +783,16 @@ public class BabyCareTests : GameTest {
 			o.secondsForCure = 2;
 			var illState = CareRoom.Add<GUIState>(r.scene.transform, "IllnessButton");
 			illState.requireIllnessActive = true;
-			a = illState.GetComponent<GUISync>();
+			illSync = illState.GetComponent<GUISync>();
 			var cureState = CareRoom.Add<GUIState>(r.scene.transform, "CureButton");
 			cureState.requireCureActive = cureState.cureActive = true;
-			b = cureState.GetComponent<GUISync>();
+			cureSync = cureState.GetComponent<GUISync>();
 		});
 		Step(5);
 		room.gui.change();
 		illness = o;
-		ill = a;
-		curing = b;
+		ill = illSync;
+		curing = cureSync;
 		return room;
 	}
 

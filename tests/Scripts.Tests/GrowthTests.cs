@@ -33,7 +33,7 @@ public class GrowthTests : GameTest {
 		});
 		Step(2);
 		var baby = room.Data<BabyData>("baby");
-		var status2 = room.Data<BabyStatusData>("babyStatus");
+		var babyStatus = room.Data<BabyStatusData>("babyStatus");
 		Assert.Equal(11, baby.daysForWeight);
 		Assert.InRange(baby.weight, 3.3f + 10 * 0.01f, 3.3f + 10 * 0.04f);
 		Assert.Single(baby.teethNextCouples);
@@ -45,15 +45,15 @@ public class GrowthTests : GameTest {
 		Assert.Equal(0.5f, belly.normalizedTime, 2);
 		Step(90);
 		Assert.Equal("idle", room.Shown());
-		Assert.InRange((DateTime.Now - status2.lastGrowthCalculated).TotalSeconds, 0, 5);
+		Assert.InRange((DateTime.Now - babyStatus.lastGrowthCalculated).TotalSeconds, 0, 5);
 		var saved = File.ReadAllText(Path.Combine(folder, "save0"));
 		Assert.Contains("\"daysForWeight\":\"11\"", saved);
 		Assert.Contains("\"teeth\":[" + baby.teethNextCouples[0] + "]", saved);
-		Assert.Contains("\"lastGrowthCalculated\":\"" + status2.lastGrowthCalculated.ToString("u"), saved);
+		Assert.Contains("\"lastGrowthCalculated\":\"" + babyStatus.lastGrowthCalculated.ToString("u"), saved);
 
 		// A day later (the clock of the growth is the time since creation).
 		var weight = baby.weight;
-		status2.creationTime = created.AddDays(-1);
+		babyStatus.creationTime = created.AddDays(-1);
 		Step(5);
 		Assert.Equal(12, baby.daysForWeight);
 		Assert.InRange(baby.weight, weight + 0.01f, weight + 0.04f);
