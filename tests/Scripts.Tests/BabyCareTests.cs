@@ -474,7 +474,7 @@ public class BabyCareTests : GameTest {
 	}
 
 	[Fact]
-	public void J32_TwoSpoonsEatenInTheHighChairCompleteItsObjective() {
+	public void TwoSpoonsEatenInTheHighChairCompleteItsObjective() {
 		CareRoom room;
 		var chair = EnterHighChair(out room);
 		var status = room.Data<BabyStatusData>("babyStatus");
@@ -494,7 +494,7 @@ public class BabyCareTests : GameTest {
 	}
 
 	[Fact]
-	public void J33_ASipOverTheBabyLowersTheCupWhichTheNextSessionRefills() {
+	public void ASipOverTheBabyLowersTheCupWhichTheNextSessionRefills() {
 		CareRoom room;
 		var chair = EnterHighChair(out room, c => c.chair.initialHungryCenter = 50);
 		// The end of the baby's sip animation, as its node in the animation tree reports it
@@ -526,7 +526,7 @@ public class BabyCareTests : GameTest {
 	}
 
 	[Fact]
-	public void J34_BottleFeedsAreSpacedByTheirTimeAndTheButtonFillsUntilTheNextIsDue() {
+	public void BottleFeedsAreSpacedByTheirTimeAndTheButtonFillsUntilTheNextIsDue() {
 		ObjectiveFeed feed = null;
 		FeedUpdater updater = null;
 		var full = new Texture2D(1, 10);
@@ -573,7 +573,7 @@ public class BabyCareTests : GameTest {
 	}
 
 	[Fact]
-	public void J35_TheSpongeWashesTheBabyInTheBathAndTheBathReturnsToTheDressPlace() {
+	public void TheSpongeWashesTheBabyInTheBathAndTheBathReturnsToTheDressPlace() {
 		BathPlace bath = null;
 		var place = BathPlace.In(b => bath = b);
 		var room = CareRoom.Build(more: r => { place(r); r.Data<CharacterManageDresses.DressingData>("dressing").dresses = new[] { "suit" }; });
@@ -617,7 +617,7 @@ public class BabyCareTests : GameTest {
 	}
 
 	[Fact]
-	public void J36_SavedDressesArePutOnAtTheStartAndTheHighChairLocksThem() {
+	public void SavedDressesArePutOnAtTheStartAndTheHighChairLocksThem() {
 		var first = CareRoom.Build();
 		Step(2);
 		var saved = first.Data<CharacterManageDresses.DressingData>("dressing");
@@ -660,7 +660,7 @@ public class BabyCareTests : GameTest {
 	}
 
 	[Fact]
-	public void J37_AHairIconChangesTheHairAndSavesIt() {
+	public void AHairIconChangesTheHairAndSavesIt() {
 		HairBar bar = null;
 		HairIcon[] icons = null;
 		var texture = new Texture2D(4, 4);
@@ -717,7 +717,7 @@ public class BabyCareTests : GameTest {
 	}
 
 	[Fact]
-	public void J38_TheCurrentDiaperOfTheDayMakesTheBabyDirtyAndFailsWhenTheNextOnesTimePasses() {
+	public void TheCurrentDiaperOfTheDayMakesTheBabyDirtyAndFailsWhenTheNextOnesTimePasses() {
 		ObjectiveDiaper morning = null, afternoon = null;
 		ObjectViewerInfo diaper = null;
 		var room = CareRoom.Build(8 * 3600, r => {
@@ -797,7 +797,7 @@ public class BabyCareTests : GameTest {
 	}
 
 	[Fact]
-	public void J39_TheIllnessOfTheDayIsCuredWhenItsCountdownHasEnded() {
+	public void TheIllnessOfTheDayIsCuredWhenItsCountdownHasEnded() {
 		IllnessObjective illness;
 		GUISync ill, curing;
 		var room = IllRoom(out illness, out ill, out curing);
@@ -824,7 +824,7 @@ public class BabyCareTests : GameTest {
 	}
 
 	[Fact]
-	public void J35_ABathLeftAgainBeforeTheTubIsOpenedIsLeftWithoutAFade() {
+	public void ABathLeftAgainBeforeTheTubIsOpenedIsLeftWithoutAFade() {
 		BathPlace bath = null;
 		var room = CareRoom.Build(more: BathPlace.In(b => bath = b));
 		var fade = bath.wash.fadeCamera;
