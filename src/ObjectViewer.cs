@@ -895,7 +895,7 @@ public class ObjectViewer : MonoBehaviour, IBackStack
 		{
 			// objects[1] is the next item and objects[2] the previous one. The clone of the next
 			// item is stored as leftObject and the clone of the previous item as rightObject, and
-			// objects2 lists them as right then left. The displacement code depends on this
+			// movingObjects lists them as right then left. The displacement code depends on this
 			// pairing.
 			leftObject = (GameObject)Instantiate(objectsToExpand.list[objects[1]].gameObject);
 			rightObject = (GameObject)Instantiate(objectsToExpand.list[objects[2]].gameObject);
@@ -927,7 +927,7 @@ public class ObjectViewer : MonoBehaviour, IBackStack
 			((oc != 1 && objects[0] != objects[1]) || 
 			!hideOtherObjectsWithOne);
 			
-		GameObject[] objects2 = oc == 0 ? null : new GameObject[]
+		GameObject[] movingObjects = oc == 0 ? null : new GameObject[]
 		{
 			objectsToExpand.list[objects[0]].gameObject,
 			rightObject,
@@ -935,12 +935,12 @@ public class ObjectViewer : MonoBehaviour, IBackStack
 		};
 		
 		if(oc != 0)
-			StartCoroutine(goSetupMaterial(objects2[0].GetComponent<ObjectViewerInfo>()));
+			StartCoroutine(goSetupMaterial(movingObjects[0].GetComponent<ObjectViewerInfo>()));
 		
 		if(oc != 0)
 			for(int i = 0; i < 3; i++)
-				if(objects2[i] != null)
-					setRenderers(objects2[i], i==0 || show);
+				if(movingObjects[i] != null)
+					setRenderers(movingObjects[i], i==0 || show);
 		
 		if(!circular && oc != 0)
 		{
@@ -952,12 +952,12 @@ public class ObjectViewer : MonoBehaviour, IBackStack
 		
 		if(oc != 0)
 			for(int i = 0; i < 3; i++)
-				if(objects2[i] != null)
-					objects2[i].SetActive(true);
+				if(movingObjects[i] != null)
+					movingObjects[i].SetActive(true);
 		
 		if(expansion && oc != 0)
 		{
-			objects2[0].BroadcastMessage("secondaryExpansionObject", true, SendMessageOptions.DontRequireReceiver);
+			movingObjects[0].BroadcastMessage("secondaryExpansionObject", true, SendMessageOptions.DontRequireReceiver);
 			foreach(var t in extraReceivers)
 				t.BroadcastMessage("secondaryExpansionObject", true, SendMessageOptions.DontRequireReceiver);
 		}
@@ -970,53 +970,53 @@ public class ObjectViewer : MonoBehaviour, IBackStack
 		if(oc != 0)
 		{
 			if(expansion)
-				endingPosition(objects2[0]);
+				endingPosition(movingObjects[0]);
 			else
-				startingPosition(objects2[0]);
+				startingPosition(movingObjects[0]);
 		}
 		if(oc != 0)
 			for(int i = 1; i < 3; i++)
 			{
-				if(objects2[i] == null)
+				if(movingObjects[i] == null)
 					continue;
-				endingPosition(objects2[i]);
+				endingPosition(movingObjects[i]);
 				if(expansion)
 				{
 					// Index 1 is the right neighbour, placed at screen fraction 1, and index 2 the
 					// left one, placed at 0; fractions 3 and -2 park them off screen at zero
 					// scale.
-					displace(objects2[i], 2-i, rotatedResize);
-					dragDisplace(objects2[i], i == 1 ? -rotatedResize : rotatedResize);
+					displace(movingObjects[i], 2-i, rotatedResize);
+					dragDisplace(movingObjects[i], i == 1 ? -rotatedResize : rotatedResize);
 				}
 				else
-					displace(objects2[i], i == 1 ? 3 : -2, 0);
+					displace(movingObjects[i], i == 1 ? 3 : -2, 0);
 			}
 		TransformInfo[] ends = new TransformInfo[3];
 		if(oc != 0)
 			for(int i = 0; i < 3; i++)
-				if(objects2[i] != null)
-					ends[i].read(objects2[i].transform);
+				if(movingObjects[i] != null)
+					ends[i].read(movingObjects[i].transform);
 					
 
 		if(oc != 0)
 		{
 			if(expansion)
-				startingPosition(objects2[0]);
+				startingPosition(movingObjects[0]);
 			else
-				endingPosition(objects2[0]);
+				endingPosition(movingObjects[0]);
 		}
 		if(oc != 0)
 			for(int i = 1; i < 3; i++)
 			{
-				if(objects2[i] == null)
+				if(movingObjects[i] == null)
 					continue;
-				endingPosition(objects2[i]);
+				endingPosition(movingObjects[i]);
 				if(expansion)
-					displace(objects2[i], i == 1 ? 3 : -2, 0);
+					displace(movingObjects[i], i == 1 ? 3 : -2, 0);
 				else
 				{
-					displace(objects2[i], 2-i, rotatedResize);
-					dragDisplace(objects2[i], i == 1 ? -rotatedResize : rotatedResize);
+					displace(movingObjects[i], 2-i, rotatedResize);
+					dragDisplace(movingObjects[i], i == 1 ? -rotatedResize : rotatedResize);
 				}
 			}
 		
@@ -1024,8 +1024,8 @@ public class ObjectViewer : MonoBehaviour, IBackStack
 		TransformInfo[] starts = new TransformInfo[3];
 		if(oc != 0)
 			for(int i = 0; i < 3; i++)
-				if(objects2[i] != null)
-					starts[i].read(objects2[i].transform);
+				if(movingObjects[i] != null)
+					starts[i].read(movingObjects[i].transform);
 		
 		float startTime = Time.time;
 		
@@ -1043,8 +1043,8 @@ public class ObjectViewer : MonoBehaviour, IBackStack
 			var t = (Time.time-startTime)/expansionTime;
 			if(oc != 0)
 				for(int i = 0; i < 3; i++)
-					if(objects2[i] != null)
-						TransformInfo.interpolate(objects2[i].transform, starts[i], ends[i], t);
+					if(movingObjects[i] != null)
+						TransformInfo.interpolate(movingObjects[i].transform, starts[i], ends[i], t);
 			if(plane)
 				plane.transparence = expansion ? t : 1-t;
 			
@@ -1074,7 +1074,7 @@ public class ObjectViewer : MonoBehaviour, IBackStack
 			objectsToExpand.list[objects[0]].BroadcastMessage("secondaryExpansionObject", false, SendMessageOptions.DontRequireReceiver);
 			foreach(var t in extraReceivers)
 				t.BroadcastMessage("secondaryExpansionObject", false, SendMessageOptions.DontRequireReceiver);
-			objects2[0].gameObject.SetActive(false);
+			movingObjects[0].gameObject.SetActive(false);
 			Destroy(leftObject);
 			Destroy(rightObject);
 			input.enabled = false;
