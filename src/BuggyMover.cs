@@ -209,21 +209,21 @@ public class BuggyMover : MonoBehaviour {
 			// parented under the original and are never destroyed here.
 			if (clone.Raycast(ray, out info, Mathf.Infinity)) {
 				Vector3 vr2 = vr * 2;
-				BoxCollider clone2 = new GameObject(b.name + "(ray clone)").AddComponent<BoxCollider>();
+				BoxCollider widenedClone = new GameObject(b.name + "(ray clone)").AddComponent<BoxCollider>();
 
-				clone2.center = b.center;
-				clone2.size = b.size;
+				widenedClone.center = b.center;
+				widenedClone.size = b.size;
 
-				clone2.transform.parent = b.transform;
+				widenedClone.transform.parent = b.transform;
 
-				clone2.transform.parent = b.transform;
-				clone2.transform.localPosition = Vector3.zero;
-				clone2.transform.localScale = Vector3.one;
-				clone2.transform.localRotation = Quaternion.identity;
+				widenedClone.transform.parent = b.transform;
+				widenedClone.transform.localPosition = Vector3.zero;
+				widenedClone.transform.localScale = Vector3.one;
+				widenedClone.transform.localRotation = Quaternion.identity;
 
-				clone2.center -= joints[1].right.normalized * vr.magnitude;
-				clone2.size += vr2;
-				ret.Add(clone2);
+				widenedClone.center -= joints[1].right.normalized * vr.magnitude;
+				widenedClone.size += vr2;
+				ret.Add(widenedClone);
 			}
 			Destroy(clone.gameObject);
 		}
@@ -591,8 +591,8 @@ public class BuggyMover : MonoBehaviour {
 			points.extraPoints = 0;
 	}
 
-	protected void removeCoins(int pts) {
-		coins.extraPoints -= pts;
+	protected void removeCoins(int lost) {
+		coins.extraPoints -= lost;
 		if (coins.extraPoints < 0)
 			coins.extraPoints = 0;
 	}
