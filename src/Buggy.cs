@@ -150,15 +150,15 @@ public class Buggy : MonoBehaviour {
 				Vector2 dir = (p2s - p1s).normalized;
 
 				//proietto su un vettore per normalizzare
-				float currentFrame = Vector2.Dot(p1s, dir);
-				float currentFrame2 = Vector2.Dot(p2s, dir);
+				float startProjection = Vector2.Dot(p1s, dir);
+				float endProjection = Vector2.Dot(p2s, dir);
 
 				float current = Vector2.Dot(this.startingPoint + drag, dir);
 
-				if (current < currentFrame2 && currentFrame >= currentFrame2 && j != 2) {
+				if (current < endProjection && startProjection >= endProjection && j != 2) {
 					continue;
 				}
-				if (current > currentFrame2 && currentFrame <= currentFrame2 && j != 2) {
+				if (current > endProjection && startProjection <= endProjection && j != 2) {
 					continue;
 				}
 
@@ -167,10 +167,10 @@ public class Buggy : MonoBehaviour {
 
 				// If both endpoints project to the same value, the length is zero and InverseLerp
 				// could not be used, so t is set to 0.
-				if (currentFrame == currentFrame2) {
+				if (startProjection == endProjection) {
 					this.t = 0.0f;
 				} else {
-					this.t = Mathf.Clamp(Mathf.InverseLerp(currentFrame, currentFrame2, current), 0, 1);
+					this.t = Mathf.Clamp(Mathf.InverseLerp(startProjection, endProjection, current), 0, 1);
 				}
 
 				break;
