@@ -101,12 +101,12 @@ public class Border : MonoBehaviour {
             Child c;
             SkinnedMeshRenderer sr = r.GetComponent<SkinnedMeshRenderer>();
             if (sr == null) {
-                MeshFilter r2 = r.GetComponent<MeshFilter>();
-                c = new ChildFilter(createMesh(r2), r2);
-                c.mesh.mesh.vertices = r2.mesh.vertices;
-                c.mesh.mesh.triangles = r2.mesh.triangles;
-                c.mesh.mesh.uv = r2.mesh.uv;
-                c.mesh.mesh.normals = r2.mesh.normals;
+                MeshFilter meshFilter = r.GetComponent<MeshFilter>();
+                c = new ChildFilter(createMesh(meshFilter), meshFilter);
+                c.mesh.mesh.vertices = meshFilter.mesh.vertices;
+                c.mesh.mesh.triangles = meshFilter.mesh.triangles;
+                c.mesh.mesh.uv = meshFilter.mesh.uv;
+                c.mesh.mesh.normals = meshFilter.mesh.normals;
                 updateMesh(c.mesh);
             } else {
                 c = new ChildSkinned(createMesh(sr), sr);
