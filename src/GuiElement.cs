@@ -60,39 +60,39 @@ public abstract class GuiElement {
     /// </summary>
     /// 
 	public void setPosition(Vector2 position) {
-		Rect r1 = guitex.pixelInset;
+		Rect inset = guitex.pixelInset;
 		// Re-centers the inset on the transform position, undoing any absolute offset.
-		r1.x = -guitex.pixelInset.width / 2;
-		r1.y = -guitex.pixelInset.height / 2;
-		guitex.pixelInset = r1;
-		Vector3 v1 = guitex.transform.position;
-		v1.x = position.x;
-		v1.y = position.y;
-		guitex.transform.position = v1;
+		inset.x = -guitex.pixelInset.width / 2;
+		inset.y = -guitex.pixelInset.height / 2;
+		guitex.pixelInset = inset;
+		Vector3 pos = guitex.transform.position;
+		pos.x = position.x;
+		pos.y = position.y;
+		guitex.transform.position = pos;
 	}
     /// <summary>
     /// setar a layer do gt
     /// </summary>
     /// 
 	public void setLayer(float layer) {
-		Vector3 v1 = guitex.transform.position;
+		Vector3 pos = guitex.transform.position;
 		// Z sets the draw order between GUITextures.
-		v1.z = layer;
-		guitex.transform.position = v1;
+		pos.z = layer;
+		guitex.transform.position = pos;
 	}
     /// <summary>
     /// setar a posi??o absoluta do gt
     /// </summary>
     /// 
 	public void setAbsolutePosition(Vector2 position) {
-		Rect r1 = guitex.pixelInset;
-		r1.x = position.x;
-		r1.y = position.y;
-		guitex.pixelInset = r1;
-		Vector3 v1 = guitex.transform.position;
+		Rect inset = guitex.pixelInset;
+		inset.x = position.x;
+		inset.y = position.y;
+		guitex.pixelInset = inset;
+		Vector3 pos = guitex.transform.position;
 		// Absolute placement moves the transform to the origin and puts the offset in pixelInset.
-		v1.x = 0;
-		v1.y = 0;
-		guitex.transform.position = v1;
+		pos.x = 0;
+		pos.y = 0;
+		guitex.transform.position = pos;
 	}
 }
