@@ -13,12 +13,12 @@ public class GUITextureSex : MonoBehaviour {
         var data = scene.data[babyDataString].data as BabyData;
         var texture = data.male ? maleTexture : femaleTexture;
         if (applyToMesh) {
-            var x = GetComponent<Renderer>();
-            x.material.mainTexture = texture;
+            var meshRenderer = GetComponent<Renderer>();
+            meshRenderer.material.mainTexture = texture;
         }
         else {
-            var x = GetComponent<GUITexture>();
-            x.texture = (data.male) ? maleTexture : femaleTexture;
+            var guiTexture = GetComponent<GUITexture>();
+            guiTexture.texture = (data.male) ? maleTexture : femaleTexture;
         }
     }
 }
