@@ -32,7 +32,7 @@ public class HelpAction : MonoBehaviour {
     /// GUIInfo
     protected GUIInfo guiInfo;
     /// Random object.
-    protected System.Random r = new System.Random();
+    protected System.Random random = new System.Random();
 
     protected GUIInfo getInfo() {
         var scene = SwapScene.GetScene(null);
@@ -89,7 +89,7 @@ public class HelpAction : MonoBehaviour {
             // executed stays false until terminated, which blocks further help meanwhile.
             executed = false;
             // Within the highest priority with a valid element, one is picked at random.
-            valids[r.Next(valids.Count)].execute(this);
+            valids[random.Next(valids.Count)].execute(this);
             break;
         }
         if (executed)

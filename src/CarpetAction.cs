@@ -69,7 +69,7 @@ public class CarpetAction : MonoBehaviour
 	protected Character character;
 
 	protected List<CarpetObject> waitingObjects = new List<CarpetObject>();
-	protected System.Random r = new System.Random();
+	protected System.Random random = new System.Random();
 
 	protected IEnumerator currentAnimation;
 
@@ -283,7 +283,7 @@ public class CarpetAction : MonoBehaviour
 		if (waitingObjects.Count == 0) {
 			return null;
 		}
-		int i = r.Next(waitingObjects.Count);
+		int i = random.Next(waitingObjects.Count);
 		var result = waitingObjects[i];
 		waitingObjects.RemoveAt(i);
 		return result;

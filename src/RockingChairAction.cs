@@ -67,7 +67,7 @@ public class RockingChairAction : MonoBehaviour {
     protected AnimationState animationState;
     protected float position;
     
-    protected System.Random r = new System.Random();
+    protected System.Random random = new System.Random();
     
     protected IEnumerator currentAnimation;
     
@@ -145,9 +145,9 @@ public class RockingChairAction : MonoBehaviour {
     protected IEnumerator coins () {
         // Coins come in random order, each with a random wait between the min and max wait and a
         // random visible duration between the min and max duration.
-        RockingChairCoin[] shuffledCoins = currentRockingChair.coins.OrderBy(x => r.Next()).ToArray();
-        float[] shuffledTimes = shuffledCoins.Select(x => (float)r.NextDouble()).ToArray();
-        float[] shuffledDurations = shuffledCoins.Select(x => (float)r.NextDouble()).ToArray();
+        RockingChairCoin[] shuffledCoins = currentRockingChair.coins.OrderBy(x => random.Next()).ToArray();
+        float[] shuffledTimes = shuffledCoins.Select(x => (float)random.NextDouble()).ToArray();
+        float[] shuffledDurations = shuffledCoins.Select(x => (float)random.NextDouble()).ToArray();
         
         for (int i = 0; i < shuffledCoins.Length; i++) {
             Coin coin = new Coin();
