@@ -70,9 +70,7 @@ public class FullscreenPlane : MonoBehaviour
 			// wider than widthPercent, width is fixed and height follows.
 			v3.x /= ratio;
 
-			var p = v3.x / v2.x;
-
-			if(p > widthPercent)
+			if(v3.x / v2.x > widthPercent)
 			{
 				v3 = v2 * widthPercent;
 				v3.y *= ratio;

@@ -118,8 +118,7 @@ public class ObjectViewer : MonoBehaviour, IBackStack
 		int i = swipe ? nextCentralObject : centralObject;
 		if(lastCurrentObject != i)
 		{
-			var trans = objectsToExpand.list[i];
-			currentInfo = trans.GetComponent<ObjectViewerInfo>();
+			currentInfo = objectsToExpand.list[i].GetComponent<ObjectViewerInfo>();
 		}
 	}
 	

@@ -147,8 +147,7 @@ public class SlotPositioning : AreaActionBase
 		selected(true);
 		if (owner != null)
 		{
-			var co = connectedObject.GetComponent<ObjectViewerInfo>();
-			owner.owned = co;
+			owner.owned = connectedObject.GetComponent<ObjectViewerInfo>();
 			// Room data is told of the change only when owner collections are set.
 			if (owners.Length > 0) roomData.changedOwners(owners);
 		}
