@@ -346,11 +346,11 @@ public class ObjectViewer : MonoBehaviour, IBackStack
 		go.transform.localScale = Vector3.one;
 		Vector3 maxv = expansionCamera.WorldToScreenPoint(go.GetComponent<BoxCollider>().bounds.max);
 		Vector3 sv = expansionCamera.WorldToScreenPoint(wv);
-		var scale = 2*((Vector2)maxv - (Vector2)sv);
-		Vector2 scale2;
-		scale2.x = Screen.width/scale.x;
-		scale2.y = Screen.height/scale.y;
-		float f = Mathf.Min(scale2.x, scale2.y);
+		var size = 2*((Vector2)maxv - (Vector2)sv);
+		Vector2 scale;
+		scale.x = Screen.width/size.x;
+		scale.y = Screen.height/size.y;
+		float f = Mathf.Min(scale.x, scale.y);
 		go.transform.localScale = f*Vector3.one;
 	}
 	
@@ -384,11 +384,11 @@ public class ObjectViewer : MonoBehaviour, IBackStack
 	
 	protected void dragDisplace(GameObject go, float size)
 	{
-		var t = go.GetComponent<BoxCollider>();
+		var box = go.GetComponent<BoxCollider>();
 		// Shifts by a fraction of the collider's world width, so neighbours move further out the
 		// larger they are.
-		var v = (Vector3.right * t.bounds.size.x);
-		t.transform.localPosition += size * v;
+		var v = (Vector3.right * box.bounds.size.x);
+		box.transform.localPosition += size * v;
 	}
 	
 	/// <summary>
