@@ -122,12 +122,12 @@ public class Buggy : MonoBehaviour {
 
 			// On End or Cancel the count has already dropped, so one is added back to check
 			// against the finger that just lifted.
-			int tcerr = this.parent.touchCount;
+			int touchCount = this.parent.touchCount;
 			if (this.parent.lastEvent == SelsaNiaMultitouch.eventType.End || this.parent.lastEvent == SelsaNiaMultitouch.eventType.Cancel) {
-				tcerr += 1;
+				touchCount += 1;
 			}
 
-			if (tcerr != 1) {
+			if (touchCount != 1) {
 				this.cancel(false);
 				return;
 			}
