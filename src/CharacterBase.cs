@@ -949,11 +949,11 @@ public class CharacterBase : CharacterModifier
 			bool day=generateChildren.inTime(startDay,stopDay,false);
 			bool night=generateChildren.inTime(startNight,stopNight,false);
 
-			bool sleep=day || night;
+			bool awake=day || night;
 
-			bool ret=!sleep || currentSleeping;
+			bool sleeping=!awake || currentSleeping;
 
-			return ret && canSleep;
+			return sleeping && canSleep;
 		}
 	}
 
@@ -982,17 +982,17 @@ public class CharacterBase : CharacterModifier
 		// boundary plus up to the tolerance, which adds random variation to waking time.
 		if(sleep==state.sleeping)
 		{
-			bool currentAwake1=generateChildren.inTime(startDay,stopDay,false);
-			bool currentAwake2=generateChildren.inTime(startNight,stopNight,false);
+			bool day=generateChildren.inTime(startDay,stopDay,false);
+			bool night=generateChildren.inTime(startNight,stopNight,false);
 
 			float nextEvent=0.0f;
 
-			if(currentAwake1)
+			if(day)
 			{
 				nextEvent=stopDay;
 			}
 			else
-				if(currentAwake2)
+				if(night)
 			{
 				nextEvent=stopNight;
 			}
@@ -1045,13 +1045,13 @@ public class CharacterBase : CharacterModifier
 		
 		_state.awake=false;
 		
-		bool cs=canSleep;
-		bool csc=currentSleeping;
+		bool oldCanSleep=canSleep;
+		bool oldCurrentSleeping=currentSleeping;
 		canSleep=true;
 		currentSleeping=true;
 		changeSleep(-1.0f);
-		canSleep=cs;
-		currentSleeping=csc;
+		canSleep=oldCanSleep;
+		currentSleeping=oldCurrentSleeping;
 		
 		changeSleep(getTime(currentDaySleepingMin,currentDaySleepingMax),true);
 		
