@@ -235,21 +235,21 @@ public class GenerateChildren : MonoBehaviour
         int extra=-objectData.extraGiftsFromPointsGiven;
         int points=babyStatusData.parentPoints;
 
-        int tmpPoints=0;
+        int giftsFromPoints=0;
         for(int j=0;j < m;j++)
         {
             bool active=points >= giftPoints[j];
             if(active)
             {
                 extra+=giftAdded[j];
-                tmpPoints+=giftAdded[j];
+                giftsFromPoints+=giftAdded[j];
             }
             giftMarkers[j].SetActive(active);
         }
-        objectData.extraGiftsFromPointsGiven=tmpPoints;
+        objectData.extraGiftsFromPointsGiven=giftsFromPoints;
         // If points dropped below old thresholds, extra is negative; then the full current total
         // is added instead of subtracting.
-        objectData.extraGifts+=extra >= 0 ? extra : tmpPoints;
+        objectData.extraGifts+=extra >= 0 ? extra : giftsFromPoints;
         objectData.change();
         updating=false;
     }
@@ -269,7 +269,7 @@ public class GenerateChildren : MonoBehaviour
         baby.localPosition=Vector3.zero;
         baby.localRotation=Quaternion.identity;
         baby.localScale=Vector3.one;
-        CharacterGenerateChild test=baby.GetComponent<CharacterGenerateChild>();
+        CharacterGenerateChild generateChild=baby.GetComponent<CharacterGenerateChild>();
         characterBase=baby.GetComponent<CharacterBase>();
         characterBase.quiltState=quiltState;
         characterBase.updateCollections();
@@ -285,15 +285,15 @@ public class GenerateChildren : MonoBehaviour
         {
             data.cap=false;
             deltaSeconds=data.deltaSeconds;
-            test.babyData=data;
+            generateChild.babyData=data;
             genericData.change();
         } else
         {
-            scene.data["baby"].data=test.babyData;
+            scene.data["baby"].data=generateChild.babyData;
         }
         male=(scene.data["baby"].data as BabyData).male;
         baby.GetComponent<Character>().environment=Character.Environment.Room;
-        test.initialize(baby.GetComponent<Character>());
+        generateChild.initialize(baby.GetComponent<Character>());
 
         sexPath=male ? malePath : femalePath;
         GameObject[] sexes=male ? boyObjects : girlObjects;
@@ -348,10 +348,10 @@ public class GenerateChildren : MonoBehaviour
 
         foreach(var c in hairObjects)
         {
-            ObjectViewerInfo i=c.GetComponent<ObjectViewerInfo>();
-            if(i != null && i.hairCurrent)
+            ObjectViewerInfo info=c.GetComponent<ObjectViewerInfo>();
+            if(info != null && info.hairCurrent)
             {
-                i.owned=true;
+                info.owned=true;
             }
         }
 

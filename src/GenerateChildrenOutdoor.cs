@@ -25,19 +25,19 @@ public class GenerateChildrenOutdoor : MonoBehaviour
         baby.localRotation=Quaternion.identity;
         baby.localScale=Vector3.one;
         baby.gameObject.SetActive(true);
-        CharacterGenerateChild test=baby.GetComponent<CharacterGenerateChild>();
+        CharacterGenerateChild generateChild=baby.GetComponent<CharacterGenerateChild>();
 
         var characterBase=baby.GetComponent<CharacterBase>();
         // state is copied out, changed and assigned back, which works whether it is a struct or a
         // class.
-        var e=characterBase.state;
-        e.outdoor=true;
-        characterBase.state=e;
+        var state=characterBase.state;
+        state.outdoor=true;
+        characterBase.state=state;
         characterBase.updateCollections();
 
         baby.GetComponent<Character>().environment=Character.Environment.Outdoor;
-        test.babyData=scene.data[babyDataString].data as BabyData;
-        test.initialize(baby.GetComponent<Character>());
+        generateChild.babyData=scene.data[babyDataString].data as BabyData;
+        generateChild.initialize(baby.GetComponent<Character>());
 
         if(growthManager != null)
         {
