@@ -305,7 +305,7 @@ public class Character : MonoBehaviour
 			}	
 
 			Vector3 pos = deltaAnimationReference.position;
-			Quaternion Rot = deltaAnimationReference.rotation;
+			Quaternion rot = deltaAnimationReference.rotation;
 			foreach (var model in animations) {
 				var newState = model.PlayQueued (anim, QueueMode.PlayNow);
 				newState.normalizedTime = 1;
@@ -316,7 +316,7 @@ public class Character : MonoBehaviour
 			t.position = deltaAnimationReference.position - pos;
 			// Rotation delta is the current rotation times the inverse of the starting rotation,
 			// so applying it to the start gives the end.
-			t.rotation = deltaAnimationReference.rotation * Quaternion.Inverse (Rot);
+			t.rotation = deltaAnimationReference.rotation * Quaternion.Inverse (rot);
 			deltaTransforms [anim] = t;
 		}
 	}
@@ -436,9 +436,9 @@ public class Character : MonoBehaviour
 
 	public void appendAnimation (string name, float fadeTime = -1, float time = 0, bool fast = false)
 	{
-		float time2 = (fadeTime > -1) ? fadeTime : defaultBlendTime;
+		float fade = (fadeTime > -1) ? fadeTime : defaultBlendTime;
 	
-		addAnimationToStack (name, time2, time, fast);
+		addAnimationToStack (name, fade, time, fast);
 	}
 
 	public void appendAnimationOnce (string name, float fadeTime = -1, float time = 0, bool fast = false)

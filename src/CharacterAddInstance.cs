@@ -33,22 +33,22 @@ public class CharacterAddInstance : CharacterModifier
 		initialize (character);
 	}
 
-	public void show (bool s)
+	public void show (bool visible)
 	{
 		if (instance == null) {
 			return;
 		}
 		foreach (var renderer in instance.GetComponentsInChildren<Renderer>(true)) {
-			renderer.enabled = s;
+			renderer.enabled = visible;
 		}
 	}
 
-	public void hide (int l)
+	public void hide (int layer)
 	{
 		if (instance == null) {
 			return;
 		}
-		instance.BroadcastMessage ("hideWithLayer", l, SendMessageOptions.DontRequireReceiver);
+		instance.BroadcastMessage ("hideWithLayer", layer, SendMessageOptions.DontRequireReceiver);
 	}
 
 	public override void initialize (Character c)

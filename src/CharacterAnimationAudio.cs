@@ -20,10 +20,10 @@ public class CharacterAnimationAudio : CharacterModifier
 
 	public override void newAnimation (string name)
 	{
-		var loc = lastAnimation;
+		var previousAnimation = lastAnimation;
 		lastAnimation = name;
 		// A looping clip keeps playing across repeats of the same animation instead of restarting.
-		if (looping && loc == name) {
+		if (looping && previousAnimation == name) {
 			return;
 		}
 		looping = false;
@@ -32,7 +32,7 @@ public class CharacterAnimationAudio : CharacterModifier
 				continue;
 			}
 			looping = p.Value.loop;
-			if (loc == name && looping) {
+			if (previousAnimation == name && looping) {
 				return;
 			}
 			GetComponent<AudioSource>().clip = p.Value.audioClip;

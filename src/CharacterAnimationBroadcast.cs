@@ -13,10 +13,10 @@ public class CharacterAnimationBroadcast : CharacterModifier
 
 	public override void newAnimation (string name)
 	{
-		var loc = lastAnimation;
+		var previousAnimation = lastAnimation;
 		lastAnimation = name;
 		// Repeats of the same animation are announced only once.
-		if (loc == name) {
+		if (previousAnimation == name) {
 			return;
 		}
 
