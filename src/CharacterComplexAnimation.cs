@@ -146,9 +146,7 @@ public abstract class CharacterComplexAnimation : MonoBehaviour
 		if(str==null ||
 		   str==string.Empty)
 		{
-			CharacterComplexAnimation a=anim as CharacterComplexAnimation;
-
-			foreach (string s in a.getAnimations())
+			foreach (string s in anim.getAnimations())
 			{
 				yield return s;
 			}
