@@ -9,20 +9,20 @@ public class DefaultPlayerGenerator : PlayerGenerator
     /// <summary>
     /// Deformator clips start at -0.5; every other clip in the model gets a standard state manager.
     /// </summary>
-    public override void Create( CharacterAnimator obj )
+    public override void Create( CharacterAnimator animator )
 	{
-		obj.initAnimator();
-		obj.deformators = new string[]{"eye", "ear"};
-		obj.deformations = new float[obj.deformators.Length];
-		for (int i = 0; i < obj.deformators.Length; i++)
-			obj.deformations [i] = -0.5f;
-        obj.addAnimation(obj.mainJoint, ((GameObject)Object.Instantiate(model, Vector3.zero, Quaternion.identity)).GetComponent<Animation>());
+		animator.initAnimator();
+		animator.deformators = new string[]{"eye", "ear"};
+		animator.deformations = new float[animator.deformators.Length];
+		for (int i = 0; i < animator.deformators.Length; i++)
+			animator.deformations [i] = -0.5f;
+        animator.addAnimation(animator.mainJoint, ((GameObject)Object.Instantiate(model, Vector3.zero, Quaternion.identity)).GetComponent<Animation>());
 
-        foreach (AnimationState state in obj.animations[0]) {
-            if(Array.IndexOf(obj.deformators, state.name)<0)
-                new StandardAnimationStateManager(obj, state.name);
+        foreach (AnimationState state in animator.animations[0]) {
+            if(Array.IndexOf(animator.deformators, state.name)<0)
+                new StandardAnimationStateManager(animator, state.name);
         }
 
-		obj.startAnimator();
+		animator.startAnimator();
 	}
 }

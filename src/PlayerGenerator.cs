@@ -5,5 +5,5 @@ using UnityEngine;
 /// </summary>
 public abstract class PlayerGenerator : MonoBehaviour
 {
-	public abstract void Create(CharacterAnimator obj);
+	public abstract void Create(CharacterAnimator animator);
 }
