@@ -60,16 +60,16 @@ public class GrowthEventRepeated : GrowthEvent {
     {
         // Fires once for each new whole multiple of executeEvery. Example: with 28800, times
         // 100000 gives 3, so nothing is sent again until 115200.
-        long timesX = time / executeEvery;
+        long times = time / executeEvery;
         // A new instance starts at -1, so its first call always sends the event.
-        if (lastTimes == timesX)
+        if (lastTimes == times)
             return;
 
-        lastTimes = timesX;
+        lastTimes = times;
 
         Event evt;
 		evt.name = eventName;
-		evt.times = timesX;
+		evt.times = times;
         evt.oldTimes = oldTime / executeEvery;
 
 		foreach (var t in targets) {

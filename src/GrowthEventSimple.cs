@@ -83,16 +83,16 @@ public class GrowthEventSimple : GrowthEvent {
 		if (character != null)
 			character.setupAnimationNow(false);
 
-		float tf = 1;
+		float progress = 1;
 		if (time < stop) {
             // Linear progress between start and stop. Example: start 0, stop 100, time 25 gives
             // 0.25. At or after stop it stays 1.
-            tf = (float)(time - start) / (float)(stop - start);
+            progress = (float)(time - start) / (float)(stop - start);
         }
 
 		Event evt;
 		evt.name = eventName;
-		evt.parameter = tf;
+		evt.parameter = progress;
 
 		foreach (var t in targets) {
 			t.SendMessage("growthSimpleEvent", evt, SendMessageOptions.DontRequireReceiver);

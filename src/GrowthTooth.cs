@@ -65,11 +65,11 @@ public class GrowthTooth : MonoBehaviour {
 			// Grows the saved array to hold this couple and fills new slots with -1 so they get a
 			// random pick below.
 			if (babyData.teethNextCouples.Length < couple) {
-				int[] cps = new int[couple];
+				int[] couples = new int[couple];
 				for (int i = 0; i < couple; ++ i) {
-					cps [i] = (babyData.teethNextCouples.Length > i ? babyData.teethNextCouples [i] : -1);
+					couples [i] = (babyData.teethNextCouples.Length > i ? babyData.teethNextCouples [i] : -1);
 				}
-				babyData.teethNextCouples = cps;
+				babyData.teethNextCouples = couples;
 			}
 
 			if (babyData.teethNextCouples [couple - 1] != 0 && babyData.teethNextCouples [couple - 1] != 1) {

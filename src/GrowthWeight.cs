@@ -81,10 +81,10 @@ public class GrowthWeight : MonoBehaviour {
 				stop = Mathf.Min(stop, maximumDays);
 			}
 
-			float mid = 1;
+			float divisor = 1;
 			if (powerFactor != 1) {
 				// A startingDays of 0 counts as 1, so the division below stays finite.
-				mid = Mathf.Pow(Mathf.Max(startingDays, 1), powerFactor);
+				divisor = Mathf.Pow(Mathf.Max(startingDays, 1), powerFactor);
 			}
 			for (int i = start; i <= stop; ++ i) {
 				// The first day counted only advances the counter and adds no weight.
@@ -93,7 +93,7 @@ public class GrowthWeight : MonoBehaviour {
 					if (powerFactor != 1) {
 						// Scales the increment by (i^p - 1) / startingDays^p. Example: p 2,
 						// startingDays 10, day 20 gives 399/100, about 3.99 times.
-						tincr *= (Mathf.Pow(i, powerFactor) - 1) / mid;
+						tincr *= (Mathf.Pow(i, powerFactor) - 1) / divisor;
 					}
 					babyData.weight += tincr;
 				}
