@@ -101,16 +101,16 @@ public class IllnessObjective : Objective
 	{
 		base.reset (numDays);
 		if(numDays<0) return;
-		int d = r.Next(patologiesBaseNames.Length);
+		int disease = r.Next(patologiesBaseNames.Length);
 		// Once numDays reaches minDaysForSureIllness, the illness is due today. Otherwise the
 		// countdown drops by numDays, and if it goes negative, random intervals in [minDays,
 		// maxDays] are added until it is back to zero or above.
-		int tdi = numDays>=minDaysForSureIllness?0:(daysToIllness - numDays); 
-		while(tdi<0){
-			tdi += r.Next(minDays,maxDays+1);
+		int newDaysToIllness = numDays>=minDaysForSureIllness?0:(daysToIllness - numDays); 
+		while(newDaysToIllness<0){
+			newDaysToIllness += r.Next(minDays,maxDays+1);
 		}
 		// The same random index is stored as both the current disease and the curing disease.
-		setParam(tdi,d,-1,false,d);
+		setParam(newDaysToIllness,disease,-1,false,disease);
 	}
 
 	protected override void parameterSet ()

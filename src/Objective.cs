@@ -81,7 +81,7 @@ public class Objective : MonoBehaviour
 
 	protected bool internallyActived;
 
-	protected BabyStatusData cet;
+	protected BabyStatusData babyStatus;
 
 	public long activeAfterDays;
 
@@ -97,11 +97,11 @@ public class Objective : MonoBehaviour
 
 	protected long elapsedDays{
 		get{
-			if(cet==null){
-				cet = SwapScene.GetScene(transform).data[babyStatusDataString].data as BabyStatusData;
+			if(babyStatus==null){
+				babyStatus = SwapScene.GetScene(transform).data[babyStatusDataString].data as BabyStatusData;
 			}
 			// Counts whole days since creation in local time. For example, 36 hours gives 1.
-			return (DateTime.Now.Subtract(cet.creationTime).Ticks/TimeSpan.TicksPerSecond)/86400;
+			return (DateTime.Now.Subtract(babyStatus.creationTime).Ticks/TimeSpan.TicksPerSecond)/86400;
 		}
 	}
 

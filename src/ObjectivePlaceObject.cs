@@ -46,9 +46,9 @@ public class ObjectivePlaceObject : ObjectiveSimple
 			obj.objective = null;
 
 		// Choose a new one at random
-		ObjectViewerInfo[] array = objects.Where(x => x.forBaby).ToArray();
+		ObjectViewerInfo[] candidates = objects.Where(x => x.forBaby).ToArray();
 		// Throws if no objects are marked forBaby.
-		obj = array[r.Next(array.Length)];
+		obj = candidates[r.Next(candidates.Length)];
 		obj.objective = this;
 		// Saved as "<object index> <done flag>".
 		_param = obj.index + " 0";
@@ -65,9 +65,9 @@ public class ObjectivePlaceObject : ObjectiveSimple
 				obj.objective = null;
 
 			ObjectViewerInfo foundObj = null;
-			foreach (ObjectViewerInfo onew in objects) {
-				if (onew.index == values[0]) {
-					foundObj = onew;
+			foreach (ObjectViewerInfo candidate in objects) {
+				if (candidate.index == values[0]) {
+					foundObj = candidate;
 					break;
 				}
 			}
