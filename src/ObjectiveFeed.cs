@@ -96,12 +96,12 @@ public class ObjectiveFeed : Objective
 					// Splits the remaining seconds into three fields, for example 3725 seconds
 					// becomes 1:02:05.
 					int seconds = (int)((1 - progression) * totalTime);
-					int m = seconds % 60;
+					int s = seconds % 60;
 					seconds /= 60;
-					int h = seconds % 60;
-					int d = seconds / 60;
+					int m = seconds % 60;
+					int h = seconds / 60;
 
-					return string.Format("{0:0}:{1:00}:{2:00}", d, h, m);
+					return string.Format("{0:0}:{1:00}:{2:00}", h, m, s);
 				}
 			default: // For the screen.
 				return currentRecurrences.ToString();

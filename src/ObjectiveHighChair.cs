@@ -109,12 +109,12 @@ public class ObjectiveHighChair : Objective
 					return manager.scene.internationalization.getValue(readyBaseName);
 				} else {
 					int seconds = (int)((1 - progression) * totalTime);
-					int m = seconds % 60;
+					int s = seconds % 60;
 					seconds /= 60;
-					int h = seconds % 60;
-					int d = seconds / 60;
+					int m = seconds % 60;
+					int h = seconds / 60;
 					
-					return string.Format("{0:0}:{1:00}:{2:00}", d, h, m);
+					return string.Format("{0:0}:{1:00}:{2:00}", h, m, s);
 				}
 			case 1: // ready
 				return manager.scene.internationalization.getValue(readyBaseName);
