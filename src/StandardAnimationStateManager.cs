@@ -18,21 +18,21 @@ public class StandardAnimationStateManager : AnimationStateManager
 		rotations = false;
 		play = false;
 		anim.clips.Add(name, this);
-		List<AnimationState> temp = new List<AnimationState>();
+		List<AnimationState> states = new List<AnimationState>();
 		foreach (Animation a in anim.animations)
 		{
 			joinRouter(a);
 			// A null slot is kept for animations without this clip, so clips stays index-aligned
 			// with animator.animations.
-			temp.Add(null);
-			AnimationState tempState = a[clipName]; 
-			if(tempState != null)
+			states.Add(null);
+			AnimationState state = a[clipName]; 
+			if(state != null)
 			{
-				joinClip(tempState.clip, a);
-				temp[temp.Count-1] = tempState;
+				joinClip(state.clip, a);
+				states[states.Count-1] = state;
 			}
 		}
-		clips = temp.ToArray();
+		clips = states.ToArray();
 		animator = anim;
 		rototranslate = false;
 	}
@@ -42,15 +42,15 @@ public class StandardAnimationStateManager : AnimationStateManager
 		animator.startNextAnimation();
 	}
 	
-	private void joinClip(AnimationClip anim, Animation animObject)
+	private void joinClip(AnimationClip clip, Animation animObject)
 	{
 		AnimationEvent animevent = new AnimationEvent();
 		animevent.functionName = "clipCall";
 		// The event fires at the clip's end and calls clipCall, which advances the animator to the
 		// next queued animation.
-		animevent.time = anim.length;
+		animevent.time = clip.length;
 		animevent.objectReferenceParameter = animObject;
-		anim.AddEvent(animevent);
+		clip.AddEvent(animevent);
 	}
 	
 	private void joinRouter(Animation anim)
@@ -65,36 +65,36 @@ public class StandardAnimationStateManager : AnimationStateManager
 	public override void animationAdded()
 	{
 		Animation animation = animator.animations[animator.animations.Length - 1];
-		AnimationState[] temp = new AnimationState[clips.Length + 1];
+		AnimationState[] newClips = new AnimationState[clips.Length + 1];
 		
 		joinRouter(animation);
 		
-		clips.CopyTo(temp, 0);
-		temp[clips.Length] = null;
-		AnimationState tempState = animation[name];
-		if(tempState != null)
+		clips.CopyTo(newClips, 0);
+		newClips[clips.Length] = null;
+		AnimationState state = animation[name];
+		if(state != null)
 		{
-			joinClip(tempState.clip, animation);
-			temp[clips.Length] = tempState;
+			joinClip(state.clip, animation);
+			newClips[clips.Length] = state;
 			if(play)
 			{
 				animation.Play(name);
 				// Syncs the new clip to the first animation that holds a running state.
 				AnimationState running = Array.Find(clips, c => c != null);
 				if(running != null)
-					tempState.time = running.time;
+					state.time = running.time;
 			}
 		}
-		clips = temp;
+		clips = newClips;
 	}
 	
 	public override void animationRemoved(int animation, Animation oldAnimation)
 	{
 		// The index must lie within clips; an empty clips array would give a negative array size.
-		AnimationState[] temp = new AnimationState[clips.Length - 1];
-		Array.Copy(clips, 0, temp, 0, animation);
-		Array.Copy(clips, animation + 1, temp, animation, clips.Length - animation - 1);
-		clips = temp;
+		AnimationState[] newClips = new AnimationState[clips.Length - 1];
+		Array.Copy(clips, 0, newClips, 0, animation);
+		Array.Copy(clips, animation + 1, newClips, animation, clips.Length - animation - 1);
+		clips = newClips;
 	}
 	
 	public override void animationReplaced(int animation, Animation oldAnimation)
