@@ -111,8 +111,8 @@ public class HighChairAction : MonoBehaviour {
         barRect = new Rect(barX, barY, barSize, barHeight);
         miniSpoonRects = new Rect[relativeXsForMiniSpoons.Length];
         int i = 0;
-        foreach(var xx in relativeXsForMiniSpoons)
-            miniSpoonRects[i++] = new Rect(xx * Screen.width,
+        foreach(var relativeX in relativeXsForMiniSpoons)
+            miniSpoonRects[i++] = new Rect(relativeX * Screen.width,
                                             barY + relativeYForMiniSpoons * Screen.height,
                                             spoonLife.width / normalizedWidth * spoonSize,
                                             spoonLife.height / normalizedWidth * spoonSize);

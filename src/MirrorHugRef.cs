@@ -9,10 +9,9 @@ public class MirrorHugRef : MonoBehaviour {
     public Transform pointForMirroring;
 
     protected void update() {
-        var ptm = targetReference.position;
-        var mtt = ptm - pointForMirroring.position;
-        mtt.z = -mtt.z;
-        transform.position = mtt + pointForMirroring.position;
+        var offset = targetReference.position - pointForMirroring.position;
+        offset.z = -offset.z;
+        transform.position = offset + pointForMirroring.position;
     }
 
     /// <summary>

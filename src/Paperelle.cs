@@ -25,13 +25,13 @@ public class Paperelle : Game, ObjectViewer.Draggable {
     /// placed.
     /// </summary>
     public override void init(SlotPositioningGames slotPositioning) {
-        var indexes = slots.Where(x => !x.withObject)
+        var freeSlots = slots.Where(x => !x.withObject)
             .OrderBy(x => r.Next(0, slots.Length))
             .ToArray();
-        if(indexes.Length == 0)
+        if(freeSlots.Length == 0)
             return;
-        indexes[0].withObject = true;
-        indexes[0].paperelle = this;
-        slotPositioning.slotPositioningRoute = indexes[0];
+        freeSlots[0].withObject = true;
+        freeSlots[0].paperelle = this;
+        slotPositioning.slotPositioningRoute = freeSlots[0];
     }
 }

@@ -16,17 +16,17 @@ public class PeopleGenerator : MonoBehaviour
 		System.Random random= new System.Random();
 
 		// Shuffles the spawn points and fills at most numberOfPeople of them, one person each.
-		foreach(Transform objPath in peopleReferences.OrderBy(x => random.NextDouble()).Take(numberOfPeople))
+		foreach(Transform peopleReference in peopleReferences.OrderBy(x => random.NextDouble()).Take(numberOfPeople))
 		{
 			// Each spawn point gets a random prefab from people, and the same prefab may repeat.
-			GameObject obj= people.OrderBy(x => random.NextDouble()).First();
-			Transform newObj= Instantiate(obj).transform;
+			GameObject prefab= people.OrderBy(x => random.NextDouble()).First();
+			Transform newObj= Instantiate(prefab).transform;
 			// Save parameteres
 			Vector3 pos= newObj.localPosition;
 			Vector3 scale= newObj.localScale;
 			Quaternion rot= newObj.localRotation;
 			// Change parent
-			newObj.parent= objPath.transform;
+			newObj.parent= peopleReference.transform;
 			// Reput parameters
 			newObj.localPosition= pos;
 			newObj.localRotation= rot;

@@ -191,7 +191,7 @@ public class PlayAnimation : AreaActionBase, IBackStack, TriggerActionSprite.Act
 		
 		// nextFast is cleared in the fast branch, so its value is kept here for the back-stack
 		// lock below.
-		bool nf = nextFast;
+		bool fast = nextFast;
 		
 		// When no reverse clip is set, the forward clip plays backwards from its end at speed -1.
 		if (!nextFast) {
@@ -232,7 +232,7 @@ public class PlayAnimation : AreaActionBase, IBackStack, TriggerActionSprite.Act
 				skipNextStack = false;
 			else{
 				backStack.addToStack(this);
-				if(!nf)
+				if(!fast)
 					backStack.locked = true;
 			}
 		}
@@ -367,7 +367,7 @@ public class PlayAnimation : AreaActionBase, IBackStack, TriggerActionSprite.Act
 		
 		ended = false;
 		
-		float pt = reverse ? reversePreTime : preTime;
+		float delay = reverse ? reversePreTime : preTime;
 		
 		if (endReceiver == null)
 			endReceiver = gameObject;
@@ -380,10 +380,10 @@ public class PlayAnimation : AreaActionBase, IBackStack, TriggerActionSprite.Act
 		// the new ones.
 		CancelInvoke();
 		
-		if (pt == 0 || nextFast)
+		if (delay == 0 || nextFast)
 			play();
 		else
-			Invoke("play", pt);
+			Invoke("play", delay);
 	}
 	
 	protected void setupWait() {

@@ -287,7 +287,7 @@ public class PlayAnimationUse : AreaActionBase, IBackStack {
 		
 		ended = false;
 		
-		float pt = reverse ? reversePreTime : preTime;
+		float delay = reverse ? reversePreTime : preTime;
 		
 		if (endReceiver == null)
 			endReceiver = gameObject;
@@ -300,10 +300,10 @@ public class PlayAnimationUse : AreaActionBase, IBackStack {
 		// run.
 		CancelInvoke();
 		
-		if (pt == 0)
+		if (delay == 0)
 			play();
 		else
-			Invoke("play", pt);
+			Invoke("play", delay);
 	}
 	
 	protected void setupWait() {

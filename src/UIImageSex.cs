@@ -27,13 +27,13 @@ public class UIImageSex : MonoBehaviour {
     /// setar o sprite enquanto inicializa a simula??o.
     /// </summary>
 	void Start () {
-		Image im = GetComponent<Image> ();
+		Image image = GetComponent<Image> ();
 
-		SwapScene s = SwapScene.GetScene (transform);
+		SwapScene scene = SwapScene.GetScene (transform);
 		// Reads the gender once at Start; a later change to the baby data does not swap the
 		// sprite.
-		BabyData b = s.data [babyDataString].data as BabyData;
+		BabyData babyData = scene.data [babyDataString].data as BabyData;
 
-		im.sprite = b.male ? maleSprite : femaleSprite;
+		image.sprite = babyData.male ? maleSprite : femaleSprite;
 	}
 }
