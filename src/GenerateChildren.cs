@@ -746,9 +746,8 @@ public class GenerateChildren : MonoBehaviour
             Material mat=renderers[i].material;
             if(all)
             {
-                string st=light ? lightPath : dayPath;
                 string path=Path.Combine(basePath, sexPath);
-                path=Path.Combine(path, st);
+                path=Path.Combine(path, light ? lightPath : dayPath);
                 path=Path.Combine(path, textures[i]);
                 var texture=(Texture2D)Resources.Load(path);
                 mat.mainTexture=texture;
@@ -792,9 +791,7 @@ public class GenerateChildren : MonoBehaviour
         // The attached operations run once, after the first light state has been applied.
         if(firstTimeInit)
         {
-            var c=GetComponents<GenerateChildrenOperation>();
-
-            foreach(GenerateChildrenOperation i in c)
+            foreach(GenerateChildrenOperation i in GetComponents<GenerateChildrenOperation>())
             {
                 i.operate();
             }

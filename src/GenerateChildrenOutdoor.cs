@@ -48,8 +48,7 @@ public class GenerateChildrenOutdoor : MonoBehaviour
     protected void Start()
     {
         // Operations run in Start so that every component's Awake has completed first.
-        GenerateChildrenOperation[] ops=GetComponents<GenerateChildrenOperation>();
-        foreach(GenerateChildrenOperation i in ops)
+        foreach(GenerateChildrenOperation i in GetComponents<GenerateChildrenOperation>())
         {
             i.operate();
         }
