@@ -76,7 +76,7 @@ public class GrowthManager : MonoBehaviour {
 		babyStatusData = SwapScene.GetScene (transform).data [babyStatusDataString].data as BabyStatusData;
 
         // Ticks are 100 ns, so dividing by 10000000 gives whole seconds since creation.
-        time = babyStatusData.lastGrowthCalculated.Subtract(babyStatusData.creationTime).Ticks / 10000000;
+        time = babyStatusData.lastGrowthCalculated.Subtract(babyStatusData.creationTime).Ticks / TimeSpan.TicksPerSecond;
 
         // mainCycle waits one frame before its first update, so firstUpdate below runs first and
         // sets the time.
@@ -119,7 +119,7 @@ public class GrowthManager : MonoBehaviour {
     /// 
 	protected IEnumerator update(bool testStep = true) {
         DateTime now = DateTime.Now;
-        long newTime = now.Subtract(babyStatusData.creationTime).Ticks / 10000000;
+        long newTime = now.Subtract(babyStatusData.creationTime).Ticks / TimeSpan.TicksPerSecond;
 
         // Limits growth checks to one every step seconds, 60 by default.
         if (testStep && newTime - time < step) {
@@ -146,7 +146,7 @@ public class GrowthManager : MonoBehaviour {
     /// 
     protected void firstUpdate() {
         DateTime now = DateTime.Now;
-        long newTime = now.Subtract(babyStatusData.creationTime).Ticks / 10000000;
+        long newTime = now.Subtract(babyStatusData.creationTime).Ticks / TimeSpan.TicksPerSecond;
         if(fakeDays >= 0)
         {
             // The debug override replaces the real elapsed time with whole days in seconds, 86400
