@@ -417,8 +417,7 @@ public class Character : MonoBehaviour
 
 	public void deform (string name, float value)
 	{
-		// Throws if name is unknown in deformations for any model lacking that state? No: it sets
-		// the value, then reapplies it to all models.
+		// Sets the value, then reapplies it to all models.
 		deformations [name] = value;
 		setupDeformations (name);
 	}
