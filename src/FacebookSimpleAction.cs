@@ -149,14 +149,14 @@ public class FacebookSimpleAction : MonoBehaviour, TouchGesture.ITouchGesture {
 			return;
 		}
 		SwapScene scene = MySceneManager.getCurrent();
-		Social.SocialData caveman = ((Social.SocialData)scene.data[socialDataString].data);
+		Social.SocialData socialData = ((Social.SocialData)scene.data[socialDataString].data);
 		if (connect) {
 			Social.instance.connect();
 		}
 		// Records that the connection prompt was shown, whether or not connect was requested, and
 		// calls change on it.
-		caveman.showedConnection = true;
-		caveman.change();
+		socialData.showedConnection = true;
+		socialData.change();
 		if (!string.IsNullOrEmpty(nextScene) && scene.manager != null) {
 			if (!string.IsNullOrEmpty(nextSceneContinue)) {
 				GameData gameData = (GameData)SwapScene.GetScene(transform).data[gameDataString].data;
