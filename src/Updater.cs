@@ -46,17 +46,17 @@ public class Updater : MonoBehaviour {
     /// </summary>
     /// 
     public void tryFastUpdate() {
-        bool try1 = false;
+        bool anyUpdated = false;
         foreach (MonoBehaviour control in updaterControls) {
             // Every entry must implement UpdaterControl, otherwise this cast throws.
             UpdaterControl up = (UpdaterControl)control;
             if (up.updated()) {
                 up.updateValue();
-                try1 = true;
+                anyUpdated = true;
             }
         }
         // Refresh is only sent when at least one control reported new data.
-        if (try1) {
+        if (anyUpdated) {
             BroadcastMessage("refresh", SendMessageOptions.DontRequireReceiver);
         }
     }
