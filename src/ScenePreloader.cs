@@ -10,17 +10,17 @@ public class ScenePreloader : SwapSceneAction {
 	public string game = "game";
 	
 	protected override IEnumerator fadeIn() {
-		string[] ss = scenes;
+		string[] toLoad = scenes;
 		// An empty continueScenes skips the GameData lookup.
 		if (continueScenes.Length > 0) {
 			GameData gameData = SwapScene.GetScene(transform).data[game].data as GameData;
 			bool continuing = gameData.withAccount;
 			if (continuing) {
-				ss = continueScenes;
+				toLoad = continueScenes;
 			}
 		}
 		if (swapScene.manager != null) {
-			foreach (string scene in ss) {
+			foreach (string scene in toLoad) {
 				swapScene.manager.preLoadScene(scene);
 			}
 		}
