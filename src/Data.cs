@@ -176,17 +176,17 @@ public class Data : MonoBehaviour {
 
         // Writes the slot after the newest, wrapping: with 60 slots, after 59 comes 0, and from -1
         // the first write goes to 0.
-        int inext = (currentProgressiveSave + 1) % numberOfProgressiveSaves;
+        int nextSlot = (currentProgressiveSave + 1) % numberOfProgressiveSaves;
 
         try {
             string data = writeString();
-            string iteration_md5 = md5(data);
+            string hash = md5(data);
 
-            string path = Application.persistentDataPath + "/" + string.Format(progressiveSaves, inext);
+            string path = Application.persistentDataPath + "/" + string.Format(progressiveSaves, nextSlot);
             stream = new StreamWriter(path, false, Encoding.UTF8);
-            stream.WriteLine(iteration_md5);
+            stream.WriteLine(hash);
             stream.Write(data);
-            currentProgressiveSave = inext;
+            currentProgressiveSave = nextSlot;
             // Uses UTC, matching the "date" field written by writeString.
             currentProgressiveTime = DateTime.UtcNow;
             stream.Flush();
