@@ -84,7 +84,7 @@ public class DataSync : MonoBehaviour
     public string saveKey = "defaultSave";
 	public bool alwaysSync = true;
 
-    protected System.Random r = new System.Random();
+    protected System.Random random = new System.Random();
 
     public static bool atLeastOneLoad = false;
 
@@ -215,7 +215,7 @@ public class DataSync : MonoBehaviour
         dataSyncLocal.sync++;
 
         while (dataSyncLocal.seed == 0)
-            dataSyncLocal.seed = r.Next();
+            dataSyncLocal.seed = random.Next();
 
         syncData.readString(data.writeString());
         dataSyncLocal.updated = false;
