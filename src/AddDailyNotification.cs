@@ -18,13 +18,13 @@ public class AddDailyNotification : MonoBehaviour
 		for(int i=0;i<7;i++){
 			// The pair is drawn from the shorter of the two arrays, so extra entries are never
 			// used. An empty array causes a modulo-by-zero.
-			int t = random.Next() % Mathf.Min(titles.Length,texts.Length);
+			int pair = random.Next() % Mathf.Min(titles.Length,texts.Length);
 			if(internationalize){
 				// The ids are id + day*weekId. With id 5 and weekId 1000000, Tuesday (i=2) gets
 				// 2000005. Ids stay distinct only while id is below weekId.
-				MySceneManager.addInternationalizedWeeklyNotification(seconds,i,id + i*weekId,titles[t],texts[t]);
+				MySceneManager.addInternationalizedWeeklyNotification(seconds,i,id + i*weekId,titles[pair],texts[pair]);
 			}else{
-				MySceneManager.addWeeklyNotification(seconds,i,id + i*weekId,titles[t],texts[t]);
+				MySceneManager.addWeeklyNotification(seconds,i,id + i*weekId,titles[pair],texts[pair]);
 			}
 		}
 	}
