@@ -15,9 +15,9 @@ public class ManageSpriteInScene : MonoBehaviour {
 		setup(active);
 	}
 
-	public void setup(bool a) {
-		active = a;
-		GetComponent<Renderer>().material.mainTexture = a ? activeTexture : inactiveTexture;
+	public void setup(bool isActive) {
+		active = isActive;
+		GetComponent<Renderer>().material.mainTexture = isActive ? activeTexture : inactiveTexture;
 	}
 
 	public bool actived() {
