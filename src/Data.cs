@@ -145,8 +145,7 @@ public class Data : MonoBehaviour {
                 if(string.IsNullOrEmpty(data))
                     continue;
 
-                var gen_md5 = Data.md5(data);
-                if(gen_md5 != md5)
+                if(Data.md5(data) != md5)
                     continue;
 
                 var j = new JSONObject(data);
@@ -217,8 +216,7 @@ public class Data : MonoBehaviour {
             Debug.Log("LOAD READED DATA");
             // Files without a hash line are accepted unchecked; a hash mismatch throws.
             if(compare != null) {
-                var md5res = md5(data);
-                if(compare != md5res) {
+                if(compare != md5(data)) {
                     throw new Exception();
                 }
             }
@@ -350,8 +348,7 @@ public class Data : MonoBehaviour {
             string data = getData(str);
 
             if(compare != null) {
-                var md5res = md5(data);
-                if(compare != md5res) {
+                if(compare != md5(data)) {
                     throw new Exception();
                 }
             }
