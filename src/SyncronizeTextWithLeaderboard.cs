@@ -79,9 +79,8 @@ public class SyncronizeTextWithLeaderboard : MonoBehaviour
 			return;
 		}
 
-		int ms = waiter.playGames.leaderboardSize;
 		// True when position equals leaderboardSize, the extra row past the list.
-		bool outOfBounds = position == ms;
+		bool outOfBounds = position == waiter.playGames.leaderboardSize;
 		
 		var data = waiter.playGames.leaderboard[position];
 
