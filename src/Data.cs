@@ -58,9 +58,9 @@ public class Data : MonoBehaviour {
     /// </summary>
     public void loadBackup(int index) {
         if(index == 0) {
-            readString((backup1.writeString()));
+            readString(backup1.writeString());
         } else {
-            readString((backup2.writeString()));
+            readString(backup2.writeString());
         }
 
         save();
@@ -101,8 +101,8 @@ public class Data : MonoBehaviour {
         try {
             GameData game = gameData.data as GameData;
             if((DateTime.Now - game.lastBackup).TotalSeconds >= minimumSecondsForBackup || backup1IsEmpty) {
-                if(((gameData.data as GameData).withAccount)) {
-                    ((backup1.gameData.data as GameData)).lastBackup = DateTime.Now;
+                if((gameData.data as GameData).withAccount) {
+                    (backup1.gameData.data as GameData).lastBackup = DateTime.Now;
                     // backup2 is replaced only by an account-tied backup1, so a non-account save
                     // never overwrites both copies.
                     if(backup2 != null && !backup1IsEmpty && (backup1.gameData.data as GameData).withAccount) {

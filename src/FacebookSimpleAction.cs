@@ -149,7 +149,7 @@ public class FacebookSimpleAction : MonoBehaviour, TouchGesture.ITouchGesture {
 			return;
 		}
 		SwapScene scene = MySceneManager.getCurrent();
-		Social.SocialData socialData = ((Social.SocialData)scene.data[socialDataString].data);
+		Social.SocialData socialData = (Social.SocialData)scene.data[socialDataString].data;
 		if (connect) {
 			Social.instance.connect();
 		}
