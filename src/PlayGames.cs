@@ -519,12 +519,12 @@ public class PlayGames : MonoBehaviour
 		public long numericPosition;
 		public bool loaded;
 		
-		public LeaderboardEntry(long numPos, string pos, string n, string p)
+		public LeaderboardEntry(long numPos, string pos, string playerName, string playerPoints)
 		{
 			numericPosition = numPos;
 			position = pos;
-			name = n;
-			points = p;
+			name = playerName;
+			points = playerPoints;
 			loaded = true;
 		}
 	}
