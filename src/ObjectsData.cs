@@ -76,14 +76,14 @@ public class ObjectsData : BaseData
         inChange = false;
 
         // Gifts go through an array because the serializer takes string arrays.
-        string[] array = gifts.ToArray();
+        string[] giftArray = gifts.ToArray();
 
 		dataBool(ref premium, "premium", true);
 		dataBool(ref premiumInserted, "premiumInserted", true);
 		dataIntDictionary(ref owned, "owned", true);
 		dataIntDictionary(ref buyed, "buyed", true);
 		dataIntDictionary(ref inserted, "inserted", true);
-        dataStringArray(ref array, "gifts", true);
+        dataStringArray(ref giftArray, "gifts", true);
 		dataDateTime(ref date, "lastGift", true);
 		dataInt(ref extraGifts, "extraGifts", true);
         dataInt(ref extraGiftsFromPointsGiven, "giftsFromPoints", true);
@@ -97,7 +97,7 @@ public class ObjectsData : BaseData
         dataIntDictionary(ref consumeObjects, "consumeables", true);
         dataBool(ref helpCarpetDone, "helpCarpetDone", false);
 
-        gifts = new List<string>(array);
+        gifts = new List<string>(giftArray);
 
         // Object counts are applied only after a load that contains owned data.
         if (loading && owned.Count != 0) {
