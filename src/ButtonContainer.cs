@@ -8,7 +8,7 @@ public class ButtonContainer : MonoBehaviour {
     /// </summary>
     protected void ButtonClicked(GameObject button) {
         button.SendMessage("clickAction", null, SendMessageOptions.DontRequireReceiver);
-        if ((bool)guiInfo) {
+        if (guiInfo) {
             guiInfo.change();
         }
     }

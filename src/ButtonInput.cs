@@ -77,7 +77,7 @@ public class ButtonInput : MonoBehaviour,
             draggedSelected = clicked;
             // A viewer that forbids dragging plays the error sound and ignores the drag until its
             // stop.
-            if ((bool)viewer && !viewer.draggable) {
+            if (viewer && !viewer.draggable) {
                 skipCurrentDrag = true;
                 if (errorSound) {
                     errorSound.Play();

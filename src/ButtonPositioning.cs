@@ -62,7 +62,7 @@ public class ButtonPositioning : MonoBehaviour {
 			// pixel position.
 			refPosition = reference.transform.position;
 		} else {
-			refPosition = (Vector2)reference.position;
+			refPosition = reference.position;
 		}
 		iconSize = reference.size;
 	}
@@ -90,9 +90,9 @@ public class ButtonPositioning : MonoBehaviour {
 		if (directPosition) {
 			// expansion 0 puts the button on the reference and 1 at the full offset; values
 			// outside 0..1 are clamped by Lerp.
-			transform.position = (Vector2)Vector2.Lerp(refPosition, refPosition+Vector2.right*posOffset, expansion);
+			transform.position = Vector2.Lerp(refPosition, refPosition+Vector2.right*posOffset, expansion);
 		} else {
-			button.position = (Vector2)Vector2.Lerp(refPosition, refPosition+Vector2.right*posOffset, expansion);
+			button.position = Vector2.Lerp(refPosition, refPosition+Vector2.right*posOffset, expansion);
 		}
 	}
 }

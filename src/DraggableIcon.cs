@@ -190,7 +190,7 @@ public class DraggableIcon : Icon
 				return;
 			}
 			
-			Vector2 correction = (Vector2)parent.touches[touchNumber].totalDrag - partialDrag;
+			Vector2 correction = parent.touches[touchNumber].totalDrag - partialDrag;
 			
 			Vector3 g = 	icon.transform.lossyScale;
 			Vector3 l =		icon.transform.localScale;

@@ -278,7 +278,7 @@ public class DraggableInputStateMachine : MonoBehaviour, Icon.IAction
 						
 			public Hidden (DraggableInputAutomata automata) : base(automata) 
 			{
-				DraggableInputAutomata am = (DraggableInputAutomata)automata;
+				DraggableInputAutomata am = automata;
 				evt = new DragScreen (show, am.parent, false);
 			}
 			
@@ -392,7 +392,7 @@ public class DraggableInputStateMachine : MonoBehaviour, Icon.IAction
 						
 			public Draggable (DraggableInputAutomata automata) : base(automata) 
 			{
-				DraggableInputAutomata am = (DraggableInputAutomata)automata;
+				DraggableInputAutomata am = automata;
 				evt = new DragScreen (hideAct, am.parent, true);
 			}
 			
