@@ -25,8 +25,7 @@ public class AccelerationInput : InputSpecialization
 			if (acceleration == Vector3.zero)
 				return;
 
-      var accelerationInputs_ = getActives<IAccelerationInput>(accelerationInputs);
-      foreach (var accelerationInput in accelerationInputs_)
+      foreach (var accelerationInput in getActives<IAccelerationInput>(accelerationInputs))
         accelerationInput.acceleration(acceleration);
     }
 	}

@@ -266,8 +266,7 @@ public class DraggableInputStateMachine : MonoBehaviour, Icon.IAction
 					
 			public override bool cancel (bool force)
 			{
-				bool v = base.cancel (force);
-				return v;
+				return base.cancel (force);
 			}
 		}
 		

@@ -62,8 +62,7 @@ public class DraggableObjectManager : MonoBehaviour {
 			Vector2 pos = Vector2.Lerp(position, screen, step * i);
 			Ray ray = camera.ScreenPointToRay(pos);
 			RaycastHit hit;
-			bool test = (boxCollider.Raycast(ray, out hit, float.PositiveInfinity));
-			if(!test)
+			if(!boxCollider.Raycast(ray, out hit, float.PositiveInfinity))
 			{
 				// Points off the surface box are skipped.
 				continue;

@@ -296,8 +296,7 @@ public class Icon : MonoBehaviour {
     {
         // Notifies the parent only when the state actually changes, so repeated calls do not send
         // duplicate actions.
-        bool res = b != bactive;
-        if(res)
+        if(b != bactive)
         {
             bactive = b;
             parent.doAction(new ActiveAction(this, b));

@@ -328,9 +328,8 @@ public class InputGenerator: MonoBehaviour
 			// handlers can drop a pending tap or drag.
 			if (numTouches > 1 || endTouch || inDrag)
 			{
-				InputTypes.Event tmp = lastTouchEvent;
 				ievt.type = InputTypes.Change;
-				ievt.data = tmp;
+				ievt.data = lastTouchEvent;
 				mask = genMask(dispatcher.dispatchEvent(ievt, mask));
 			}
 			if (endMultiTouch)
