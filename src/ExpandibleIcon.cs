@@ -111,13 +111,13 @@ public class ExpandibleIcon : Icon
             }
             // On End or Cancel the lifted finger is no longer counted, so one is added back to
             // check it was a single-finger gesture.
-            int i_n_t = parent.touchCount;
+            int usableTouches = parent.touchCount;
             if (parent.lastEvent == SelsaNiaMultitouch.eventType.End || parent.lastEvent == SelsaNiaMultitouch.eventType.Cancel)
             {
-                i_n_t += 1;
+                usableTouches += 1;
             }
 
-            if(i_n_t != 1)
+            if(usableTouches != 1)
             {
                 cancel(false);
                 return;

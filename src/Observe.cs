@@ -237,11 +237,11 @@ public class Observe : MonoBehaviour
 				Matrix4x4 t = Matrix4x4.TRS(Vector3.zero,q,Vector3.one);
 
 				Vector3 v3 = t.MultiplyPoint(startingPosition);
-				Vector3 vv1 = observe.inputCamera.transform.InverseTransformDirection(-v3);
+				Vector3 cameraDirection = observe.inputCamera.transform.InverseTransformDirection(-v3);
 				// Converts the camera-space direction to a yaw (k) and pitch (ang) in radians so
 				// both can be limited by the min/max phi and theta in degrees.
-				float k = Mathf.Atan2(vv1.x, vv1.z);
-				float ang = Mathf.Asin(vv1.y / vv1.magnitude);
+				float k = Mathf.Atan2(cameraDirection.x, cameraDirection.z);
+				float ang = Mathf.Asin(cameraDirection.y / cameraDirection.magnitude);
 
 				
         float fminPhi = modulus(observe.minPhi, 360.0f) * Mathf.Deg2Rad;

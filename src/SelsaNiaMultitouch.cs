@@ -372,8 +372,8 @@ public class SelsaNiaMultitouch {
 
 		MultitouchEvent found = null;
 
-		bool found1 = false;
-		float max1 = 0;
+		bool anyMaybeActive = false;
+		float maxMaybePriority = 0;
 
 		foreach (MultitouchEvent evt in this.inputEvents) {
 			if (evt.isEnabled()) {
@@ -383,11 +383,11 @@ public class SelsaNiaMultitouch {
 					}
 				}
 				if (evt.maybeActive) {
-					if (found1) {
-						max1 = Mathf.Max(max1, evt.priority);
+					if (anyMaybeActive) {
+						maxMaybePriority = Mathf.Max(maxMaybePriority, evt.priority);
 					} else {
-						found1 = true;
-						max1 = evt.priority;
+						anyMaybeActive = true;
+						maxMaybePriority = evt.priority;
 					}
 				}
 			}
@@ -396,9 +396,9 @@ public class SelsaNiaMultitouch {
 		if (found == null) {
 			return null;
 		} else {
-			if (!found1) {
+			if (!anyMaybeActive) {
 				return found;
-			} else if (max1 <= found.priority) {
+			} else if (maxMaybePriority <= found.priority) {
 				return found;
 			} else {
 				return null;
@@ -416,9 +416,9 @@ public class SelsaNiaMultitouch {
 			return;
 		}
 
-		foreach (MultitouchEvent evt2 in this.inputEvents) {
-			if (evt == null || evt2 != evt) {
-				evt2.exitOtherState();
+		foreach (MultitouchEvent otherEvent in this.inputEvents) {
+			if (evt == null || otherEvent != evt) {
+				otherEvent.exitOtherState();
 			}
 		}
 	}

@@ -51,14 +51,14 @@ public class SelsaNiaTouch3D
 		protected SelsaNiaTouch3D p;
 		protected RaycastHit hit;
 		protected RaycastHit lastHit;
-		protected bool hitb;
+		protected bool hasHit;
 		
 		public Clickable(SelsaNiaBasicTouches basicTouches, SelsaNiaTouch3D parent, float deltaTime, bool enable) : base(basicTouches, deltaTime, enable)
 		{
 			p = parent;
 			
 			input.MoveTouchDelegate += drag;
-			hitb = false;
+			hasHit = false;
 		}
 		
 		/// <summary>
@@ -83,16 +83,16 @@ public class SelsaNiaTouch3D
 		{
 			hit.collider.SendMessage("touch3D", new Touch3DType(){position = position, times = times}, SendMessageOptions.DontRequireReceiver);
 			lastHit = hit;
-			hitb = true;
+			hasHit = true;
 		}
 		
 		/// <summary>
-		/// hitb stays false until the first touched() call, so follow-up messages are skipped until
+		/// hasHit stays false until the first touched() call, so follow-up messages are skipped until
 		/// a collider has been touched.
 		/// </summary>
 		protected override void endTouch(Vector2 position)
 		{
-			if (!hitb)
+			if (!hasHit)
 				return;
 			
 			Collider lastCol = lastHit.collider;
@@ -101,7 +101,7 @@ public class SelsaNiaTouch3D
 		
 		protected override void cancelTouch()
 		{
-			if (!hitb)
+			if (!hasHit)
 				return;
 			
 			Collider lastCol = lastHit.collider;
@@ -110,7 +110,7 @@ public class SelsaNiaTouch3D
 		
 		protected override void finishTouch(int times)
 		{
-			if (!hitb)
+			if (!hasHit)
 				return;
 			
 			Collider lastCol = lastHit.collider;
@@ -119,7 +119,7 @@ public class SelsaNiaTouch3D
 		
 		protected override void releaseTouch()
 		{
-			if (!hitb)
+			if (!hasHit)
 				return;
 			
 			Collider lastCol = lastHit.collider;
@@ -132,7 +132,7 @@ public class SelsaNiaTouch3D
 		/// </summary>
 		private void drag(Touch touch)
 		{
-			if (!hitb)
+			if (!hasHit)
 				return;
 			
 			Collider lastCol = lastHit.collider;
