@@ -7,9 +7,9 @@ public class BuggyTouch : MonoBehaviour
 {
 	public OpenBuggy buggy;
 	
-	private void touch3D(SelsaNiaTouch3D.Touch3DType postimes)
+	private void touch3D(SelsaNiaTouch3D.Touch3DType touch)
 	{
-		buggy.automata.touched(postimes, transform);
+		buggy.automata.touched(touch, transform);
 	}
 	
 	private void dragTouch3D(Vector2 deltaPosition)

@@ -53,7 +53,7 @@ public class InputDispatcher: MonoBehaviour
 	// We do not assume that, but we might do here.
 	//
 	
-	private static Comparison<Controller> cbf = (x, y) =>
+	private static Comparison<Controller> dispatchOrder = (x, y) =>
     {
     	// Controllers holding a claimed gesture go first, then the rest by descending priority.
     	if (x.filtering && !y.filtering)
@@ -73,18 +73,18 @@ public class InputDispatcher: MonoBehaviour
 
 		// The list is re-sorted on every event because filtering and priority can change between
 		// events.
-		Array.Sort(controllers, cbf);
+		Array.Sort(controllers, dispatchOrder);
 
 		for (int i=0; i<controllers.Length; ++i)
 		{
 			InputController ctrl = controllers[i].controller;
 			int lastActions = controllers[i].lastActions;
 
-			InputTypes.Event ievt_ = ievt;
+			InputTypes.Event evt = ievt;
 
 			// Utility events and continuations of a tracked gesture clear filtering, so a
 			// controller does not stay first forever.
-			if ((ievt_.type & InputTypes.Utilities) != 0 || InputTypes.compareEventContinuation(ievt_.type, lastActions))
+			if ((evt.type & InputTypes.Utilities) != 0 || InputTypes.compareEventContinuation(evt.type, lastActions))
 			{
 				controllers[i].filtering = false;
 			}
@@ -99,39 +99,39 @@ public class InputDispatcher: MonoBehaviour
 			}
 			ctrl.sample();
 
-			if ((ievt_.type & ctrl.filter) == 0)
+			if ((evt.type & ctrl.filter) == 0)
 			{
 				continue;
 			}
-			bool accepted = (ievt_.type & mask) != 0;
+			bool accepted = (evt.type & mask) != 0;
 			// Cancel and Change still reach a controller that took part in the gesture, even when
 			// an earlier controller masked them out.
-			bool unaccepted = (ievt_.type & lastActions) != 0 && (ievt_.type == InputTypes.Cancel || ievt_.type == InputTypes.Change);
+			bool unaccepted = (evt.type & lastActions) != 0 && (evt.type == InputTypes.Cancel || evt.type == InputTypes.Change);
 
 			if (!accepted && !unaccepted)
 			{
-				if ((ievt_.type & InputTypes.Revert) != 0 && InputTypes.compareEventContinuation(ievt_.type, lastActions))
+				if ((evt.type & InputTypes.Revert) != 0 && InputTypes.compareEventContinuation(evt.type, lastActions))
 				{
 					// A masked-out continuation is turned into a data-less Revert, so the
 					// controller can undo its partial work.
-					ievt_.type = InputTypes.Revert;
-					ievt_.data = null;
-					ctrl.inputSocket(ievt_);
+					evt.type = InputTypes.Revert;
+					evt.data = null;
+					ctrl.inputSocket(evt);
 				}
 				continue;
 			}
-			int? tmp = ctrl.inputSocket(ievt_);
-			if (tmp.HasValue)
+			int? returnedMask = ctrl.inputSocket(evt);
+			if (returnedMask.HasValue)
 			{
 				// Masks only narrow: each returned mask is ANDed in, so a later controller can
 				// never widen what an earlier one blocked.
-				mask &= tmp.Value;
+				mask &= returnedMask.Value;
 			}
 
-			if ((ievt_.type & InputTypes.Cancellable) != 0)
+			if ((evt.type & InputTypes.Cancellable) != 0)
 			{
-				controllers[i].lastActions |= ievt_.type;
-				if (tmp.HasValue)
+				controllers[i].lastActions |= evt.type;
+				if (returnedMask.HasValue)
 				{
 					controllers[i].filtering = true;
 				}

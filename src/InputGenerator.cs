@@ -352,13 +352,13 @@ public class InputGenerator: MonoBehaviour
 			Touch t1 = touches[firstFinger];
 			Touch t2 = touches[secondFinger];
 			
-			int fingerId1_ = t1.fingerId;
-			int fingerId2_ = t2.fingerId;
+			int firstId = t1.fingerId;
+			int secondId = t2.fingerId;
 			
 			Vector2[] deltas = {t1.deltaPosition, t2.deltaPosition};
 			Vector2 pairInstantSpeed = (t1.position - startingPosition1 + t2.position - startingPosition2) / (Time.time - touchTime) * 0.5f;
 			
-			if (multiTouch && fingerId1_ == fingerId1 && fingerId2_ == fingerId2)
+			if (multiTouch && firstId == fingerId1 && secondId == fingerId2)
 			{
 				Vector2 currentSpeed = (t1.position - pos1 + (t2.position - pos2)) / dTime * 0.5f;
 				
@@ -384,8 +384,8 @@ public class InputGenerator: MonoBehaviour
 					break;
 				}
 				
-				fingerId1 = fingerId1_;
-				fingerId2 = fingerId2_;
+				fingerId1 = firstId;
+				fingerId2 = secondId;
 				startingPosition1 = t1.position;
 				startingPosition2 = t2.position;
 				touchTime = Time.time;

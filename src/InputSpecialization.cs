@@ -98,10 +98,10 @@ public abstract class InputSpecialization: MonoBehaviour
 	{
 		// OnDeinitialize runs with the given stack, and then the previous stack is restored. Only
 		// the initialized flag is reset.
-		var tmp = inputStack;
+		var previousStack = inputStack;
 		inputStack = stack;
 		OnDeinitialize();
-		inputStack = tmp;
+		inputStack = previousStack;
 		initialized = false;
 	}
 
