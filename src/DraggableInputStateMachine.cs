@@ -581,16 +581,16 @@ public class DraggableInputStateMachine : MonoBehaviour, Icon.IAction
 		
 		icons.Sort (sortIcons);
 		
-		float fakeOrder = startingOrder;
+		float order = startingOrder;
 		foreach (Icon icon in icons) {
 			pannel.multiTouchBank.register (icon.getEvent ());
 			icon.setSize (pannel.IconSizeX, pannel.IconSizeY);
-			icon.setOrder (fakeOrder);
+			icon.setOrder (order);
 			// Draw order steps by one per icon, rising or falling with reverseShow.
 			if (reverseShow)
-				fakeOrder++;
+				order++;
 			else
-				fakeOrder--;
+				order--;
 		}
 		
 		automata = new DraggableInputAutomata (pannel.banks, this);

@@ -172,15 +172,15 @@ public class Icon : MonoBehaviour {
         float startTransparency = transparency();
         // Moves a fraction deltaTime/fadeTime of the remaining distance each frame; when the frame
         // covers the rest of the fade the target is set exactly.
-        float step1 = Mathf.Clamp(Time.deltaTime / fadeTime, 0, 1);
-        if (step1 == 1)
+        float step = Mathf.Clamp(Time.deltaTime / fadeTime, 0, 1);
+        if (step == 1)
         {
             setTransparency(fadeTarget);
             fadeTime = 0;
             return;
         }
         float delta = fadeTarget - startTransparency;
-        setTransparency(startTransparency + delta * step1);
+        setTransparency(startTransparency + delta * step);
         fadeTime -= Time.deltaTime;
     }
 

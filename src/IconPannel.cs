@@ -60,10 +60,10 @@ public class IconPannel : MonoBehaviour{
         inputBank = GetComponent<SelsaNiaBasicTouches>();
         basicBank = GetComponent<SelsaNiaBasicEvents>();
         multiTouchBank = new SelsaNiaMultitouch(inputBank, basicBank, true);
-        ArrayList toRo = new ArrayList();
-        toRo.Add(inputBank);
-        toRo.Add(basicBank);
-        toRo.Add(multiTouchBank);        
+        ArrayList bankList = new ArrayList();
+        bankList.Add(inputBank);
+        bankList.Add(basicBank);
+        bankList.Add(multiTouchBank);        
         timeStart = Time.time;
         afterAction = false;
         // An icon preset in the inspector is selected at start and told it is the first selection.
@@ -94,14 +94,14 @@ public class IconPannel : MonoBehaviour{
             }
 
         }
-        float hid = hiddenTime;
+        float hideTime = hiddenTime;
         if(afterAction)
         {
-            hid = hiddenTimeAfterAction;
+            hideTime = hiddenTimeAfterAction;
         }
         // A negative hide time disables auto-hide; after a drop action the separate delay is used
         // once.
-        if (hid >= 0 && Time.time - timeStart >= hid)
+        if (hideTime >= 0 && Time.time - timeStart >= hideTime)
         {
             draggable.hideAct();
             afterAction = false;
@@ -110,15 +110,15 @@ public class IconPannel : MonoBehaviour{
 
     public void doAction(Icon.Action action)
     {
-        DraggableIcon.DragAction dr = action as DraggableIcon.DragAction;
-        if (dr != null)
+        DraggableIcon.DragAction dragAction = action as DraggableIcon.DragAction;
+        if (dragAction != null)
         {
             // A drop onto an area moves the selection; a drop elsewhere re-marks the current icon
             // as selected and dimmed.
-            if (dr.area != null)
+            if (dragAction.area != null)
             {
                 afterAction = true;
-                changeSelection(dr.icon);
+                changeSelection(dragAction.icon);
             }else if(selectedIcon != null)
             {
                 selectedIcon.selectIcon();
@@ -152,10 +152,10 @@ public class IconPannel : MonoBehaviour{
             bool standard = true;
             foreach (Transform child in selectedIcon.transform.parent)
             {
-                Icon op = child.GetComponent<Icon>();
+                Icon sibling = child.GetComponent<Icon>();
                 // The old icon regains full opacity only if no other active sibling, apart from
                 // the old and new icons, is present.
-                if (op != null && op.isActive() && op != selectedIcon && op != icon)
+                if (sibling != null && sibling.isActive() && sibling != selectedIcon && sibling != icon)
                 {
                     standard = false;
                     break;
