@@ -21,8 +21,8 @@ public class AreaSelector : MonoBehaviour
 	{
 		
 		if (target != null) {
-						Reference[] refe = target.GetComponentsInChildren<Reference> (true);
-						foreach (Reference r in refe)
+						Reference[] references = target.GetComponentsInChildren<Reference> (true);
+						foreach (Reference r in references)
 								if (r.reference == reference) {
 										target = r.transform;
 										break;

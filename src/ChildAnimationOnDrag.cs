@@ -70,10 +70,10 @@ public class ChildAnimationOnDrag : MonoBehaviour, DragGesture.IDragGesture {
 		var dt = info.deltaTime - this.oldTime;
 		this.oldTime = info.deltaTime;
 
-		DropArea area = this.mainArea.drop(info.endPos);
-		DropArea area2 = this.faceArea.drop(info.endPos);
+		DropArea mainHit = this.mainArea.drop(info.endPos);
+		DropArea faceHit = this.faceArea.drop(info.endPos);
 		bool oldDrop = this.inDrop;
-		this.inDrop = area || area2;
+		this.inDrop = mainHit || faceHit;
 		if (this.inDrop) {
 			currentWash += dt;
 			currentPosition = info.endPos;
@@ -108,7 +108,7 @@ public class ChildAnimationOnDrag : MonoBehaviour, DragGesture.IDragGesture {
 
 		// The face animation flag is switched only when the sponge enters or leaves the face area,
 		// not on every frame.
-		if (!this.face && area2) {
+		if (!this.face && faceHit) {
 			face = true;
 
 			//change animationdata
@@ -117,7 +117,7 @@ public class ChildAnimationOnDrag : MonoBehaviour, DragGesture.IDragGesture {
 			state.washingFace = true;
 			character.fastState = state;
 			character.setupAnimationNow(true);
-		} else if (this.face && !area2) {
+		} else if (this.face && !faceHit) {
 			face = false;
 
 			//change animationdata

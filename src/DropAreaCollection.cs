@@ -91,14 +91,14 @@ public class DropAreaCollection : DropArea
 	
 	public override DropArea drop (Vector2 point, InputHighlighterButton.DraggingType type)
 	{
-		bool types = this.types.Length == 0;
+		bool typeAccepted = this.types.Length == 0;
 		foreach (InputHighlighterButton.DraggingType thisType in this.types) {
 			if (thisType == type) {
-				types = true;
+				typeAccepted = true;
 				break;
 			}
 		}
-		if (!types)
+		if (!typeAccepted)
 			return null;
 		foreach (DropArea collider in areas) {
 			if (collider != null && collider != this && collider.enabled && collider.gameObject.activeSelf) {

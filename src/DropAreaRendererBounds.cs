@@ -56,16 +56,16 @@ public class DropAreaRendererBounds : DropArea
 				refCamera.WorldToScreenPoint(center + new Vector3(xb, yb, za)),
 				refCamera.WorldToScreenPoint(center + new Vector3(xb, yb, zb)),
 		    };
-        float x, y, _w, _h;
+        float x, y, xMax, yMax;
         // Screen space has its origin at the bottom left, so the minimum x and y give the
         // lower-left corner and the maximums the upper-right.
         x = screenPoints.Select(p => p.x).Min();
         y = screenPoints.Select(p => p.y).Min();
 
-        _w = screenPoints.Select(p => p.x).Max();
-        _h = screenPoints.Select(p => p.y).Max();
+        xMax = screenPoints.Select(p => p.x).Max();
+        yMax = screenPoints.Select(p => p.y).Max();
         
-        return Rect.MinMaxRect(x, y, _w, _h);
+        return Rect.MinMaxRect(x, y, xMax, yMax);
         
     }
     public override DropArea drop(Vector2 point)

@@ -59,10 +59,10 @@ public class ObjectViewerInput : MonoBehaviour, DragGesture.IDragGesture, SwipeG
 		if (hideObjectsAfterSwipe)
 			viewer.showOtherObjects = false;
 
-		var dip = Vector2.Dot(direction, Vector2.right); // asse orizzontale
+		var dot = Vector2.Dot(direction, Vector2.right); // asse orizzontale
 		// A dot product below the threshold counts as a "right" swipe, which is then sent to the
 		// viewer as Swipe.Left.
-		var right = dip < minimumSwipeDotProduct;
+		var right = dot < minimumSwipeDotProduct;
 
 		if (!right && swipeLeftOnly)
 			return;
@@ -98,10 +98,10 @@ public class ObjectViewerInput : MonoBehaviour, DragGesture.IDragGesture, SwipeG
 			// Using the object's z as the depth makes the screen to world mapping happen at the
 			// object's distance.
 			start.z = stop.z = moveWithDrag.position.z;
-			var startp = moveCamera.ScreenToWorldPoint(start);
-			var stopp = moveCamera.ScreenToWorldPoint(stop);
+			var startWorld = moveCamera.ScreenToWorldPoint(start);
+			var stopWorld = moveCamera.ScreenToWorldPoint(stop);
 
-			Vector2 delta = stopp - startp;
+			Vector2 delta = stopWorld - startWorld;
 
 			// The offset is added to the position taken at drag start, not built up frame by
 			// frame, so it does not drift.
@@ -171,10 +171,10 @@ public class ObjectViewerInput : MonoBehaviour, DragGesture.IDragGesture, SwipeG
 			delta = (info.deltaSize - 1) * zoomPower + 1;
 		}
 
-		float sf = currentZoom * delta;
+		float zoom = currentZoom * delta;
 		// The scale keeps the direction saved by setZoom and limits its length to between baseZoom
 		// and baseZoom times maxZoom.
-		list[viewer.centralObject].transform.localScale = baseSize * Mathf.Clamp(sf, baseZoom, baseZoom * maxZoom);
+		list[viewer.centralObject].transform.localScale = baseSize * Mathf.Clamp(zoom, baseZoom, baseZoom * maxZoom);
 
 		// After a zoom changes the box size, the pan position is clamped again to the new margins.
 		if (moveWithDrag != null)

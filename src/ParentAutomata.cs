@@ -67,12 +67,12 @@ public class ParentAutomata: AutomataState
     /// </summary>
     public void EnterSavingState(bool autoReset= false)
     {
-        bool aut= automaticReset;
+        bool savedReset= automaticReset;
         automaticReset= autoReset;
         // Enter is expected to reach OnEnter, which reads automaticReset while it is temporarily
         // swapped.
         Enter();
-        automaticReset= aut;
+        automaticReset= savedReset;
     }
 
     protected override void OnExit()
