@@ -101,9 +101,9 @@ public class ChildAnimationOnDrag : MonoBehaviour, DragGesture.IDragGesture {
 			return;
 		}
 
-		var other = this.screenPosition + (Vector3)info.delta;
-		other.z = this.targetDepth;
-		var worldPosition = this.dragCamera.ScreenToWorldPoint(other);
+		var newPosition = this.screenPosition + (Vector3)info.delta;
+		newPosition.z = this.targetDepth;
+		var worldPosition = this.dragCamera.ScreenToWorldPoint(newPosition);
 		this.transform.position = worldPosition;
 
 		// The face animation flag is switched only when the sponge enters or leaves the face area,

@@ -83,9 +83,9 @@ public class ChildAnimationOnDragGeneric : MonoBehaviour, DragGesture.IDragGestu
 			return;
 		}
 		
-		var other = this.screenPosition + (Vector3)info.delta;
-		other.z = this.targetDepth;
-		var worldPosition = this.dragCamera.ScreenToWorldPoint(other);
+		var newPosition = this.screenPosition + (Vector3)info.delta;
+		newPosition.z = this.targetDepth;
+		var worldPosition = this.dragCamera.ScreenToWorldPoint(newPosition);
 		this.transform.position = worldPosition;
 
 		if (!this.baby && this.inDrop) {

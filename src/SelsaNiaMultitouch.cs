@@ -249,15 +249,15 @@ public class SelsaNiaMultitouch {
 					this.EventDelegatePartialBackground(n);
 
 					//prende un evento e lo dichiara come attivo
-					MultitouchEvent e2 = this.selectElement(n, true, true);
-					if (e2 != null) {
+					MultitouchEvent replacement = this.selectElement(n, true, true);
+					if (replacement != null) {
 						structEvent strut = new structEvent();
-						strut.evt = e2;
+						strut.evt = replacement;
 						this.activeEvent = strut;
 						// The old event is reset only after activeEvent already points at the
 						// replacement.
 						e.resetState();
-						e2.isActive = true;
+						replacement.isActive = true;
 					}
 				} else if (this.EventDelegateBackground != null) {					
 					//controlla lo stato di quelli attivi
@@ -288,15 +288,15 @@ public class SelsaNiaMultitouch {
 			} else if (!e.isConfirmed) {
 				// change = true means only events with shouldBeActive can take over; isActivable
 				// alone is not enough.
-				MultitouchEvent e2 = this.selectElement(n, true);
-				if (e2 != null) {
+				MultitouchEvent replacement = this.selectElement(n, true);
+				if (replacement != null) {
 					//fermare quello in esecuzione
 					structEvent strut = new structEvent();
-					strut.evt = e2;
+					strut.evt = replacement;
 					this.activeEvent = strut;
 					this.doResetStates(e);
 					e.resetState();
-					e2.isActive = true;
+					replacement.isActive = true;
 				}
 			}
 		}
